@@ -1,0 +1,20 @@
+using WelsaRio.RenraDex.Plugin;
+using System.Runtime.CompilerServices;
+
+namespace App.Plugins.Primary
+{
+    /// <summary>
+    /// Plugin host whose services come from the RegistryBootstrap singleton.
+    /// </summary>
+    internal class CoreServicesPluginHost : App.Plugins.Logging.FileLoggingPluginHost
+    {
+        public override ServiceCollection Services
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                return PluginBootstrap.RegistryBootstrap.Instance.GetServices();
+            }
+        }
+    }
+}
