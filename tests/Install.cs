@@ -1,0 +1,77 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Tests
+{
+    /// <summary>The install folder out/ValnoTo and starting its programs under Mono.</summary>
+    static class Install
+    {
+        public static readonly string Root = FindRoot();
+        public static readonly string Dir = Path.Combine(Root, "out", "ValnoTo");
+
+        static string FindRoot()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "Directory.Build.props")))
+                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+            return dir;
+        }
+
+        public static string TempDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "valnoto-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        /// <summary>Starts exe under mono as a user would (MONO_IOMAP=all); display null drops DISPLAY.</summary>
+        public static Process Start(string exe, string args, string display = "keep")
+        {
+            var info = new ProcessStartInfo("mono", "\"" + exe + "\" " + args)
+            {
+                UseShellExecute = false,
+                WorkingDirectory = Path.GetDirectoryName(exe),
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            };
+            info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            info.EnvironmentVariables.Remove("VALNOTO");
+            if (display == null)
+                info.EnvironmentVariables.Remove("DISPLAY");
+            var p = Process.Start(info);
+            p.OutputDataReceived += (s, e) => { };
+            p.ErrorDataReceived += (s, e) => { };
+            p.BeginOutputReadLine();
+            p.BeginErrorReadLine();
+            return p;
+        }
+
+        /// <summary>Runs exe to its end within the timeout and returns its exit code.</summary>
+        public static int Run(string exe, string args, int timeoutMs = 60000, string display = "keep")
+        {
+            using (var p = Start(exe, args, display))
+            {
+                if (!p.WaitForExit(timeoutMs))
+                {
+                    p.Kill();
+                    throw new TimeoutException(Path.GetFileName(exe) + " " + args + " did not end");
+                }
+                return p.ExitCode;
+            }
+        }
+
+        /// <summary>Polls until the condition holds or the timeout passes.</summary>
+        public static bool WaitFor(Func<bool> condition, int timeoutMs = 20000)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.ElapsedMilliseconds > timeoutMs)
+                    return false;
+                System.Threading.Thread.Sleep(100);
+            }
+            return true;
+        }
+    }
+}
