@@ -2,6 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 
+// The programs share the data folder and the stand-in server: one test at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     /// <summary>The install folder out/ValnoTo and starting its programs under Mono.</summary>
@@ -31,23 +34,16 @@ namespace Tests
             var info = new ProcessStartInfo("mono", "\"" + exe + "\" " + args)
             {
                 UseShellExecute = false,
-                WorkingDirectory = Path.GetDirectoryName(exe),
-                RedirectStandardOutput = true,
-                RedirectStandardError = true
+                WorkingDirectory = Path.GetDirectoryName(exe)
             };
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
             info.EnvironmentVariables.Remove("VALNOTO");
             if (display == null)
                 info.EnvironmentVariables.Remove("DISPLAY");
-            var p = Process.Start(info);
-            p.OutputDataReceived += (s, e) => { };
-            p.ErrorDataReceived += (s, e) => { };
-            p.BeginOutputReadLine();
-            p.BeginErrorReadLine();
-            return p;
+            return Process.Start(info);
         }
 
-        /// <summary>Runs exe to its end within the timeout and returns its exit code.</summary>
+        /// <summary>Runs exe to its end within the timeout and returns its exit code as the program set it (-2, not 254).</summary>
         public static int Run(string exe, string args, int timeoutMs = 60000, string display = "keep")
         {
             using (var p = Start(exe, args, display))
@@ -57,8 +53,24 @@ namespace Tests
                     p.Kill();
                     throw new TimeoutException(Path.GetFileName(exe) + " " + args + " did not end");
                 }
-                return p.ExitCode;
+                return (sbyte)p.ExitCode;
             }
+        }
+
+        public static bool IsRunning(int pid)
+        {
+            return File.Exists("/proc/" + pid + "/stat") && !File.ReadAllText("/proc/" + pid + "/stat").Contains(") Z ");
+        }
+
+        /// <summary>Stops the stand-in server if it runs.</summary>
+        public static void StopServer()
+        {
+            string pidFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ValnoTo", "ValnoTo Server.pid");
+            if (!File.Exists(pidFile))
+                return;
+            try { Process.GetProcessById(int.Parse(File.ReadAllText(pidFile))).Kill(); }
+            catch (ArgumentException) { }
+            File.Delete(pidFile);
         }
 
         /// <summary>Polls until the condition holds or the timeout passes.</summary>
