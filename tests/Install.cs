@@ -62,15 +62,22 @@ namespace Tests
             return File.Exists("/proc/" + pid + "/stat") && !File.ReadAllText("/proc/" + pid + "/stat").Contains(") Z ");
         }
 
+        static readonly string PidFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ValnoTo", "ValnoTo Server.pid");
+
+        /// <summary>The stand-in server's process id as the service stand-in recorded it, 0 when stopped.</summary>
+        public static int ServerPid()
+        {
+            return File.Exists(PidFile) ? int.Parse(File.ReadAllText(PidFile)) : 0;
+        }
+
         /// <summary>Stops the stand-in server if it runs.</summary>
         public static void StopServer()
         {
-            string pidFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ValnoTo", "ValnoTo Server.pid");
-            if (!File.Exists(pidFile))
+            if (ServerPid() == 0)
                 return;
-            try { Process.GetProcessById(int.Parse(File.ReadAllText(pidFile))).Kill(); }
+            try { Process.GetProcessById(ServerPid()).Kill(); }
             catch (ArgumentException) { }
-            File.Delete(pidFile);
+            File.Delete(PidFile);
         }
 
         /// <summary>Polls until the condition holds or the timeout passes.</summary>

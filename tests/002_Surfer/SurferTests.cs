@@ -10,7 +10,6 @@ namespace Tests.Surfer
     {
         static readonly string Surfer = Path.Combine(Install.Dir, "Surfer.exe");
         static readonly string DataDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ValnoTo");
-        static readonly string PidFile = Path.Combine(DataDir, "ValnoTo Server.pid");
 
         readonly string dir = Install.TempDir();
         readonly string target;
@@ -78,9 +77,9 @@ namespace Tests.Surfer
             try
             {
                 Assert.Equal(0, Install.Run(Surfer, "-restart"));
-                int first = int.Parse(File.ReadAllText(PidFile));
+                int first = Install.ServerPid();
                 Assert.Equal(0, Install.Run(Surfer, "-restart"));
-                int second = int.Parse(File.ReadAllText(PidFile));
+                int second = Install.ServerPid();
 
                 Assert.NotEqual(first, second);
                 Assert.False(Install.IsRunning(first));

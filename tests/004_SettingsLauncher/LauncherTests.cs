@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -6,40 +5,40 @@ namespace Tests.SettingsLauncher
 {
     public class LauncherTests
     {
-        static string CopyLauncher(string dir)
-        {
-            string exe = Path.Combine(dir, "SettingsLauncher.exe");
-            File.Copy(Path.Combine(Install.Dir, "SettingsLauncher.exe"), exe);
-            return exe;
-        }
-
         [Fact]
-        public void PassesItsArgumentsToTheSettingsManagerBesideIt()
+        public void StartsAndStopsTheServerThroughSettingsManager()
         {
-            string dir = Install.TempDir();
-            string exe = CopyLauncher(dir);
-            // A stand-in SettingsManager.exe that records its arguments.
-            string manager = Path.Combine(dir, "SettingsManager.exe");
-            File.WriteAllText(manager, "#!/bin/sh\necho \"$@\" > \"$(dirname \"$0\")/args.txt\"\n");
-            Process.Start("chmod", "+x \"" + manager + "\"").WaitForExit();
+            string launcher = Path.Combine(Install.Dir, "SettingsLauncher.exe");
+            try
+            {
+                Install.StopServer();
+                Assert.Equal(0, Install.Run(launcher, "/start"));
+                Assert.True(Install.WaitFor(() => Install.ServerPid() != 0 && Install.IsRunning(Install.ServerPid())));
+                int pid = Install.ServerPid();
 
-            Assert.Equal(0, Install.Run(exe, "/page plugins"));
-
-            string recorded = Path.Combine(dir, "args.txt");
-            Assert.True(Install.WaitFor(() => File.Exists(recorded) && File.ReadAllText(recorded).Length > 0));
-            Assert.Equal("/page plugins", File.ReadAllText(recorded).Trim());
+                Assert.Equal(0, Install.Run(launcher, "/stop"));
+                Assert.True(Install.WaitFor(() => !Install.IsRunning(pid)));
+                Assert.Equal(0, Install.ServerPid());
+            }
+            finally
+            {
+                Install.StopServer();
+            }
         }
 
         [Fact]
         public void WithoutSettingsManagerStartsNothingAndEnds()
         {
+            Install.StopServer();
             string dir = Install.TempDir();
-            string exe = CopyLauncher(dir);
+            string exe = Path.Combine(dir, "SettingsLauncher.exe");
+            File.Copy(Path.Combine(Install.Dir, "SettingsLauncher.exe"), exe);
 
             // Without a display the failure message can't be shown, so the process ends at once.
             using (var p = Install.Start(exe, "/start", display: null))
                 Assert.True(p.WaitForExit(60000));
             Assert.Equal(new[] { exe }, Directory.GetFiles(dir));
+            Assert.Equal(0, Install.ServerPid());
         }
     }
 }

@@ -46,8 +46,8 @@ namespace Tests.RenraDex
             }
         }
 
-        // Runs the tray's own code beside the server's file (as the install folder has it) and prints,
-        // every tenth of a second, which of the tray's icons it shows.
+        // Runs the tray's own code in an install folder and prints, every tenth of a second, which of the
+        // tray's icons it shows; a file "click" clicks the menu item that starts or stops the server.
         const string Harness = @"
 using System; using System.Collections; using System.Reflection; using System.Windows.Forms;
 static class Harness {
@@ -56,20 +56,24 @@ static class Harness {
         Type type = Type.GetType(""WelsaRio.RenraDex, RenraDex"");
         object tray = Activator.CreateInstance(type, true);
         object sysTray = type.GetField(""systemTray"", flags).GetValue(tray);
+        var item = (MenuItem)type.GetField(""serverMenuItem"", flags).GetValue(tray);
         var icon = (NotifyIcon)sysTray.GetType().GetField(""notifyIcon"", flags).GetValue(sysTray);
         var icons = (ArrayList)sysTray.GetType().GetField(""icons"", flags).GetValue(sysTray);
         var timer = new Timer { Interval = 100 };
-        timer.Tick += (s, e) => Console.WriteLine(icons.IndexOf(icon.Icon));
+        timer.Tick += (s, e) => {
+            Console.WriteLine(icons.IndexOf(icon.Icon));
+            if (System.IO.File.Exists(""click"")) { System.IO.File.Delete(""click""); item.PerformClick(); }
+        };
         timer.Start();
         Application.Run();
     }
 }";
 
         [Fact]
-        public void TheIconFollowsTheServerState()
+        public void TheMenuStartsAndStopsTheServerAndTheIconFollows()
         {
-            string dir = Install.TempDir();
-            foreach (string file in new[] { "RenraDex.exe", "Stubs.dll", "ValnoToServer.exe" })
+            string dir = Directory.CreateDirectory(Path.Combine(Install.TempDir(), "ValnoTo")).FullName;
+            foreach (string file in new[] { "RenraDex.exe", "Stubs.dll", "ValnoToServer.exe", "SettingsManager.exe", "WelroDex.dll" })
                 File.Copy(Path.Combine(Install.Dir, file), Path.Combine(dir, file));
             var options = new CompilerParameters(new[] { "System.dll", "System.Drawing.dll", "System.Windows.Forms.dll", Path.Combine(dir, "RenraDex.exe") })
             {
@@ -90,10 +94,11 @@ static class Harness {
                 {
                     Install.StopServer();
                     Assert.True(Install.WaitFor(() => shown == "0"));
-                    Assert.Equal(0, Install.Run(Path.Combine(Install.Dir, "Surfer.exe"), "-restart"));
+                    File.WriteAllText(Path.Combine(dir, "click"), "");
                     Assert.True(Install.WaitFor(() => shown == "1"));
-                    Install.StopServer();
+                    File.WriteAllText(Path.Combine(dir, "click"), "");
                     Assert.True(Install.WaitFor(() => shown == "0"));
+                    Assert.Equal(0, Install.ServerPid());
                 }
                 finally
                 {

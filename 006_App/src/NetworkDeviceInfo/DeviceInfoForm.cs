@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+using WelsaRio;
+
+namespace NetworkDeviceInfo
+{
+    /// <summary>
+    /// The settings window: one tab a settings page, a line with the server's state and the last
+    /// status message, and OK / Apply / Cancel, which save the pages.
+    /// </summary>
+    public class DeviceInfoForm : Form
+    {
+        /// <summary>The open window, which the pages reach through HostBridge.InputState.</summary>
+        internal static DeviceInfoForm gm1DuvokIKH;
+
+        internal readonly TabControl Pages = new TabControl { Dock = DockStyle.Fill };
+        private readonly List<Action> saves = new List<Action>();
+        private readonly Label serverState = new Label { AutoSize = true, Dock = DockStyle.Left };
+        private readonly Label status = new Label { AutoSize = true, Dock = DockStyle.Left };
+        private readonly Button applyButton = new Button { Text = "Apply", Dock = DockStyle.Right, Enabled = false };
+        private readonly Timer serviceTimer = new Timer { Interval = 1000 };
+
+        public DeviceInfoForm()
+        {
+            Text = "Settings";
+            Width = 720;
+            Height = 560;
+            var okButton = new Button { Text = "OK", Dock = DockStyle.Right, DialogResult = DialogResult.OK };
+            var cancelButton = new Button { Text = "Cancel", Dock = DockStyle.Right, DialogResult = DialogResult.Cancel };
+            okButton.Click += (sender, e) => { Apply(); Close(); };
+            cancelButton.Click += (sender, e) => Close();
+            applyButton.Click += (sender, e) => DisableActionAndApply();
+            var bar = new Panel { Dock = DockStyle.Bottom, Height = 30 };
+            bar.Controls.AddRange(new Control[] { status, serverState, okButton, cancelButton, applyButton });
+            Controls.Add(Pages);
+            Controls.Add(bar);
+            AcceptButton = okButton;
+            CancelButton = cancelButton;
+            serviceTimer.Tick += (sender, e) => CheckServiceAvailability();
+            Load += (sender, e) => { gm1DuvokIKH = this; CheckServiceAvailability(); serviceTimer.Start(); };
+        }
+
+        /// <summary>Adds a settings page; save runs on OK and Apply, changed enables Apply.</summary>
+        internal void AddPage(string title, Control page, Action save)
+        {
+            page.Dock = DockStyle.Fill;
+            var tab = new TabPage(title);
+            tab.Controls.Add(page);
+            Pages.TabPages.Add(tab);
+            saves.Add(save);
+        }
+
+        /// <summary>Marks the pages changed, so that Apply has something to save.</summary>
+        internal void MarkChanged()
+        {
+            applyButton.Enabled = true;
+        }
+
+        private void Apply()
+        {
+            foreach (Action save in saves)
+                save();
+            applyButton.Enabled = false;
+        }
+
+        /// <summary>Shows whether the server runs.</summary>
+        internal void CheckServiceAvailability()
+        {
+            using (ServiceController sc = new ServiceController("ValnoTo Server"))
+                serverState.Text = "ValnoTo Server: " + sc.Status + "   ";
+        }
+
+        /// <summary>Shows a status message.</summary>
+        internal void LogMessage(string message)
+        {
+            status.Text = message;
+        }
+
+        /// <summary>True while changes wait to be applied.</summary>
+        internal bool GetBusyState()
+        {
+            return applyButton.Enabled;
+        }
+
+        /// <summary>Saves the pages and disables Apply until the next change.</summary>
+        internal void DisableActionAndApply()
+        {
+            Apply();
+        }
+
+        /// <summary>Writes a line to the product's log.</summary>
+        internal static void JvqDZsOTMjA(string message)
+        {
+            try
+            {
+                File.AppendAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ValnoTo", "server.log"),
+                    DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss.fff") + " <SETTINGS> " + message + Environment.NewLine);
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}
