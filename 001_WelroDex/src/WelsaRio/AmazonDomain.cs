@@ -1,4 +1,5 @@
 using System.Reflection;
+using StringAttributes;
 
 namespace WelsaRio
 {
@@ -10,16 +11,16 @@ namespace WelsaRio
         /// <summary>
         /// Values start at 1, so a default of zero names no site.
         /// </summary>
-        [StringAttribute("www.amazon.com")]
+        [StringValue("www.amazon.com")]
         US = 1,
-        [StringAttribute("www.amazon.co.uk")]
+        [StringValue("www.amazon.co.uk")]
         UK = 2,
-        [StringAttribute("www.amazon.de")]
+        [StringValue("www.amazon.de")]
         Germany = 3,
         /// <summary>
         /// Austria uses the same host as Germany.
         /// </summary>
-        [StringAttribute("www.amazon.de")]
+        [StringValue("www.amazon.de")]
         Austria = 4
     }
 }

@@ -1,5 +1,6 @@
 using System.Runtime.Remoting;
 using System.Reflection;
+using StringAttributes;
 
 
 namespace WelsaRio
@@ -12,9 +13,9 @@ namespace WelsaRio
         /// <summary>
         /// Numbering starts at 1, so an uninitialised value of zero matches neither login kind.
         /// </summary>
-        [StringAttribute("Vudu")]
+        [StringValue("Vudu")]
         Vudu = 1,
-        [StringAttribute("Walmart")]
+        [StringValue("Walmart")]
         Walmart = 2
     }
 

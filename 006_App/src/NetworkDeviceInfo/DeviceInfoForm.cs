@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Windows.Forms;
 using WelsaRio;
 
@@ -93,14 +92,7 @@ namespace NetworkDeviceInfo
         /// <summary>Writes a line to the product's log.</summary>
         internal static void JvqDZsOTMjA(string message)
         {
-            try
-            {
-                File.AppendAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ValnoTo", "server.log"),
-                    DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss.fff") + " <SETTINGS> " + message + Environment.NewLine);
-            }
-            catch (Exception)
-            {
-            }
+            Diagnostics3.LogWriter.Write(message);
         }
     }
 }

@@ -102,30 +102,6 @@ namespace WelsaRio
         StaticMedia = 6,
     }
 
-    [Obfuscation(Exclude = true, Feature = "stringencryption")]
-    public enum HuluWebLoginResult : int
-    {
-        UserNamePasswordError = 0,
-        UnableToConnect = 1,
-        Failed = 2,
-        SuccessLoginBlocked = 3,
-        SuccessLoginBlockedTemporary = 4,
-        Success = 5,
-    }
-
-    [Obfuscation(Exclude = true, Feature = "stringencryption")]
-    public enum HuluWebAccountType : int
-    {
-        /// <summary>
-        /// Values are explicit and not contiguous (66 to 85, out of declaration order), so code
-        /// must not treat them as a range, compare them by order or use them as indices.
-        /// </summary>
-        Unknown = 85,
-        None = 78,
-        Basic = 66,
-        Plus = 80,
-    }
-
     public enum CryptInfoAlg
     {
         None = 0,

@@ -7,10 +7,14 @@ namespace StringAttributes
     public class StringValueAttribute : Attribute
     {
         /// <summary>
-        /// Null until a derived class calls SetValue. The extension also returns null for a member
-        /// without this attribute.
+        /// Set by the constructor. The extension returns null for a member without this attribute.
         /// </summary>
         private string value;
+
+        public StringValueAttribute(string value)
+        {
+            SetValue(value);
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetValue()

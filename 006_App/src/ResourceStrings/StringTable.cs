@@ -1,0 +1,20 @@
+using System.Globalization;
+
+namespace ResourceStrings
+{
+    /// <summary>
+    /// The obfuscator's string table, one lookup under three names. Its texts are hidden and not in
+    /// the tree, so every id gives the placeholder "s" + id (shared/PLAN.md §3).
+    /// </summary>
+    internal static class StringTable
+    {
+        internal static string Get(int id)
+        {
+            return "s" + id.ToString(CultureInfo.InvariantCulture);
+        }
+
+        internal static string GetString(int id) { return Get(id); }
+
+        internal static string nRkDADf4pGH(int id) { return Get(id); }
+    }
+}
