@@ -5,6 +5,7 @@ namespace Authentication
 	using System;
 	using System.Runtime.CompilerServices;
 	using SecureStorage;
+	using HtkJSeBvm6As3dyZ716;
 
 	/// <summary>
 	/// Caches the account, token and setting read from SettingsStore, and calls TokenService again

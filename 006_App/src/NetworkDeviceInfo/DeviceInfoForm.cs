@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using App.Options;
+using HtkJSeBvm6As3dyZ716;
+using ResourceStrings;
 using WelsaRio;
 
 namespace NetworkDeviceInfo
@@ -38,6 +41,10 @@ namespace NetworkDeviceInfo
             AcceptButton = okButton;
             CancelButton = cancelButton;
             serviceTimer.Tick += (sender, e) => CheckServiceAvailability();
+
+            var options = new OptionsPanel();
+            options.optionChanged += (sender, e) => MarkChanged();
+            AddPage("Options", options, () => SettingsStore.SetValue(StringTable.Get(12332), StringTable.Get(60980), options.IsEnabled() ? 1 : 0));
             Load += (sender, e) => { gm1DuvokIKH = this; CheckServiceAvailability(); serviceTimer.Start(); };
         }
 

@@ -1,6 +1,14 @@
 using System;
+using Diagnostics3;
+using HtkJSeBvm6As3dyZ716;
+using ResourceStrings;
+using Startup2;
 
 namespace Registration {
+    internal delegate bool BoolProvider();
+    internal delegate bool ObjectPredicate(object e);
+    internal delegate void ObjectSetter(object e, bool g);
+
     internal class InstanceFactory {
         public static BoolProvider EnabledCheck;
         private static BoolProvider enabledCheckCache;

@@ -13,6 +13,15 @@ namespace RegistryWatch
         private string keyPath;
         private System.Collections.Generic.List<string> valueNames;
         private System.Collections.Generic.List<string> lastValues;
+        private System.Threading.Timer timer;
+
+        /// <summary>Watches the values under an HKEY_LOCAL_MACHINE key, checking them every interval.</summary>
+        internal RegistryValueWatcher(string keyPath, System.Collections.Generic.List<string> valueNames, int intervalMilliseconds)
+        {
+            this.SetValueNames(valueNames);
+            this.SetKeyPath(keyPath);
+            this.timer = new System.Threading.Timer(state => this.CheckForChanges(), null, intervalMilliseconds, intervalMilliseconds);
+        }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         [System.Runtime.CompilerServices.SpecialName]

@@ -10,13 +10,18 @@ namespace App.Options
 	{
 		private BIZTv0nIwfVniK7fycy.SettingsStore settingsStore;
 
-		private EventHandler optionChanged;
+		public event EventHandler optionChanged;
 
 		private IContainer components;
 
 		private GroupBox groupBox;
 
 		private CheckBox checkBox;
+
+		public OptionsPanel()
+		{
+			this.InitializeComponent();
+		}
 
 		public bool IsEnabled()
 		{

@@ -1,0 +1,90 @@
+using System;
+using System.Globalization;
+using Microsoft.Win32;
+using ResourceStrings;
+using WelsaRio.Util;
+
+namespace HtkJSeBvm6As3dyZ716
+{
+    internal enum BrandType
+    {
+        Oem,
+        Branded
+    }
+
+    /// <summary>
+    /// The program's settings: named values under keys of HKEY_LOCAL_MACHINE (Mono emulates the
+    /// registry). Its members are static; callers use several names for some of them.
+    /// </summary>
+    internal class SettingsStore
+    {
+        /// <summary>All values of the program's settings key.</summary>
+        internal static PropertyTable GetInstance()
+        {
+            return GetValues(StringTable.Get(12332));
+        }
+
+        internal static PropertyTable Si2wST3BSB() { return GetInstance(); }
+
+        /// <summary>All values under a key; empty when the key is missing.</summary>
+        internal static PropertyTable GetValues(string key)
+        {
+            var table = new PropertyTable();
+            using (RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(key))
+            {
+                if (registryKey != null)
+                {
+                    foreach (string name in registryKey.GetValueNames())
+                        table[name] = registryKey.GetValue(name);
+                }
+            }
+            return table;
+        }
+
+        /// <summary>A value as T, or defaultValue when the key or the value is missing.</summary>
+        internal static T GetValue<T>(string key, object name, T defaultValue)
+        {
+            using (RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(key))
+            {
+                object value = registryKey == null ? null : registryKey.GetValue(name.ToString());
+                if (value == null)
+                    return defaultValue;
+                return value is T ? (T)value : (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
+            }
+        }
+
+        internal static T KJtwt95xwM<T>(string key, object name, T defaultValue) { return GetValue(key, name, defaultValue); }
+
+        /// <summary>GetValue; every caller passes false for the flag, whose use is not known.</summary>
+        internal static T cepwVbIUyk<T>(string key, object name, T defaultValue, bool flag) { return GetValue(key, name, defaultValue); }
+
+        internal static void SetValue<T>(string key, object name, T value)
+        {
+            using (RegistryKey registryKey = Registry.LocalMachine.CreateSubKey(key))
+                registryKey.SetValue(name.ToString(), value);
+        }
+
+        internal static void quHwK5LFJk<T>(string key, object name, T value) { SetValue(key, name, value); }
+
+        internal static void DeleteValue(string key, object name)
+        {
+            using (RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(key, true))
+            {
+                if (registryKey != null)
+                    registryKey.DeleteValue(name.ToString(), false);
+            }
+        }
+
+        internal static void rN8wUbIaVh(string key, object name) { DeleteValue(key, name); }
+
+        /// <summary>Branded when the install names a branded product, as the tray reads it.</summary>
+        internal static BrandType BrandedProduct
+        {
+            get
+            {
+                object value = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\ValnoTo\ValnoTo\CurrentVersion", "BrandedProduct", null);
+                return string.IsNullOrEmpty(value as string) ? BrandType.Oem : BrandType.Branded;
+            }
+        }
+    }
+}
