@@ -231,45 +231,23 @@ namespace CookieWebClients
         {
             using (var stream = response.GetResponseStream())
             {
-                var contentLength = response.ContentLength;
                 byte[] result;
-                // With a known length the buffer is filled directly; if the stream ends early, the
-                // unfilled tail is left as zeros.
-                if (contentLength >= 0)
+                // Read to the end: with automatic decompression Content-Length is that of the
+                // compressed body (on Mono), not of the bytes the stream yields.
+                using (var cache = new MemoryStream())
                 {
-                    result = new byte[contentLength];
-                    int current = 0;
+                    var tempBuffer = new byte[8192];
                     while (true)
                     {
-                        // The count shrinks as bytes arrive, e.g. a length of 1000 after reading
-                        // 600 asks for 400, and it reaches 0 once full.
-                        int read = stream.Read(result, current, (int)(contentLength - current));
+                        var read = stream.Read(tempBuffer, 0, tempBuffer.Length);
                         if (read <= 0)
                         {
                             break;
                         }
-                        current += read;
+                        cache.Write(tempBuffer, 0, read);
                     }
-                }
-                else
-                {
-                    // A length of -1 means unknown, so the stream is copied in 8 KB chunks until
-                    // it ends.
-                    using (var cache = new MemoryStream())
-                    {
-                        var tempBuffer = new byte[8192];
-                        while (true)
-                        {
-                            var read = stream.Read(tempBuffer, 0, tempBuffer.Length);
-                            if (read <= 0)
-                            {
-                                break;
-                            }
-                            cache.Write(tempBuffer, 0, read);
-                        }
-                        cache.Flush();
-                        result = cache.ToArray();
-                    }
+                    cache.Flush();
+                    result = cache.ToArray();
                 }
                 return result;
             }
@@ -340,6 +318,16 @@ namespace CookieWebClients
             {
                 return new FetchResult(exception);
             }
+        }
+
+        public string GetCookieHeader(string uri)
+        {
+            return this.cookieContainer.GetCookieHeader(new Uri(uri));
+        }
+
+        public void SetCookieHeader(string uri, string data)
+        {
+            this.cookieContainer.SetCookies(new Uri(uri), data);
         }
 
         public CookieCollection GetCookies(Uri uri)
@@ -426,6 +414,12 @@ namespace CookieWebClients
         public bool IsCookieSharingEnabled(string url)
         {
             return false;
+        }
+
+        /// <summary>The client's own cookie container is always in use.</summary>
+        public bool IsCookieStoreEnabled(string cookieNameWithoutPath)
+        {
+            return true;
         }
     }
 }

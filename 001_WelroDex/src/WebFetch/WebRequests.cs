@@ -5,9 +5,8 @@ using System.Net;
 using System.Text;
 using ClientFactory;
 using ClientProviders;
-using drAGYLQrqssnvF2grW;
-using fsNCJ2Gz71sDwSWrgBA;
-using wT4gIqa30oW9rZmXij;
+using Results;
+using WebClients;
 
 namespace WebFetch
 {
@@ -90,7 +89,7 @@ namespace WebFetch
         public static FetchResult GetFromNetwork(string url, bool allow_cache, bool resync_request, string[] headers, Encoding enc, System.Net.WebProxy proxy) {
             // This is a synchronous single request on the calling thread, with no batching and no
             // delay.
-            FetchResult resp = inet.Get_X(url, allow_cache, resync_request, headers, enc, proxy);
+            FetchResult resp = inet.GetText(url, allow_cache, resync_request, headers, enc, proxy);
             return resp;
         }
 
@@ -227,7 +226,7 @@ namespace WebFetch
         private static FetchResult[] FetchBlock(List<string> urls, int resync, bool allow_cache, bool resync_request, string[] headers, Encoding enc, System.Net.WebProxy proxy) {
             List<FetchResult> res = new List<FetchResult>();
             try {
-                CachedFetch get_async = new CachedFetch(inet.Get_X);
+                CachedFetch get_async = new CachedFetch(inet.GetText);
                 System.Collections.ArrayList async_list = new System.Collections.ArrayList();
 
                 foreach (string url in urls) {
@@ -278,7 +277,7 @@ namespace WebFetch
         public static FetchResult GetNoCacheWithProxy(string url, bool allow_cache, bool use_get_http, System.Net.WebProxy proxy) {
             // The resync variant takes no headers or encoding, so those come from the client's own
             // defaults.
-            return inet.Get_Resync(url, allow_cache, use_get_http, proxy);
+            return inet.GetBytes(url, allow_cache, use_get_http, proxy);
         }
 
         /// <summary>
@@ -330,7 +329,7 @@ namespace WebFetch
         private static FetchResult[] FetchResyncBlock(List<string> urls, bool allow_cache, bool use_get_http, System.Net.WebProxy proxy) {
             List<FetchResult> res = new List<FetchResult>();
             try {
-                ResyncFetch resync_async = new ResyncFetch(inet.Get_Resync);
+                ResyncFetch resync_async = new ResyncFetch(inet.GetBytes);
                 System.Collections.ArrayList async_list = new System.Collections.ArrayList();
 
                 foreach (string url in urls) {
@@ -395,7 +394,7 @@ namespace WebFetch
         /// <returns>Service encoding response structure</returns>
         public static FetchResult PostDataToNetwork(string url, byte[] data, string contentType, string[] additional_headers, System.Net.WebProxy proxy) {
             // The headers go to the client as raw "Name: value" strings.
-            return inet.Post(url, data, contentType, additional_headers, proxy);
+            return inet.PostData(url, data, contentType, additional_headers, proxy);
         }
 
         internal static FetchResult PostForm(string url, NameValueCollection collection) {
@@ -595,7 +594,7 @@ namespace WebFetch
         public static FetchResult[] PostBatchAsync(List<string> urls, List<string> posts, string contentType, Encoding enc, string[] headers, System.Net.WebProxy proxy, int resync) {
             List<FetchResult> res = new List<FetchResult>();
             try {
-                PostFetch post_async = new PostFetch(inet.Post);
+                PostFetch post_async = new PostFetch(inet.PostData);
                 System.Collections.ArrayList async_list = new System.Collections.ArrayList();
 
                 // The loop runs over posts, and each post is sent to the URL at the same index.
@@ -621,18 +620,18 @@ namespace WebFetch
         }
 
         public static string GetCookieValue(string server) {
-            // The result is whatever the client's Md5Safe returns for the given server.
-            return inet.Md5Safe(server);
+            // The result is the client's cookie header for the given server.
+            return inet.GetCookieHeader(server);
         }
 
         public static void SetCookie(string uri, string valuecookie) {
             // This adds to the cookie store shared by every request made through the current
             // client.
-            inet.AddCookie(uri, valuecookie);
+            inet.SetCookieHeader(uri, valuecookie);
         }
 
         public static CookieCollection GetCookies(Uri uri) {
-            return inet.GetCookieCollection(uri);
+            return inet.GetCookies(uri);
         }
 
         public static CookieContainer GetCookieContainer() {
@@ -641,23 +640,23 @@ namespace WebFetch
         }
 
         public static bool ClearCookie(string url, string key, string value) {
-            return inet.DeleteCookie(url, key, value);
+            return inet.SetCookie(url, key, value);
         }
 
         public static bool IsCacheEnabled(string servername) {
-            return inet.IsIpAddress(servername);
+            return inet.ExpireCookies(servername);
         }
 
         public static bool IsCacheValid(string server) {
-            return inet.IsIpPort(server);
+            return inet.ExpireCookiesForHost(server);
         }
 
         public static bool IsCacheExpired(string email) {
-            return inet.IsEmailAddress(email);
+            return inet.IsCookieSharingEnabled(email);
         }
 
         public static bool IsCacheStale(string url) {
-            return inet.IsUrlAddress(url);
+            return inet.IsCookieStoreEnabled(url);
         }
 
         internal delegate FetchResult CachedFetch(string url, bool allowCache, bool resyncRequest, string[] headers, Encoding encoding, System.Net.WebProxy proxy);

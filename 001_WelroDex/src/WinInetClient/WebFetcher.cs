@@ -6,6 +6,8 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
+using Results;
+using WebClients;
 
 namespace WinInetClient
 {
@@ -22,7 +24,7 @@ namespace WinInetClient
         /// <param name="proxy">The proxy to use, or null</param>
         /// <returns>A FetchResult object containing the response content and metadata</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public FetchResult FetchText(string uri, bool useCache, bool followRedirects, string[] headers, Encoding encoding,
+        public FetchResult GetText(string uri, bool useCache, bool followRedirects, string[] headers, Encoding encoding,
             WebProxy proxy)
         {
             // Any exception from parsing, connecting or reading, including a bad URI, is returned
@@ -100,10 +102,10 @@ namespace WinInetClient
         /// <param name="proxy">The proxy to use, or null</param>
         /// <returns>A FetchResult object containing the response content as bytes and metadata</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public FetchResult FetchBytes(string uri, bool useCache, bool followRedirects,
+        public FetchResult GetBytes(string uri, bool useCache, bool followRedirects,
             WebProxy proxy)
         {
-            // Same flow as FetchText, except that no extra headers are sent and the body is
+            // Same flow as GetText, except that no extra headers are sent and the body is
             // returned raw, without decoding.
             try
             {
@@ -144,7 +146,7 @@ namespace WinInetClient
             }
             catch (Exception ex)
             {
-                // Failures are reported through the result object, just as in FetchText.
+                // Failures are reported through the result object, just as in GetText.
                 return new FetchResult(ex);
             }
         }
@@ -154,7 +156,7 @@ namespace WinInetClient
         /// FetchResult.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public FetchResult PostBytes(string uri, byte[] content, string contentType, string[] headers, WebProxy proxy)
+        public FetchResult PostData(string uri, byte[] content, string contentType, string[] headers, WebProxy proxy)
         {
             try
             {
@@ -214,7 +216,7 @@ namespace WinInetClient
         /// Reads the cookie header for a URL from the system cookie store, with no handle.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public string GetCookie(string uri)
+        public string GetCookieHeader(string uri)
         {
             return NativeMethods.InternetGetCookieHeader(IntPtr.Zero, uri);
         }
@@ -223,7 +225,7 @@ namespace WinInetClient
         /// Writes a raw cookie header string for a URL into the system cookie store.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void SetCookie(string url, string cookieData)
+        public void SetCookieHeader(string url, string cookieData)
         {
             NativeMethods.InternetSetCookieHeader(IntPtr.Zero, url, cookieData);
         }
@@ -274,6 +276,14 @@ namespace WinInetClient
         }
 
         /// <summary>
+        /// The system store keeps this client's cookies, so the container is a new, empty one.
+        /// </summary>
+        public CookieContainer GetCookieContainer()
+        {
+            return new CookieContainer();
+        }
+
+        /// <summary>
         /// Sets a cookie for a specified URL in the system cookie store
         /// </summary>
         /// <param name="urlString">The URL to set the cookie for</param>
@@ -281,7 +291,7 @@ namespace WinInetClient
         /// <param name="cookieValue">Value to set for the cookie</param>
         /// <returns>True if the cookie was set successfully; otherwise, false</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool SetCookieWithFallback(string urlString, string cookieName, string cookieValue)
+        public bool SetCookie(string urlString, string cookieName, string cookieValue)
         {
             // Method 1: Try the plain InternetSetCookie first
             bool retVal = NativeMethods.InternetSetCookie(urlString, cookieName, cookieValue);
@@ -299,7 +309,7 @@ namespace WinInetClient
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool ClearCacheForHost(string path)
+        public bool ExpireCookies(string path)
         {
             // The argument is put into a regex pattern without escaping, so dots and other special
             // characters in it match as regex syntax. For "example.com" the pattern is
@@ -310,7 +320,7 @@ namespace WinInetClient
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool ClearCacheMatching(string path)
+        public bool ExpireCookiesForHost(string path)
         {
             // The path is used directly as a case-insensitive regex against each cache entry's
             // source URL; an invalid pattern makes this return false.
@@ -320,7 +330,7 @@ namespace WinInetClient
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool DeleteCacheFiles(string path)
+        public bool IsCookieSharingEnabled(string path)
         {
             // Any failure, including a file that is locked, stops the remaining deletions and
             // returns false, so some files may already be gone.
@@ -382,7 +392,7 @@ namespace WinInetClient
         /// committed to the cache, and the result is true only if that commit succeeds.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool CheckConnection(string uri)
+        public bool IsCookieStoreEnabled(string uri)
         {
             uint entryBufSize;
 
