@@ -53,7 +53,7 @@ namespace LayoutRules {
 					yCor = 0;
 				// Top stays within zero or above; when negative, the panel is shifted so its
 				// bottom does not rise above the parent's bottom.
-				if (yCor + parent.Height < parent.Height)
+				if (yCor + parent.Height < parent.Parent.Height)
 					yCor = Math.Min(0, parent.Parent.Height - parent.Height);
 				if (parent.Top != yCor
 						|| parent.Left != 0

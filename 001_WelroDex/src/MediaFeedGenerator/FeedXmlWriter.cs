@@ -3,7 +3,6 @@ using System.IO;
 using System.Xml;
 using MediaFormatTables;
 using h2BCdCvXIGIBgMLcw3S;
-using wuv9DavfqtV6FgLgmd5;
 
 namespace MediaFeedGenerator
 {
@@ -115,12 +114,12 @@ namespace MediaFeedGenerator
 
             
             resFileMimeType = MediaFormatRegistry.FormatFromName(serverPath);
-            // Image sources are never sent as images; the format is forced to Mp3Audio or Wmv
+            // Image sources are never sent as images; the format is forced to Mp3Audio or WindowsVideo
             // depending on the address ending.
             if (MediaFormatRegistry.IsImageFormat(resFileMimeType))
             {
                 string lcUri = experiment.GetUri().ToLower();
-                resFileMimeType = lcUri.EndsWith(Localization.StringTable.Get(60522)) ? WelroDex.MediaFormat.Mp3Audio : WelroDex.MediaFormat.Wmv;
+                resFileMimeType = lcUri.EndsWith(Localization.StringTable.Get(60522)) ? WelroDex.MediaFormat.Mp3Audio : WelroDex.MediaFormat.WindowsVideo;
 
                 // Only these four endings count as directly playable; any other image address is
                 // reported as transcoded.

@@ -302,6 +302,12 @@ namespace MediaFormatTables
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static WelroDex.MediaFormat FormatFromName(string name)
         {
+            // The name table first: it holds the aliases of each format.
+            object byName = name == null ? null : instance.formatsByName[name];
+            if (byName != null)
+            {
+                return (WelroDex.MediaFormat)byName;
+            }
             // This scans every entry, so the cost grows with the number of formats. Because
             // several formats share a name, which of them is returned depends on Hashtable
             // enumeration order, and that order is not specified.
@@ -314,8 +320,8 @@ namespace MediaFormatTables
                     return format;
                 }
             }
-            // Returned for a null name, an empty name, or any name not used as a value in
-            // namesByFormat.
+            // Returned for a null name, an empty name, or any name that is neither a key of
+            // formatsByName nor a value in namesByFormat.
             return WelroDex.MediaFormat.Unknown;
         }
 

@@ -182,7 +182,7 @@ namespace WelroDex
                 {
                     _adSkipSession.StopTracking();
                 }
-                _avTransport.SetAVTransportURI(0, src, MediaFeedGenerator.FeedXmlWriter.RenderItemXml(title, src, duration, description, imageUrl, seriesTitle));
+                _avTransport.SetAVTransportURI(0, src, MediaFeedGenerator.FeedXmlWriter.RenderItemXml(src, null, duration, description, title, imageUrl));
                 if (autoplay)
                 {
                     _avTransport.Play(0, CpAVTransport.Enum_TransportPlaySpeed.NORMAL);

@@ -1,0 +1,6 @@
+namespace Fgar6dvrj6KLSgY3syc
+{
+    internal class ChangeEventArgs : System.EventArgs
+    {
+    }
+}
