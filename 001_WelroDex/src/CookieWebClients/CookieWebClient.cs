@@ -20,7 +20,7 @@ namespace CookieWebClients
     /// HTTP client that keeps one CookieContainer for its lifetime, sends custom headers and
     /// follows redirects itself.
     /// </summary>
-    internal class CookieWebClient : WebClientBase
+    public class CookieWebClient : WebClientBase
     {
         private CookieContainer cookieContainer;
 

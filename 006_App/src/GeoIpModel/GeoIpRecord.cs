@@ -5,7 +5,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using Results;
 using WebRequests;
-using XmlHelpers;
+using HtmlXmlConversion;
 
 namespace GeoIpModel
 {
@@ -255,7 +255,7 @@ namespace GeoIpModel
             try
             {
                 List<string> geoString = new List<string>();
-                geoString.Add("Geo");
+                geoString.Add(WebRequestHelper.ServiceUrl("Geo"));
                 // Fetches the pages registered under the "Geo" key. Each index is paired with one
                 // response format below.
                 FetchResult[] geoResults = WebRequestHelper.FetchPagesDelayedAlt(geoString, 0, false);
@@ -304,14 +304,14 @@ namespace GeoIpModel
             {
                 // Fetches the page registered under "Geo_CURRENT_CODE" and keeps only the IP and
                 // country code from it.
-                var countryCode = WebRequestHelper.FetchPage("Geo_CURRENT_CODE");
-                XmlDocument xd = XmlHelper.ParseXml(countryCode.Location);
+                var countryCode = WebRequestHelper.FetchPage(WebRequestHelper.ServiceUrl("Geo_CURRENT_CODE"));
+                XmlDocument xd = HtmlXmlHelper.ParseXmlString(countryCode.Location);
                 // Created only after parsing succeeds. If fetching or parsing throws, the record
                 // is replaced by an empty one below, and partially filled fields are kept only if
                 // GetNodeText throws after construction.
                 retval = new GeoIpRecord();
-                retval.IpAddress = XmlHelper.GetNodeText(xd, "IEYuZmlvbGxlZm91dA"); //IP
-                retval.CountryCode = XmlHelper.GetNodeText(xd, "IEYuZmlvbEF0bw"); //国別コード
+                retval.IpAddress = HtmlXmlHelper.GetTrimmedInnerTextByXPath(xd, "IEYuZmlvbGxlZm91dA"); //IP
+                retval.CountryCode = HtmlXmlHelper.GetTrimmedInnerTextByXPath(xd, "IEYuZmlvbEF0bw"); //国別コード
             }
             catch
             {

@@ -103,7 +103,7 @@ namespace GeocodeModel
                     // The argument is placed into the latlng query unencoded, so it must already
                     // be in the form "lat,lng", for example "35.68,139.76". Results are requested
                     // in Japanese.
-                    var aurl = string.Format("http://maps.google.co.jp/maps/api/geocode/xml?language=ja&sensor=false&latlng={0}", strXml);
+                    var aurl = string.Format(WebRequestHelper.ServiceUrl("http://maps.google.co.jp/maps/api/geocode/xml?language=ja&sensor=false&latlng={0}"), strXml);
                     string serviceUriMethodGet = aurl;
 
                     FetchResult dSerializer = WebRequestHelper.FetchPage(serviceUriMethodGet);

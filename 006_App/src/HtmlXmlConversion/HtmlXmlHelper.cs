@@ -59,7 +59,7 @@ namespace HtmlXmlConversion
                     value += endTag;
                 }
 
-                f = value.Length - s;
+                f = value.LastIndexOf(endTag, StringComparison.InvariantCultureIgnoreCase);
             }
 
             // When the start marker is missing, s is -1 and the whole text is kept uncut.
@@ -117,7 +117,7 @@ namespace HtmlXmlConversion
                     value += endTag;
                 }
 
-                f = value.Length - s;
+                f = value.LastIndexOf(endTag, StringComparison.InvariantCultureIgnoreCase);
             }
 
             if (s >= 0 && s < f)

@@ -5,7 +5,6 @@ namespace JsonParsing {
     using System.Globalization;
     using System.IO;
     using System.Text;
-    using o3rjst68QIm7AYorOf6;
 
     internal partial class JsonNode
     {

@@ -70,7 +70,7 @@ namespace SessionAuth
                 {
                     try
                     {
-                        string url = ResourceStrings.StringTable.GetString(59576);
+                        string url = WebRequests.WebRequestHelper.ServiceUrl(ResourceStrings.StringTable.GetString(59576));
                         url = HtmlXmlConversion.HtmlXmlHelper.SetUrlQueryParameter(url, ResourceStrings.StringTable.GetString(59632), ResourceStrings.StringTable.GetString(59660));
                         url = HtmlXmlConversion.HtmlXmlHelper.SetUrlQueryParameter(url, ResourceStrings.StringTable.GetString(59676), ResourceStrings.StringTable.GetString(59692));
                         // The login type picks the query parameters; any type other than the two

@@ -6,9 +6,9 @@ namespace Stubs
     /// Placeholder session. Every request returns a result carrying NotImplementedException instead
     /// of throwing, so callers must check the result for an error.
     /// </summary>
-    class StubHttpSession : lhQkeorOAahII5BARKM.IHttpSession
+    class StubHttpSession : WebRequests.IHttpSession
     {      
-        public Results.FetchResult Send(
+        public Results.FetchResult GetText(
             string url            ,
             bool flag             ,
             string[] headers      ,
@@ -19,7 +19,7 @@ namespace Stubs
                 new NotImplementedException()
             );
         }
-        public Results.FetchResult Connect(
+        public Results.FetchResult GetBytes(
             string url        ,
             bool firstFlag    ,
             bool secondFlag
@@ -30,7 +30,7 @@ namespace Stubs
             );
         }
        
-        public Results.FetchResult Post(
+        public Results.FetchResult PostBytes(
             string url           ,
             byte[] data          ,
             string contentType   ,
@@ -53,7 +53,7 @@ namespace Stubs
         /// <summary>
         /// Always false: no cookie passes validation, and none is ever reported secure or expired.
         /// </summary>
-        public bool ValidateCookie(
+        public bool SetCookies(
             string first    ,
             string second   ,
             string third   
@@ -62,13 +62,13 @@ namespace Stubs
             return false;
         }
 
-        public bool IsSecureCookie(
+        public bool ApplyCookieHeader(
             string cookie
         )
         {
             return false;
         }
-        public bool IsExpiredCookie(
+        public bool ApplyCookies(
             string cookie
         )
         {

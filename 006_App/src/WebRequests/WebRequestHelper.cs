@@ -20,6 +20,15 @@ namespace WebRequests
                 session = new WebRequestClient();
         }
 
+        /// <summary>
+        /// A service's address: the settings may hold another URL under the name the code uses
+        /// for it (a key such as "Geo", or the address itself).
+        /// </summary>
+        internal static string ServiceUrl(string name)
+        {
+            return HtkJSeBvm6As3dyZ716.SettingsStore.GetInstance().StringItem(name, name);
+        }
+
         internal delegate FetchResult GetPageDelegate(string url, bool allowCache, string[] headers, Encoding encoding);
         internal delegate FetchResult PostPageDelegate(string url, byte[] data, string contentType, string[] headers);
 

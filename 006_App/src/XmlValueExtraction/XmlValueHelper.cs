@@ -2,7 +2,7 @@ using System.Xml;
 using ResourceStrings;
 using Results;
 using WebRequests;
-using XmlHelpers;
+using HtmlXmlConversion;
 
 namespace XmlValueExtraction
 {
@@ -20,12 +20,12 @@ namespace XmlValueExtraction
             try
             {
                 FetchResult fetchResult = WebRequestHelper.FetchPage(objDVDTitle);
-                XmlDocument xmlDocument = XmlHelper.LoadDocument(fetchResult.Location);
+                XmlDocument xmlDocument = HtmlXmlHelper.ParseXmlString(fetchResult.Location);
                 XmlNodeList xmlNodeList = xmlDocument.SelectNodes(StringTable.GetString(59262));
                 // Nodes whose own text is empty are skipped before their children are looked at.
                 foreach (XmlNode xmlNode in xmlNodeList)
                 {
-                    string nodeValue = XmlHelper.GetNodeText(xmlNode, StringTable.GetString(59316));
+                    string nodeValue = HtmlXmlHelper.GetTrimmedInnerTextByXPath(xmlNode, StringTable.GetString(59316));
                     if (string.IsNullOrEmpty(nodeValue))
                     {
                         continue;
@@ -36,12 +36,12 @@ namespace XmlValueExtraction
                         XmlNode childNode = (XmlNode)obj;
                         // The text is read from xmlNode, not childNode, so every pass of this loop
                         // reads the same value.
-                        value = XmlHelper.GetChildText(xmlNode, StringTable.GetString(45190), StringTable.GetString(59494));
+                        value = HtmlXmlHelper.GetTrimmedAttributeByXPath(xmlNode, StringTable.GetString(45190), StringTable.GetString(59494));
                         if (string.IsNullOrEmpty(value))
                         {
                             continue;
                         }
-                        value = XmlHelper.ResolvePart(objPart, value);
+                        value = HtmlXmlHelper.ResolveUrl(objPart, value);
                         break;
                     }
                     // Stops at the first outer node that produced a value; later nodes are never
