@@ -18,6 +18,14 @@ namespace DomainSettings
 
 		private string _description;
 
+		/// <summary>The stored choice is read on first use, and again whenever the watcher sees it change.</summary>
+		public AmazonDomainConfig()
+		{
+			SetReloadRequired(true);
+			_registryWatcher = new RegistryWatch.RegistryValueWatcher(StringTable.nRkDADf4pGH(12332), new System.Collections.Generic.List<string> { StringTable.nRkDADf4pGH(46286) }, 1000);
+			_registryWatcher.ValueChanged += changed => { if (changed) SetReloadRequired(true); };
+		}
+
 		public static AmazonDomainConfig GetInstance()
 		{
 			if (_instance == null)

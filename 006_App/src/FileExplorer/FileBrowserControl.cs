@@ -57,6 +57,18 @@ namespace FileExplorer
 
 		internal event EventHandler Changed;
 
+		/// <summary>Lists the saved items under rootPath; the enabled flag is the stored one.</summary>
+		public FileBrowserControl(string rootPath)
+		{
+			this.rootPath = rootPath;
+			this.deletedFiles = new List<string>();
+			this.deletedDirectories = new List<string>();
+			this.InitializeComponent();
+			this.previewMenuItem.Click += new EventHandler(this.PreviewButton_Click);
+			this.deleteMenuItem.Click += new EventHandler(this.DeleteButton_Click);
+			this.enabledCheckBox.Checked = InstanceFactory.ValidationCheck(StringTable.GetString(7734));
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void OnChanged(object e, EventArgs g)
 		{

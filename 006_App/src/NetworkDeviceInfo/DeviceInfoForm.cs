@@ -1,9 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using System.IO;
 using App.Options;
+using DomainSettings;
+using FileExplorer;
 using HtkJSeBvm6As3dyZ716;
 using ResourceStrings;
+using O10wxmXqsLI2C57QKY8;
 using WelsaRio;
 
 namespace NetworkDeviceInfo
@@ -16,6 +20,9 @@ namespace NetworkDeviceInfo
     {
         /// <summary>The open window, which the pages reach through HostBridge.InputState.</summary>
         internal static DeviceInfoForm gm1DuvokIKH;
+
+        /// <summary>Where the saved items (captured pages and videos) are kept.</summary>
+        internal static readonly string SavedItemsFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ValnoTo", "Saved");
 
         internal readonly TabControl Pages = new TabControl { Dock = DockStyle.Fill };
         private readonly List<Action> saves = new List<Action>();
@@ -45,6 +52,14 @@ namespace NetworkDeviceInfo
             var options = new OptionsPanel();
             options.optionChanged += (sender, e) => MarkChanged();
             AddPage("Options", options, () => SettingsStore.SetValue(StringTable.Get(12332), StringTable.Get(60980), options.IsEnabled() ? 1 : 0));
+
+            var amazonSite = new AmazonDomainSelector();
+            amazonSite._domainChanged += (sender, e) => MarkChanged();
+            AddPage("Amazon site", amazonSite, () => AmazonDomainConfig.GetInstance().SetDomain(amazonSite.GetSelectedDomain()));
+
+            var savedItems = new FileBrowserControl(SavedItemsFolder);
+            savedItems.Changed += (sender, e) => MarkChanged();
+            AddPage("Saved items", savedItems, savedItems.ApplyPendingDeletions);
             Load += (sender, e) => { gm1DuvokIKH = this; CheckServiceAvailability(); serviceTimer.Start(); };
         }
 

@@ -13,7 +13,12 @@ namespace O10wxmXqsLI2C57QKY8
 	{
 		private SettingsStore _settings;
 
-		private EventHandler _domainChanged;
+		public event EventHandler _domainChanged;
+
+		public AmazonDomainSelector()
+		{
+			InitializeComponent();
+		}
 
 		private IContainer components;
 
