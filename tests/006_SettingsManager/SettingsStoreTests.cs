@@ -19,8 +19,7 @@ namespace Tests.SettingsManager
     {
         static CheckBox OptionsCheckBox(DeviceInfoForm form)
         {
-            var page = form.Pages.TabPages.Cast<TabPage>().Select(tab => tab.Controls[0]).OfType<OptionsPanel>().Single();
-            return (CheckBox)page.Controls[0].Controls[0];
+            return (CheckBox)SiteAndSavedItemsTests.Page<OptionsPanel>(form).Controls[0].Controls[0];
         }
 
         [Fact]

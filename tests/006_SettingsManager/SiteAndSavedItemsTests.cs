@@ -19,7 +19,7 @@ namespace Tests.SettingsManager
         static readonly string SettingsKey = StringTable.Get(12332);
 
         /// <summary>Opens the page's tab, as a user does, and returns the page.</summary>
-        static T Page<T>(DeviceInfoForm form) where T : Control
+        internal static T Page<T>(DeviceInfoForm form) where T : Control
         {
             TabPage tab = form.Pages.TabPages.Cast<TabPage>().Single(page => page.Controls[0] is T);
             form.Pages.SelectedTab = tab;
@@ -27,7 +27,7 @@ namespace Tests.SettingsManager
             return (T)tab.Controls[0];
         }
 
-        static T Find<T>(Control parent, Func<T, bool> match) where T : Control
+        internal static T Find<T>(Control parent, Func<T, bool> match) where T : Control
         {
             foreach (Control child in parent.Controls)
             {
@@ -42,7 +42,7 @@ namespace Tests.SettingsManager
         }
 
         /// <summary>Runs action; the modal dialog it opens is handed to answer, which closes it.</summary>
-        static void AnswerDialog(Action action, Action<Form> answer)
+        internal static void AnswerDialog(Action action, Action<Form> answer)
         {
             using (var timer = new Timer { Interval = 100 })
             {

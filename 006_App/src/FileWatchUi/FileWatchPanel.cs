@@ -14,6 +14,7 @@ using FolderPicking;
 using NetworkShareAccess;
 using PasswordPromptApp;
 using ResourceStrings;
+using HtkJSeBvm6As3dyZ716;
 using SecureStorage;
 
 namespace FileWatchUi {
@@ -25,6 +26,50 @@ namespace FileWatchUi {
         private bool isDirty;
 
         internal event EventHandler SettingsChanged;
+
+        /// <summary>Shows the stored folders, extensions and options, and follows the server's scan.</summary>
+        public FileWatchPanel() {
+            credentials = new NameValueCollection();
+            connectedShares = new Hashtable();
+            InitializeComponent();
+            dependentControls = new List<Control> { foldersGroupBox, extensionsGroupBox, optionsGroupBox, languageGroupBox, progressGauge };
+            LoadSettings();
+            progressGauge.EnabledChanged += OnGaugeEnabledChanged;
+            defaultLocationCheckBox.CheckedChanged += OnDefaultLocationCheckedChanged;
+            extensionsTextBox.TextChanged += OnSettingsChanged;
+            optionCheckBox.CheckedChanged += OnSettingsChanged;
+            languageCheckBox.CheckedChanged += OnSettingsChanged;
+            languageComboBox.SelectedIndexChanged += OnSettingsChanged;
+
+            String statusFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), StringTable.Get(14514), StringTable.Get(1696));
+            if (Directory.Exists(statusFolder)) {
+                progressWatcher = new FileSystemWatcher(statusFolder, StringTable.Get(264576));
+                progressWatcher.Changed += OnProgressFileChanged;
+                progressWatcher.EnableRaisingEvents = true;
+            }
+            UpdateProgress();
+        }
+
+        /// <summary>The load half of SaveSettings: reads back what it writes.</summary>
+        private void LoadSettings() {
+            foreach (String path in SettingsStore.GetValues(StringTable.Get(246230)).Keys) {
+                String credential = CipherUtil.DecryptWithDefaultKey(Encoding.ASCII.GetString(
+                    SettingsStore.GetValue<Byte[]>(StringTable.Get(246230), path, null)));
+                if (credential.Length > 0) {
+                    credentials[path] = credential;
+                }
+                folderListView.Items.Add(path, 0);
+            }
+
+            extensionsTextBox.Text = SettingsStore.GetValue<String>(StringTable.Get(12332), StringTable.Get(264476), String.Empty);
+            optionCheckBox.Checked = SettingsStore.GetValue<Int32>(StringTable.Get(12332), StringTable.Get(88434), 0) == 1;
+            defaultLocationCheckBox.Checked = PreferenceManager.IsDefaultLocationEnabled();
+            UpdateDefaultLocationEntry();
+            languageComboBox.Items.AddRange(new List<String>(GetLanguageNames()).ToArray());
+            languageComboBox.Text = FindCulture(SettingsStore.GetValue<String>(StringTable.Get(12332), StringTable.Get(91354), null)).DisplayName;
+            languageCheckBox.Checked = SettingsStore.GetValue<Int32>(StringTable.Get(12332), StringTable.Get(91380), 0) == 1;
+            languageComboBox.Enabled = languageCheckBox.Checked;
+        }
 
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.LinkLabel helpLinkLabel;

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using ku9iBN6JEMBCgs2Lw79;
-using wk1RKRmLoD7XDcsp0kj;
 
 namespace FolderPicking;
 

@@ -5,6 +5,7 @@ using System.IO;
 using App.Options;
 using DomainSettings;
 using FileExplorer;
+using FileWatchUi;
 using HtkJSeBvm6As3dyZ716;
 using ResourceStrings;
 using O10wxmXqsLI2C57QKY8;
@@ -48,6 +49,11 @@ namespace NetworkDeviceInfo
             AcceptButton = okButton;
             CancelButton = cancelButton;
             serviceTimer.Tick += (sender, e) => CheckServiceAvailability();
+
+            var mediaFolders = new FileWatchPanel();
+            mediaFolders.SetMasterChecked(true);
+            mediaFolders.SettingsChanged += (sender, e) => MarkChanged();
+            AddPage("Media folders", mediaFolders, mediaFolders.SaveSettings);
 
             var options = new OptionsPanel();
             options.optionChanged += (sender, e) => MarkChanged();

@@ -22,6 +22,11 @@ namespace PasswordPromptApp
     private Button okButton;
     private Button cancelButton;
 
+    internal PasswordPromptForm()
+    {
+      this.InitializeComponent();
+    }
+
    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     internal string GetUserName()
     {
