@@ -1,0 +1,7 @@
+namespace Keys2
+{
+    /// <summary>A key that names a screen's text; ResourceKeys holds them, nothing reads them.</summary>
+    public sealed class ComponentHandle
+    {
+    }
+}
