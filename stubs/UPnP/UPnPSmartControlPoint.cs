@@ -53,12 +53,12 @@ namespace OpenSource.UPnP
             return new IPEndPoint(IPAddress.Parse(text.Substring(0, colon)), int.Parse(text.Substring(colon + 1)));
         }
 
-        /// <summary>Searches again after delaySeconds; devices that no longer answer are removed.</summary>
+        /// <summary>Searches again after delaySeconds (at once when it is not positive); devices that no longer answer are removed.</summary>
         public void Rescan(int delaySeconds)
         {
             ThreadPool.QueueUserWorkItem(state =>
             {
-                Thread.Sleep(delaySeconds * 1000);
+                Thread.Sleep(Math.Max(0, delaySeconds) * 1000);
                 Search();
             });
         }

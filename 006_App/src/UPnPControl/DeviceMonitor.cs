@@ -250,7 +250,7 @@ namespace UPnPControl
 					}
 				}
 
-				Log(ResourceStrings.StringTable.Get(16946) + (string)val);
+				Log(ResourceStrings.StringTable.Get(16946) + Convert.ToString(val));
 
 				// Notify the host app of the event
 				if (Modified != null)
@@ -479,7 +479,7 @@ namespace UPnPControl
 					// exception ends this step silently.
 					description = xDoc.SelectSingleNode(ResourceStrings.StringTable.Get(18042)).InnerText;
 					Log(ResourceStrings.StringTable.Get(18078));
-					Log(WebRequests.WebRequestHelper.FetchPage(description).Content);
+					Log(WebRequests.WebRequestHelper.FetchPage(description).Location);
 				}
 			}
 			catch
