@@ -48,6 +48,11 @@ namespace JalreVio {
 					btnUpgradeNow.Text = "Launch Jalrevioer";
 					updateErrorLabel.Visible = false;
 					break;
+				default:
+					// Record and Cast ask the user to upgrade: the button opens the upgrade page.
+					btnUpgradeNow.Click -= btnUpgradeNow_Click;
+					btnUpgradeNow.Click += OnUpgradeLinkClicked;
+					break;
 			}
 		}
 
@@ -68,16 +73,25 @@ namespace JalreVio {
 
 		private void btnUpgradeNow_Click(object sender, System.EventArgs e) {
 			// Starts the installed login shortcut with "/show-login"; the dialog closes after the
-			// launch call returns.
-			global::System.Diagnostics.Process.Start(
-				System.IO.Path.Combine(global::Support.DefaultValues.GetInstallDirectory(), "Clients\\Shortcuts\\JalreVio.lnk"), 
-				"/show-login"
-			);
+			// launch call returns, also where nothing can open the shortcut (as on Mono).
+			try {
+				global::System.Diagnostics.Process.Start(
+					System.IO.Path.Combine(global::Support.DefaultValues.GetInstallDirectory(), "Clients\\Shortcuts\\JalreVio.lnk"), 
+					"/show-login"
+				);
+			}
+			catch(System.ComponentModel.Win32Exception) {
+			}
 			Close();
 		}
 
 		private void OnUpgradeLinkClicked(object sender, System.EventArgs e) {
-			System.Diagnostics.Process.Start(global::Support.DefaultValues.Links.UpgradePage);
+			// Where no program opens web pages (as on Mono without one), nothing happens.
+			try {
+				System.Diagnostics.Process.Start(global::Support.DefaultValues.Links.UpgradePage);
+			}
+			catch(System.ComponentModel.Win32Exception) {
+			}
 		}
 
 		protected override void Dispose(bool disposing) {

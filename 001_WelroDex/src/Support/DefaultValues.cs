@@ -10,6 +10,18 @@ namespace Support
             internal const string Blank = "about:blank";
         }
 
+        /// <summary>Web pages the windows link to; settings.ini's [LINKS] may name others.</summary>
+        internal static class Links
+        {
+            internal static readonly string UpgradePage = AppConfig.Settings.StringItem("LINKS", "UpgradePage") ?? "http://www.draledor.com";
+        }
+
+        /// <summary>The folder the product is installed in (this library's folder).</summary>
+        internal static string GetInstallDirectory()
+        {
+            return AppDomain.CurrentDomain.BaseDirectory;
+        }
+
         /// <summary>The User-Agent this library's requests carry.</summary>
         internal static string GetUserAgent()
         {
