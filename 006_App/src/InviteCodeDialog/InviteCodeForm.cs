@@ -35,6 +35,10 @@ namespace InviteCodeDialog {
 		}
 
 
+		public InviteCodeForm() {
+			InitializeComponent();
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void Dispose(bool disposing) {
 			if (disposing) {

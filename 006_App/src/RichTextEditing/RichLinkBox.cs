@@ -96,12 +96,13 @@ namespace RichTextEditing
 			// Set the selection point to the insertion point
 			this.SelectionStart = pos;
 
-			// Set the SelectedRtf string to RTF text built from both strings
-			this.SelectedRtf = @"{\rtf1\ansi\deff0 {\pard\q" + text + @" " + justification + @"\par}}";
+			// Set the SelectedRtf string to RTF text built from both strings: the text shown,
+			// then "#" and the link hidden behind it
+			this.SelectedRtf = @"{\rtf1\ansi " + text + @"\v #" + justification + @"\v0}";
 
 			// Select the newly inserted text and mark it as a link
 			this.Select(pos, text.Length + justification.Length + 1);
-			// The length counts text, one space and justification. For example, "ab" and "cd" at
+			// The length counts the text, the "#" and the link. For example, "ab" and "cd" at
 			// pos 5 select 5 characters and leave the caret at 10.
 			this.SetLinkNotifications(true);
 

@@ -32,6 +32,14 @@ namespace App.Forms
         /// Lock-free add and remove: each loop retries until CompareExchange swaps in the combined
         /// or reduced delegate without a concurrent change in between.
         /// </summary>
+        /// <summary>Confirms the given options; the confirm button stays off until EnableConfirmButton.</summary>
+        internal ConfirmationForm(NameValueCollection options)
+        {
+            this.options = options;
+            this.InitializeComponent();
+            this.Shown += new EventHandler(this.FocusInitialControl);
+        }
+
         internal event EventHandler CloseRequested
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
