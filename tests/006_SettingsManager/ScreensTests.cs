@@ -5,6 +5,9 @@ using System.Windows.Forms;
 using App.Events;
 using App.Forms;
 using InviteCodeDialog;
+using KioskBrowser;
+using NavigateEvents;
+using WebBrowserHost;
 using ResourceStrings;
 using RichTextEditing;
 using Xunit;
@@ -47,6 +50,35 @@ namespace Tests.SettingsManager
                     Find<Button>(dialog, button => button.DialogResult == DialogResult.OK).PerformClick();
                 });
                 Assert.Equal("INVITE-42", form.InviteCode);
+            }
+        }
+
+        /// <summary>Raises one of the browser's protected events, as the browser engine does.</summary>
+        static void Raise(WebBrowser browser, Type owner, string method, EventArgs args)
+        {
+            owner.GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(browser, new object[] { args });
+        }
+
+        [Fact]
+        public void TheKioskBrowserKeepsToItsSiteAndDropsTheBrowserOnALaunch()
+        {
+            using (var form = new BrowserForm("http://127.0.0.1:9/start"))
+            {
+                form.Show();
+                var browser = Find<ScriptableBrowser>(form, control => true);
+
+                var inSite = new WebBrowserNavigatingEventArgs(new Uri("http://127.0.0.1:9/" + StringTable.Get(269798)), "");
+                Raise(browser, typeof(WebBrowser), "OnNavigating", inSite);
+                Assert.False(inSite.Cancel);
+                // Off-site and not a web page: cancelled, and not handed to the system browser.
+                var offSite = new WebBrowserNavigatingEventArgs(new Uri("ftp://127.0.0.1/file"), "");
+                Raise(browser, typeof(WebBrowser), "OnNavigating", offSite);
+                Assert.True(offSite.Cancel);
+
+                var launch = new LaunchEventArgs("http://127.0.0.1:9/missing", "main", 404, false);
+                Raise(browser, typeof(ScriptableBrowser), "OnNavigateError", launch);
+                Assert.True(launch.Cancel);
+                Assert.DoesNotContain(browser, form.Controls.Cast<Control>());
             }
         }
 

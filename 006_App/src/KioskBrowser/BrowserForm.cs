@@ -3,10 +3,9 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Diagnostics;
 using System.Windows.Forms;
-using AxrgBtCE0P1tGd72dVw;
 using Diagnostics3;
-using f3GYhjCvIQMTks7ppH2;
-using lRfrGcCa3GIUWGlseHH;
+using NavigateEvents;
+using WebBrowserHost;
 using ResourceStrings;
 namespace KioskBrowser
 {
@@ -34,6 +33,13 @@ namespace KioskBrowser
         
         private ImageButton closeIconButton;
         
+        /// <summary>A window that shows startUrl and the pages of its own site.</summary>
+        public BrowserForm(string startUrl)
+        {
+            this.startUrl = startUrl;
+            InitializeComponent();
+        }
+
         private void BrowserForm_Load(object sender, EventArgs e)
         {
             browser.Navigating += Browser_Navigating; 

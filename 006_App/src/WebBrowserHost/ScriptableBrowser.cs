@@ -75,6 +75,8 @@ namespace WebBrowserHost {
                 // Anything else throws InvalidCastException.
                 LaunchEventArgs e2 = new LaunchEventArgs((string)url, (string)frame, (int)statusCode, cancel);
                 browser.OnNavigateError(e2);
+                // A handler's cancel goes back to the browser.
+                cancel = e2.Cancel;
             }
         }
     }
