@@ -5,7 +5,9 @@ using System.Windows.Forms;
 using App.Events;
 using App.Forms;
 using InviteCodeDialog;
+using HtkJSeBvm6As3dyZ716;
 using KioskBrowser;
+using OAuthLogin;
 using NavigateEvents;
 using WebBrowserHost;
 using ResourceStrings;
@@ -79,6 +81,53 @@ namespace Tests.SettingsManager
                 Raise(browser, typeof(ScriptableBrowser), "OnNavigateError", launch);
                 Assert.True(launch.Cancel);
                 Assert.DoesNotContain(browser, form.Controls.Cast<Control>());
+            }
+        }
+
+        [Fact]
+        public void TheSignInFormAsksTheTokenServiceWithASignedRequest()
+        {
+            string key = StringTable.Get(12332), url = null;
+            var settings = new[] { "OAuth_Request_Token", "OAuth_ConsumerKey", "OAuth_ConsumerSecret" };
+            // The token service checks the HMAC-SHA1 signature over what it is sent and answers with a token pair.
+            using (var service = new LoopbackHttp(context =>
+            {
+                var query = context.Request.QueryString;
+                string parameters = string.Join("&", query.AllKeys.Where(name => name != "oauth_signature").OrderBy(name => name, StringComparer.Ordinal)
+                    .Select(name => Uri.EscapeDataString(name) + "=" + Uri.EscapeDataString(query[name])));
+                string signed = "GET&" + Uri.EscapeDataString(url) + "&" + Uri.EscapeDataString(parameters);
+                using (var hmac = new System.Security.Cryptography.HMACSHA1(System.Text.Encoding.ASCII.GetBytes("secret&")))
+                    context.Response.StatusCode = Convert.ToBase64String(hmac.ComputeHash(System.Text.Encoding.ASCII.GetBytes(signed))) == query["oauth_signature"]
+                        && query["oauth_consumer_key"] == "consumer" ? 200 : 401;
+                byte[] answer = System.Text.Encoding.ASCII.GetBytes("oauth_token=t" + query["oauth_nonce"] + "&oauth_token_secret=s1");
+                context.Response.OutputStream.Write(answer, 0, answer.Length);
+            }))
+            {
+                url = service.Url + "request_token";
+                try
+                {
+                    SettingsStore.SetValue(key, settings[0], url);
+                    SettingsStore.SetValue(key, settings[1], "consumer");
+                    SettingsStore.SetValue(key, settings[2], "secret");
+                    var client = new HttpApiClient.ApiClient();
+                    var request = new HttpApiClient.ApiClient.RequestData();
+                    request.SetRequestMethod(HttpApiClient.ApiClient.RequestMethod.Request_Token);
+                    string sent = client.GetResponseText(request);
+                    Assert.StartsWith("oauth_token=t", sent);
+
+                    using (var form = new LoginForm())
+                    {
+                        form.StartAuthorization();
+                        // The answer's fields are read through a hidden pattern text, so the form
+                        // stops after the first leg.
+                        Assert.Null(form.Result);
+                    }
+                }
+                finally
+                {
+                    foreach (string name in settings)
+                        SettingsStore.DeleteValue(key, name);
+                }
             }
         }
 

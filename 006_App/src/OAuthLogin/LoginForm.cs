@@ -17,6 +17,7 @@ using Authentication2;
 using Events2;
 using Security4;
 using Diagnostics2;
+using NetworkDeviceInfo;
 
 namespace OAuthLogin
 {
@@ -26,6 +27,11 @@ namespace OAuthLogin
 	/// </summary>
 	internal class LoginForm : Form
 	{
+		internal LoginForm()
+		{
+			this.InitializeComponent();
+		}
+
 		public event AuthCompletedHandler AuthCompleted
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]

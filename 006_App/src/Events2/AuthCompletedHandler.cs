@@ -1,0 +1,6 @@
+using Authentication2;
+
+namespace Events2
+{
+    internal delegate void AuthCompletedHandler(RequestState state);
+}

@@ -1,0 +1,8 @@
+namespace Security4
+{
+    internal enum CredentialType
+    {
+        OK,
+        Failed
+    }
+}
