@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using App.Events;
 using App.Forms;
+using ConfirmDialogs;
 using InviteCodeDialog;
 using HtkJSeBvm6As3dyZ716;
 using KioskBrowser;
@@ -38,6 +39,26 @@ namespace Tests.SettingsManager
                 cancel = false;
                 confirm.PerformClick();
                 Assert.False(form.Visible);
+            }
+        }
+
+        [Fact]
+        public void TheOkCancelHostFitsItsControlAndItsOkIsReenabledFromAnyThread()
+        {
+            using (var dialog = new ConfirmDialog())
+            {
+                var hosted = new TextBox { Width = 200, Height = 20 };
+                dialog.AddCenteredControl(hosted);
+                Assert.Equal(new System.Drawing.Size(220, 80), dialog.ClientSize);
+                Button ok = Find<Button>(dialog, button => button.Name == "btnOk");
+                Assert.False(ok.Enabled);
+
+                dialog.Show();
+                System.Threading.ThreadPool.QueueUserWorkItem(state => dialog.ReenableOkSafely(null, EventArgs.Empty));
+                Assert.True(Install.WaitFor(() => { Application.DoEvents(); return ok.Enabled; }));
+                ok.PerformClick();
+                Assert.Equal(DialogResult.OK, dialog.DialogResult);
+                Assert.False(dialog.Visible);
             }
         }
 
