@@ -5,6 +5,9 @@ using System.Text;
 namespace App.Xml {
     /// <summary>跳过 XML 中不允许出现的字符的 <see cref="StreamReader"/>。</summary>
     public class StreamTextReader : StreamReader {
+        public StreamTextReader(Stream stream) : base(stream) {
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IsValidXmlChar(Object version, int c) {
             var text = (String) version;
