@@ -166,6 +166,8 @@ namespace OpenSource.UPnP
         internal static object Typed(UPnPStateVariable variable, string text)
         {
             Type type = variable == null ? typeof(string) : variable.GetNetType();
+            if (type == typeof(Uri))
+                return new Uri(text);
             if (type == typeof(bool))
                 return text == "1" || text.Equals("true", StringComparison.OrdinalIgnoreCase) || text.Equals("yes", StringComparison.OrdinalIgnoreCase);
             return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);

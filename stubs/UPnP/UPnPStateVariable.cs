@@ -44,7 +44,7 @@ namespace OpenSource.UPnP
 
         internal void Modified(string text)
         {
-            Value = GetNetType() == typeof(Uri) ? new Uri(text) : UPnPService.Typed(this, text);
+            Value = UPnPService.Typed(this, text);
             OnModified?.Invoke(this, Value);
         }
     }

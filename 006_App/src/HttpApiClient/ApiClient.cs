@@ -4,8 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using HtkJSeBvm6As3dyZ716;
-using ResourceStrings;
 using WebRequests;
 
 namespace HttpApiClient
@@ -38,22 +36,17 @@ namespace HttpApiClient
             /// <summary>The page where the user authorizes the request token.</summary>
             internal string GetEndpointUri()
             {
-                return Setting("OAuth_Authorize") + "?oauth_token=" + Uri.EscapeDataString(Token);
+                return WebRequestHelper.ServiceUrl("OAuth_Authorize") + "?oauth_token=" + Uri.EscapeDataString(Token);
             }
-        }
-
-        private static string Setting(string name)
-        {
-            return SettingsStore.GetInstance().StringItem(name, WebRequestHelper.ServiceUrl(name));
         }
 
         /// <summary>Sends the signed request of data's step and returns the answer's text.</summary>
         internal string GetResponseText(RequestData data)
         {
-            string url = Setting("OAuth_" + data.Method);
+            string url = WebRequestHelper.ServiceUrl("OAuth_" + data.Method);
             var parameters = new SortedDictionary<string, string>(StringComparer.Ordinal)
             {
-                { "oauth_consumer_key", Setting("OAuth_ConsumerKey") },
+                { "oauth_consumer_key", WebRequestHelper.ServiceUrl("OAuth_ConsumerKey") },
                 { "oauth_nonce", Guid.NewGuid().ToString("N") },
                 { "oauth_signature_method", "HMAC-SHA1" },
                 { "oauth_timestamp", ((long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds).ToString(CultureInfo.InvariantCulture) },
@@ -63,7 +56,7 @@ namespace HttpApiClient
                 parameters["oauth_token"] = data.Token;
             string query = string.Join("&", parameters.Select(p => Uri.EscapeDataString(p.Key) + "=" + Uri.EscapeDataString(p.Value)));
             string signed = "GET&" + Uri.EscapeDataString(url) + "&" + Uri.EscapeDataString(query);
-            using (var hmac = new HMACSHA1(Encoding.ASCII.GetBytes(Uri.EscapeDataString(Setting("OAuth_ConsumerSecret")) + "&" + Uri.EscapeDataString(data.TokenSecret))))
+            using (var hmac = new HMACSHA1(Encoding.ASCII.GetBytes(Uri.EscapeDataString(WebRequestHelper.ServiceUrl("OAuth_ConsumerSecret")) + "&" + Uri.EscapeDataString(data.TokenSecret))))
                 query += "&oauth_signature=" + Uri.EscapeDataString(Convert.ToBase64String(hmac.ComputeHash(Encoding.ASCII.GetBytes(signed))));
             return WebRequestHelper.FetchPage(url + "?" + query).Location;
         }
