@@ -7,10 +7,10 @@ namespace AppEnvironment
     /// <summary>Facts about the install and the machine that the settings pages read.</summary>
     internal static class AccountFlags
     {
-        /// <summary>The install folder.</summary>
+        /// <summary>The install folder: the one this program is in.</summary>
         internal static string UuxTx7wti4()
         {
-            return Application.StartupPath;
+            return System.IO.Path.GetDirectoryName(new Uri(typeof(AccountFlags).Assembly.CodeBase).LocalPath);
         }
 
         /// <summary>Whether the Vista-or-later security centre is there (Windows 6.0 on); false off Windows.</summary>

@@ -26,6 +26,12 @@ namespace HtkJSeBvm6As3dyZ716
 
         internal static PropertyTable Si2wST3BSB() { return GetInstance(); }
 
+        /// <summary>The streaming bitrate cap in kbps that the user chose (value "Bitrate" of the settings key); 0 when unset.</summary>
+        internal static double ReadBitrate()
+        {
+            return GetValue(StringTable.Get(12332), "Bitrate", 0.0);
+        }
+
         /// <summary>All values under a key; empty when the key is missing.</summary>
         internal static PropertyTable GetValues(string key)
         {

@@ -8,6 +8,8 @@ using System.Threading;
 using WelsaRio.RenraDex.Plugin;
 using PluginBootstrap;
 using Sandbox;
+using e2TVM8nuanNPYQriNyj;
+using KIogVknXVr1sDumHtKO;
 
 namespace PluginLoading
 {
@@ -48,6 +50,13 @@ namespace PluginLoading
 		private UnhandledExceptionEventHandler unhandledExceptionHandler;
 
 		private PluginLoader.PluginFailedHandler pluginFailed;
+
+		internal PluginLoader(string path, SandboxManager.SecurityZone zone, PluginHostConfig config)
+		{
+			this.pluginPath = path;
+			this.securityZone = zone;
+			this.hostConfig = config;
+		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static PluginLoader LoadPlugin(object plugin, object customData, SandboxManager.SecurityZone loadOptions)

@@ -7,6 +7,13 @@ using PluginOptionsModel;
 
 namespace PluginOptionStore {
     internal class PluginOptionsInfo : WelsaRio.RenraDex.Plugin.PluginInfo {
+        internal PluginOptionsInfo(WelsaRio.Plugin.IRenraDexProviderSettings settings, PluginHost host, string path, string version) : base(host, settings.ID, path) {
+        }
+
+        /// <summary>The same plug-in file and host under the provider's own ID.</summary>
+        internal PluginOptionsInfo(string id, string name, PluginOptionsInfo info) : base(info.Host, id, info.Module) {
+        }
+
         internal override PluginOptions LoadOptions() {
             System.Collections.Specialized.NameValueCollection properties = new System.Collections.Specialized.NameValueCollection();
 

@@ -11,6 +11,11 @@ namespace PluginProviderBridge {
     {
         private IRenraDexProvider realProvider;
 
+        internal RenraDexProvider(IRenraDexProvider realProvider)
+        {
+            this.realProvider = realProvider;
+        }
+
         internal override void Initialize(WelsaRio.RenraDex.Plugin.PluginSettings settings)
         {
             base.Initialize(settings);

@@ -11,6 +11,12 @@ namespace RenraDexHostBridge
         WelsaRio.RenraDex.Plugin.PluginHost host;
         OptionsCollection pluginOptions;
 
+        internal RenraDexHostAdapter(WelsaRio.RenraDex.Plugin.PluginInfo info)
+        {
+            host = info.Host;
+            pluginOptions = (OptionsCollection)info.Options;
+        }
+
         void IRenraDexHost.LogMessage(string s)
         {
             host.Log(s);

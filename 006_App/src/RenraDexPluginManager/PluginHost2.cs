@@ -323,8 +323,8 @@ namespace RenraDexPluginManager
                 tqSpdimWO23W0rYj46a.eOaP4Bm8Mf85jg4N0AE settingsService = new tqSpdimWO23W0rYj46a.eOaP4Bm8Mf85jg4N0AE();
                 PluginBootstrap.RegistryBootstrap.RegisterPlugins();
                 PluginBootstrap.RegistryBootstrap.Instance.RegisterService(typeof(WelsaRio.RenraDex.Plugin.SettingsService), settingsService);
-                pPnW6ZnBbKYaFHP3qTw.sAhlx4n6tFZ7eJYNFXZ.RJ1FKO75AD();
-                pPnW6ZnBbKYaFHP3qTw.sAhlx4n6tFZ7eJYNFXZ.aPyFOpyp4y.RegisterService(typeof(WelsaRio.RenraDex.Plugin.SettingsService), settingsService);
+                pPnW6ZnBbKYaFHP3qTw.AltRegistryBootstrap.RegisterPlugins();
+                pPnW6ZnBbKYaFHP3qTw.AltRegistryBootstrap.Instance.RegisterService(typeof(WelsaRio.RenraDex.Plugin.SettingsService), settingsService);
                 // Every list is cleared here, so loading twice never duplicates entries.
                 this.loadedPlugins.Clear();
                 this.plugins.Clear();

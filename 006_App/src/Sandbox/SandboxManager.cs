@@ -166,7 +166,10 @@ namespace Sandbox {
             if (entryDirectory != parentDirectory) {
                 permissions.AddPermission(new FileIOPermission(FileIOPermissionAccess.Read | FileIOPermissionAccess.PathDiscovery, entryDirectory));
             }
-            permissions.AddPermission(new FileIOPermission(FileIOPermissionAccess.Read | FileIOPermissionAccess.PathDiscovery, Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), StringTable.nRkDADf4pGH(52234) + Path.DirectorySeparatorChar + StringTable.nRkDADf4pGH(242320))));
+            // Off Windows there is no system folder (Mono gives an empty path) to grant.
+            if (Environment.GetFolderPath(Environment.SpecialFolder.System).Length > 0) {
+                permissions.AddPermission(new FileIOPermission(FileIOPermissionAccess.Read | FileIOPermissionAccess.PathDiscovery, Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), StringTable.nRkDADf4pGH(52234) + Path.DirectorySeparatorChar + StringTable.nRkDADf4pGH(242320))));
+            }
             permissions.AddPermission(new UIPermission(PermissionState.Unrestricted));
             permissions.AddPermission(new WebPermission(PermissionState.Unrestricted));
             permissions.AddPermission(new EnvironmentPermission(PermissionState.Unrestricted));
@@ -259,6 +262,11 @@ namespace Sandbox {
             
             private static AssemblyPathMap assemblyPaths;
             
+            public SandboxLoader() {
+                EnsureAssemblyPaths();
+                AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(OnAssemblyResolve);
+            }
+            
             [MethodImpl(MethodImplOptions.NoInlining)]
             static SandboxLoader() {
                 Startup2.Bootstrapper.mutX6sHzQOPdD();
@@ -322,6 +330,10 @@ namespace Sandbox {
             
             private class AssemblyPathMap : Dictionary<string, string> {
                 
+                public AssemblyPathMap() {
+                    ScanDirectory(AppDomain.CurrentDomain.BaseDirectory);
+                }
+                
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 private void AddAssembliesInDirectory(string directory) {
                     try {
@@ -373,6 +385,16 @@ namespace Sandbox.Exceptions {
         private string appDomainName;
         
         private string module;
+        
+        internal SandboxException(string appDomainName, Exception inner) : base(appDomainName, inner) {
+            this.appDomainName = appDomainName;
+            module = inner != null ? inner.Source : null;
+        }
+        
+        protected SandboxException(SerializationInfo info, StreamingContext context) : base(info, context) {
+            appDomainName = info.GetString(StringTable.nRkDADf4pGH(242418));
+            module = info.GetString(StringTable.nRkDADf4pGH(242448));
+        }
         
         public string AppDomainName {
             [MethodImpl(MethodImplOptions.NoInlining)]

@@ -115,6 +115,11 @@ namespace ScriptCatalog
         ScriptSource script;
         object result;
 
+        internal ScriptFile(string path)
+        {
+            this.path = path;
+        }
+
         public string GetPath()
         {
             return path;

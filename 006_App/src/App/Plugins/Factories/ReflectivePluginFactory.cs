@@ -10,7 +10,7 @@ namespace App.Plugins.Factories
     /// </summary>
     internal abstract class ReflectivePluginFactory<H> : App.Plugins.Abstractions.PluginHostFactory where H : PluginHost
     {
-        private ServiceCollection services;
+        private ServiceCollection services = new ServiceCollection();
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void RegisterService(Type serviceType, object service)

@@ -17,6 +17,15 @@ namespace App.Plugins.Logging
 
         private object logLock;
 
+        /// <summary>Each plug-in logs to a file of its own ID in the product's data folder.</summary>
+        protected FileLoggingPluginHost(string id, string name) : base(id, name)
+        {
+            pluginName = name;
+            backupPathBase = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ValnoTo", id);
+            logFilePath = backupPathBase + ".log";
+            logLock = new object();
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         [SecurityTreatAsSafe]
         [SecurityCritical]

@@ -8,6 +8,10 @@ namespace App.Plugins.Primary
     /// </summary>
     internal class CoreServicesPluginHost : App.Plugins.Logging.FileLoggingPluginHost
     {
+        public CoreServicesPluginHost(string id, string name) : base(id, name)
+        {
+        }
+
         public override ServiceCollection Services
         {
             [MethodImpl(MethodImplOptions.NoInlining)]

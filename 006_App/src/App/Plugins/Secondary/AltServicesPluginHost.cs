@@ -8,6 +8,10 @@ namespace App.Plugins.Secondary
     /// </summary>
     internal class AltServicesPluginHost : App.Plugins.Logging.FileLoggingPluginHost
     {
+        public AltServicesPluginHost(string id, string name) : base(id, name)
+        {
+        }
+
         public override ServiceCollection Services
         {
             [MethodImpl(MethodImplOptions.NoInlining)]

@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace PluginLoading
+{
+    /// <summary>The plug-in folder, and the plug-in files that crashed and are not loaded again while the program runs.</summary>
+    internal class PluginManager
+    {
+        private static readonly PluginManager instance = new PluginManager();
+
+        private readonly List<string> quarantined = new List<string>();
+
+        internal static PluginManager CXCmpwEmUf()
+        {
+            return instance;
+        }
+
+        /// <summary>The folder the plug-in page installs into.</summary>
+        internal string qyvmgwenK0()
+        {
+            return Path.Combine(AppEnvironment.AccountFlags.UuxTx7wti4(), ResourceStrings.StringTable.Get(95040));
+        }
+
+        internal bool makmDw2htS(string path)
+        {
+            lock (quarantined)
+            {
+                return quarantined.Contains(Path.GetFullPath(path));
+            }
+        }
+
+        internal void VmcmXqGaYw(string path, bool quarantine)
+        {
+            lock (quarantined)
+            {
+                quarantined.Remove(Path.GetFullPath(path));
+                if (quarantine)
+                {
+                    quarantined.Add(Path.GetFullPath(path));
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+
+namespace WelsaRio.Plugin
+{
+    /// <summary>A provider plug-in of the first plug-in API: it browses its media and resolves an item to its playback XML.</summary>
+    public interface IRenraDexProvider
+    {
+        string ID { get; }
+
+        string Name { get; }
+
+        void SetRenraDexHost(IRenraDexHost host);
+
+        string Resolve(SharedMediaFileInfo info);
+
+        Payload GetSharedMedia(string searchText, bool reversed, int start, int end);
+    }
+
+    public interface IRenraDexProviderSettings
+    {
+        string ID { get; }
+
+        string Name { get; }
+    }
+
+    public interface IRenraDexHost
+    {
+        void LogMessage(string s);
+
+        double MaximumAllowedBitrate { get; }
+
+        NameValueCollection Properties { get; }
+    }
+
+    [Serializable]
+    public class SharedMediaFileInfo
+    {
+        public string Id;
+    }
+
+    /// <summary>One page of a provider's media.</summary>
+    [Serializable]
+    public class Payload
+    {
+        public List<SharedMediaFileInfo> Items = new List<SharedMediaFileInfo>();
+    }
+}
