@@ -76,10 +76,14 @@ public class SampleProvider : IRenraDexProvider
                 if (file.EndsWith(".exe") || file.EndsWith(".dll"))
                     File.Copy(file, Path.Combine(dir, Path.GetFileName(file)), true);
             string exe = Path.Combine(dir, "Tests.exe");
-            var options = new CompilerParameters(new[] { Path.Combine(dir, "SettingsManager.exe"), "System.dll" }, exe) { GenerateExecutable = true };
+            var options = new CompilerParameters(new[] { Path.Combine(dir, "SettingsManager.exe"), "System.dll", "System.Core.dll", "System.Drawing.dll", "System.Windows.Forms.dll" }, exe) { GenerateExecutable = true };
             CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(options,
-                "using System; using System.IO; using ResourceStrings; using PluginLoading; using PluginBootstrap; using Sandbox; using KIogVknXVr1sDumHtKO; using e2TVM8nuanNPYQriNyj;\n" +
-                "static class Program { static void Main() {\n" + body + "\n} }");
+                "using System; using System.IO; using System.Linq; using System.Collections.Generic; using System.Windows.Forms; using ResourceStrings; using PluginLoading; using PluginBootstrap; using Sandbox; using KIogVknXVr1sDumHtKO; using e2TVM8nuanNPYQriNyj;\n" +
+                "static class Program {\n" +
+                "static IEnumerable<Control> All(Control c) { return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x))); }\n" +
+                "static NetworkDeviceInfo.DeviceInfoForm Open() { var form = new NetworkDeviceInfo.DeviceInfoForm(); form.Show(); Application.DoEvents(); return form; }\n" +
+                "static void Rows(Form form) { foreach (Login.LoginControl row in All(form).OfType<Login.LoginControl>()) Console.WriteLine(\"row \" + row.Account.Name + \" \" + row.RememberMe); }\n" +
+                "static void Main() {\n" + body + "\n} }");
             Assert.False(results.Errors.HasErrors, results.Errors.Count > 0 ? results.Errors[0].ToString() : "");
             var info = new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = dir };
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
@@ -152,7 +156,7 @@ public class SampleProvider : IRenraDexProvider
             }
             finally
             {
-                Directory.Delete(folder, true);
+                Directory.Delete(Path.GetDirectoryName(folder), true);
             }
             states.Sort();
             Assert.Equal(new[] { StringTable.Get(102042) + " " + (int)ScriptCatalog.ScriptFile.LogLevel.Loaded, StringTable.Get(102056) + " " + (int)ScriptCatalog.ScriptFile.LogLevel.Reloaded }, states);

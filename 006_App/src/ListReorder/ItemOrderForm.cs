@@ -15,6 +15,23 @@ namespace ListReorder
         private System.Windows.Forms.Timer scrollTimer;
         private int scrollCode;
 
+        /// <summary>The items in their order now, and the order that Reset brings back.</summary>
+        internal ItemOrderForm(List<Model.ToolbarItem> items, List<Model.ToolbarItem> defaults)
+        {
+            InitializeComponent();
+            defaultItems = defaults;
+            LoadItems(items);
+            scrollTimer = new System.Windows.Forms.Timer();
+            scrollTimer.Interval = 100;
+            scrollTimer.Tick += new System.EventHandler(ScrollTimer_Tick);
+            itemsListView.ItemDrag += new System.Windows.Forms.ItemDragEventHandler(ItemsListView_ItemDrag);
+            itemsListView.DragEnter += new System.Windows.Forms.DragEventHandler(ItemsListView_DragEnter);
+            itemsListView.DragOver += new System.Windows.Forms.DragEventHandler(ItemsListView_DragOver);
+            itemsListView.DragLeave += new System.EventHandler(ItemsListView_DragLeave);
+            itemsListView.DragDrop += new System.Windows.Forms.DragEventHandler(ItemsListView_DragDrop);
+            itemsListView.SelectedIndexChanged += new System.EventHandler(ItemsListView_SelectedIndexChanged);
+        }
+
         [DllImport("user32.dll", EntryPoint = "SendMessage", CharSet = CharSet.Auto)]
         private static extern IntPtr SendMessage(IntPtr hWnd,
                                         int msg, IntPtr wParam, IntPtr lParam);

@@ -4,6 +4,11 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Diagnostics;
 using System.Threading;
+using a41cOhmwQ9cqoxQoZTC;
+using BG8XbMmpPw0d5K2yGP0;
+using Q3cdwFmPUJI1L4TNmhP;
+using iTa7rYmFkV8nZhLEPan;
+using DXJQ9orTJHgFBNVx5ue;
 
 namespace Login
 {
@@ -13,6 +18,8 @@ namespace Login
 		#region Delegates
 
 		private delegate void ShowLinkCallback();
+
+		private delegate void UiUpdateHandler();
 
 		#endregion
 		
@@ -69,6 +76,25 @@ namespace Login
 		#endregion
 
 		#region Methods
+
+		/// <summary>
+		/// The row of one plug-in: its name, description and icon, the enabled box as the plug-in
+		/// is, and its notice link looked up once the row is shown.
+		/// </summary>
+		internal LoginControl(PluginInfo2 account)
+		{
+			this.account = account;
+			InitializeComponent();
+			titleLabel.Text = account.Name;
+			descriptionLabel.Text = account.Description;
+			iconPictureBox.Image = account.GetIcon();
+			rememberMe = rememberCheckBox.Checked = account.IsEnabled();
+			SetControlsEnabled(rememberMe);
+			rememberCheckBox.CheckedChanged += new EventHandler(OnRememberCheckedChanged);
+			usernameTextBox.TextChanged += new EventHandler(OnUsernameChanged);
+			passwordTextBox.TextChanged += new EventHandler(OnPasswordChanged);
+			Load += new EventHandler(OnLookupLink);
+		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private String ReplaceMarker(String text)
@@ -729,6 +755,12 @@ namespace Login
 		{
 
 			#region Attributes
+
+			internal LoginCredentials(String username, String password)
+			{
+				Username = username;
+				Password = password;
+			}
 
 			/// <summary>
 			/// Carries the typed values to the worker thread as one object.

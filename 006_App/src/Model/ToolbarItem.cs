@@ -6,14 +6,18 @@ namespace Model
 {
     internal class ToolbarItem
     {
-        /// <summary>
-        /// No constructor or setter assigns these fields, so they stay at defaults: null name and
-        /// image, false flags.
-        /// </summary>
         System.String name;
         System.Drawing.Image image;
         System.Boolean enabled;
         System.Boolean isChecked;
+
+        internal ToolbarItem(System.String name, System.Drawing.Image image, System.Boolean enabled, System.Boolean isChecked)
+        {
+            this.name = name;
+            this.image = image;
+            this.enabled = enabled;
+            this.isChecked = isChecked;
+        }
         internal System.String Name
         {
             // NoInlining keeps this getter a real call rather than folded into callers, so it
@@ -39,6 +43,8 @@ namespace Model
         {
             return isChecked;
         }
+
+        internal System.Boolean SajNatlnd0() { return IsChecked(); }
 
         /// <summary>
         /// Returns a constant true with no state read.

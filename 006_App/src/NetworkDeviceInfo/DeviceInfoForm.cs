@@ -50,6 +50,16 @@ namespace NetworkDeviceInfo
             CancelButton = cancelButton;
             serviceTimer.Tick += (sender, e) => CheckServiceAvailability();
 
+            var pluginList = new PluginManagerUi.PluginListControl { Dock = DockStyle.Fill };
+            var channels = new MessagePanels.NoticePanel { Dock = DockStyle.Top, AutoSize = true };
+            var plugins = new RenraDexPluginManager.PluginHost2(pluginList, channels);
+            plugins.StateChanged += plugin => MarkChanged();
+            var pluginsPage = new Panel();
+            pluginsPage.Controls.AddRange(new Control[] { pluginList, channels });
+            AddPage("Plug-ins", pluginsPage, () => { plugins.UpdateEnabledStates(); plugins.ApplyEnabledStates(); });
+            plugins.ScanPlugins();
+            plugins.ReloadPlugins();
+
             var mediaFolders = new FileWatchPanel();
             mediaFolders.SetMasterChecked(true);
             mediaFolders.SettingsChanged += (sender, e) => MarkChanged();

@@ -27,6 +27,11 @@ namespace PluginManagerUi
 		private LinkLabel infoLinkLabel;
 		private Button openFolderButton;
 
+		public PluginListControl()
+		{
+			InitializeComponent();
+		}
+
 		internal void SetPresenter(PluginHost2 host)
 		{
 			pluginHost = host;
@@ -189,7 +194,7 @@ namespace PluginManagerUi
 			tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100f));
 			tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 62f));
 			tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 50f));
-            tableLayoutPanel.Controls.Add(addButton, 0, 1);
+            tableLayoutPanel.Controls.Add(addButton, 1, 1);
             tableLayoutPanel.Controls.Add(pluginsPanel, 0, 0);
             tableLayoutPanel.Controls.Add(infoLinkLabel, 0, 1);
             tableLayoutPanel.Controls.Add(openFolderButton, 2, 1);

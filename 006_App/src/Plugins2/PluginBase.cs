@@ -10,6 +10,11 @@ namespace Plugins2
     {
         private readonly string identifier;
 
+        protected PluginBase(string identifier)
+        {
+            this.identifier = identifier;
+        }
+
         public abstract string Module
         {
             get;

@@ -8,7 +8,7 @@ namespace RenraDexPluginManager
     using System.Security.Cryptography;
     using System.Windows.Forms;
     using DXJQ9orTJHgFBNVx5ue;
-    using swFmIhXtygwBUISKTP2;
+    using Registration;
     using MessagePanels;
 
     internal class PluginHost2
@@ -25,6 +25,18 @@ namespace RenraDexPluginManager
         private PluginManagerUi.PluginListControl pluginList;
         internal delegate void PluginErrorHandler(string plugin, Exception ex);
         internal delegate void PluginFailedHandler(Login.LoginControl item, Exception e);
+
+        internal PluginHost2(PluginManagerUi.PluginListControl pluginList, NoticePanel noticePanel)
+        {
+            this.settingsPanels = new Dictionary<BIZTv0nIwfVniK7fycy.SettingsStore, LoginDialog.LoginPanel>();
+            this.settingsStores = new List<BIZTv0nIwfVniK7fycy.SettingsStore>();
+            this.loadedPlugins = new List<iTa7rYmFkV8nZhLEPan.PluginInfo2>();
+            this.plugins = new List<iTa7rYmFkV8nZhLEPan.PluginInfo2>();
+            this.pluginControls = new Dictionary<iTa7rYmFkV8nZhLEPan.PluginInfo2, Login.LoginControl>();
+            this.pluginList = pluginList;
+            this.noticePanel = noticePanel;
+            pluginList.SetPresenter(this);
+        }
 
         internal List<BIZTv0nIwfVniK7fycy.SettingsStore> GetPluginTypes()
         {
@@ -389,7 +401,7 @@ namespace RenraDexPluginManager
             // A reset request from a control runs a full reload. That reload rebuilds this control
             // too.
             control.ResetRequested += new Q3cdwFmPUJI1L4TNmhP.PlainNotificationHandler(ReloadPlugins);
-            control.vCGelctRc3 += new PluginFailedHandler(OnLoginControlFailed);
+            control.PluginFailed += new PluginFailedHandler(OnLoginControlFailed);
             this.plugins.Add(pluginhost);
             this.pluginControls[pluginhost] = control;
         }
@@ -668,7 +680,7 @@ namespace RenraDexPluginManager
             }
             string text = credentials.B5yyoBVTKt();
             MessageBoxButtons buttons = MessageBoxButtons.OKCancel;
-            if (ExQA6Q9Dc8BjOej1QbV.InputState.ALVDZajH3Bh() && credentials.Apply)
+            if (HostBridge.InputState.IsReady() && credentials.Apply)
             {
                 if (credentials.MS9y398Of9() == null)
                 {
@@ -690,9 +702,9 @@ namespace RenraDexPluginManager
             DialogResult dialogResult = MessageBox.Show(text, ResourceStrings.StringTable.nRkDADf4pGH(104656), buttons, credentials.mury7uKs2F(), MessageBoxDefaultButton.Button1);
             if (dialogResult == DialogResult.OK)
             {
-                if (ExQA6Q9Dc8BjOej1QbV.InputState.ALVDZajH3Bh() && credentials.Apply)
+                if (HostBridge.InputState.IsReady() && credentials.Apply)
                 {
-                    ExQA6Q9Dc8BjOej1QbV.InputState.Y84DZcOsC9J();
+                    HostBridge.InputState.RefreshMainWindow();
                 }
                 if (credentials.MS9y398Of9() != null)
                 {

@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using Registration;
+
+namespace onwiW0rC9gchdNUULYs
+{
+    /// <summary>
+    /// The channels built into the program, and the toolbar order the user chose (value
+    /// "ToolbarOrder" of the settings key). No channel is built into the settings program.
+    /// </summary>
+    internal static class qLgJEQr97WoYniIIgpP
+    {
+        internal static readonly List<ComponentDescriptor> Data = new List<ComponentDescriptor>();
+
+        /// <summary>The names of all channels.</summary>
+        internal static string[] uGEp8uF5i9()
+        {
+            return Data.ConvertAll(descriptor => descriptor.Name).ToArray();
+        }
+
+        /// <summary>The saved order; all channels when none is saved.</summary>
+        internal static string[] zx5pM2FKD4()
+        {
+            return HtkJSeBvm6As3dyZ716.SettingsStore.GetValue(ResourceStrings.StringTable.Get(12332), "ToolbarOrder", uGEp8uF5i9());
+        }
+
+        internal static void oJWpPTBXrd()
+        {
+            HtkJSeBvm6As3dyZ716.SettingsStore.DeleteValue(ResourceStrings.StringTable.Get(12332), "ToolbarOrder");
+        }
+
+        internal static void sTFpwtVBEb(string[] names)
+        {
+            HtkJSeBvm6As3dyZ716.SettingsStore.SetValue(ResourceStrings.StringTable.Get(12332), "ToolbarOrder", names);
+        }
+    }
+}
