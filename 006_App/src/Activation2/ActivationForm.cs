@@ -143,6 +143,11 @@ namespace Activation2
             while ((object)current != (object)previous);
         }
 
+        internal ActivationForm()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// In design mode no settings are loaded and no handlers are attached.
         /// </summary>

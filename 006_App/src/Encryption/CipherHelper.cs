@@ -2,23 +2,17 @@ using System;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
-using k8Nnl9qAVwnDdg9Ogvx;
-using Nla5oAqEY5fHgj6s6AP;
-using O0q9iVinxx6sm4NhWm1;
-using Pi4jXoeOPoQuHWTRJ4H;
-using PobSiQ5wEYJXDx42vHS;
-using qCaua7S8ZM0MvHfHVtw;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Digests;
+using Org.BouncyCastle.Crypto.Engines;
+using Org.BouncyCastle.Crypto.Modes;
+using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Crypto.Signers;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Math.EC;
+using Org.BouncyCastle.Utilities.Encoders;
 using ResourceStrings;
-using RVC4LxefVdsknFL8HMQ;
-using S5cg0tCpAkbnHXqf2A3;
 using Startup2;
-using T1yK0hSO4rJRgCUZNHg;
-using tlMgK3ixhr5wdFjd8wO;
-using wl7bCSSX3Kom8s9Evp8;
-using xqAi0ZeQSHtn7L7m5W3;
-using YHKp1i3XK3egJlEpxHd;
-using zpJoMSexbJ1Rj8yGYOF;
-using zYUhKx50hJJdc20oeu6;
 
 namespace Encryption
 {
@@ -28,26 +22,26 @@ namespace Encryption
         private static string publicPoint;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static KeyBundle CreateKeyBundle()
+        private static ECDomainParameters CreateKeyBundle()
         {
-            AGt4OKidGiJcis2xPdA.ByteSource prime = new AGt4OKidGiJcis2xPdA.ByteSource(StringTable.nRkDADf4pGH(27114), 16);
-            AGt4OKidGiJcis2xPdA.ByteSource coefficientA = new AGt4OKidGiJcis2xPdA.ByteSource(StringTable.nRkDADf4pGH(27198), 16);
-            AGt4OKidGiJcis2xPdA.ByteSource coefficientB = new AGt4OKidGiJcis2xPdA.ByteSource(StringTable.nRkDADf4pGH(27282), 16);
-            byte[] seed = ByteEncoder.FeoDP1jM06H(StringTable.nRkDADf4pGH(27366));
-            AGt4OKidGiJcis2xPdA.ByteSource order = new AGt4OKidGiJcis2xPdA.ByteSource(StringTable.nRkDADf4pGH(27450), 16);
-            AGt4OKidGiJcis2xPdA.ByteSource cofactor = AGt4OKidGiJcis2xPdA.ByteSource.RaQDKrMGO2Y(1L);
+            BigInteger prime = new BigInteger(StringTable.nRkDADf4pGH(27114), 16);
+            BigInteger coefficientA = new BigInteger(StringTable.nRkDADf4pGH(27198), 16);
+            BigInteger coefficientB = new BigInteger(StringTable.nRkDADf4pGH(27282), 16);
+            byte[] seed = Hex.Decode(StringTable.nRkDADf4pGH(27366));
+            BigInteger order = new BigInteger(StringTable.nRkDADf4pGH(27450), 16);
+            BigInteger cofactor = BigInteger.ValueOf(1L);
 
-            BitSizedBlock curve = new CipherContext(prime, coefficientA, coefficientB);
+            ECCurve curve = new FpCurve(prime, coefficientA, coefficientB);
 
-            return new KeyBundle(curve, curve.HqC7VO1RiSa(ByteEncoder.FeoDP1jM06H(StringTable.nRkDADf4pGH(27538))), order, cofactor, seed);
+            return new ECDomainParameters(curve, curve.DecodePoint(Hex.Decode(StringTable.nRkDADf4pGH(27538))), order, cofactor, seed);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static CryptoContext CreateVerifierKey()
+        private static ECPublicKeyParameters CreateVerifierKey()
         {
-            KeyBundle bundle = CreateKeyBundle();
-            ProviderHandle point = (ProviderHandle)(object)bundle.N1qDoQNx2IM().HqC7VO1RiSa(ByteEncoder.FeoDP1jM06H(publicPoint));
-            return new CryptoContext((CipherKind)point, bundle);
+            ECDomainParameters bundle = CreateKeyBundle();
+            ECPoint point = bundle.Curve.DecodePoint(Hex.Decode(publicPoint));
+            return new ECPublicKeyParameters(point, bundle);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -55,11 +49,11 @@ namespace Encryption
         {
             byte[] bytes = (byte[])input;
 
-            HashAccumulator hash = new HashAccumulator();
-            hash.cdJ7V6pIAJd(bytes, 0, bytes.Length);
+            IDigest hash = new Sha256Digest();
+            hash.BlockUpdate(bytes, 0, bytes.Length);
 
-            byte[] result = new byte[hash.ybD7VMgqdSI()];
-            hash.YtW7VCVquVl(result, 0);
+            byte[] result = new byte[hash.GetDigestSize()];
+            hash.DoFinal(result, 0);
             return result;
         }
 
@@ -83,10 +77,10 @@ namespace Encryption
                 CipherBuffer buffer = CipherBuffer.CreateFromBase64(key, payload);
                 byte[] content = BuildSignedContent(key, buffer);
 
-                TagComparison verifier = new TagComparison();
-                verifier.SER7nvvEDmc(false, CreateVerifierKey());
+                ECDsaSigner verifier = new ECDsaSigner();
+                verifier.Init(false, CreateVerifierKey());
 
-                if (verifier.I217VJp5WNn(ComputeHash(content), buffer.Splitter.Left, buffer.Splitter.Right))
+                if (verifier.VerifySignature(ComputeHash(content), buffer.Splitter.Left, buffer.Splitter.Right))
                 {
                     return buffer;
                 }
@@ -109,17 +103,25 @@ namespace Encryption
         public class BlockSplitter
         {
             private int size;
-            private AGt4OKidGiJcis2xPdA.ByteSource left;
-            private AGt4OKidGiJcis2xPdA.ByteSource right;
+            private BigInteger left;
+            private BigInteger right;
 
-            public AGt4OKidGiJcis2xPdA.ByteSource Left { [MethodImpl(MethodImplOptions.NoInlining)] get { return left; } }
-            public AGt4OKidGiJcis2xPdA.ByteSource Right { [MethodImpl(MethodImplOptions.NoInlining)] get { return right; } }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public BlockSplitter(int size, BigInteger left, BigInteger right)
+            {
+                this.size = size;
+                this.left = left;
+                this.right = right;
+            }
+
+            public BigInteger Left { [MethodImpl(MethodImplOptions.NoInlining)] get { return left; } }
+            public BigInteger Right { [MethodImpl(MethodImplOptions.NoInlining)] get { return right; } }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             public byte[] Combine()
             {
-                byte[] leftBytes = left.EsCDvzIqu0j();
-                byte[] rightBytes = right.EsCDvzIqu0j();
+                byte[] leftBytes = left.ToByteArrayUnsigned();
+                byte[] rightBytes = right.ToByteArrayUnsigned();
 
                 if (leftBytes.Length > size || rightBytes.Length > size)
                 {
@@ -142,25 +144,40 @@ namespace Encryption
             private BlockSplitter splitter;
             private byte[] data;
 
+            /// <summary>The decrypted bytes: a signature in two halves of equal size, then the six data bytes.</summary>
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public static CipherKey Protect(object password)
+            public CipherBuffer(byte[] bytes)
+            {
+                int size = (bytes.Length - 6) / 2;
+                byte[] left = new byte[size];
+                byte[] right = new byte[size];
+                Array.Copy(bytes, 0, left, 0, size);
+                Array.Copy(bytes, size, right, 0, size);
+                splitter = new BlockSplitter(size, new BigInteger(1, left), new BigInteger(1, right));
+                byte[] tail = new byte[6];
+                Array.Copy(bytes, 2 * size, tail, 0, 6);
+                Data = tail;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public static ParametersWithIV Protect(object password)
             {
                 byte[] iv = Convert.FromBase64String(ivText);
                 byte[] passwordBytes = Encoding.UTF8.GetBytes((string)password);
                 Array.Copy(passwordBytes, iv, Math.Min(iv.Length, passwordBytes.Length));
 
-                return new CipherKey((Algorithm)new fOYZkkqOAmFeQlCLk2f.ByteSource(Convert.FromBase64String(keyText)), iv);
+                return new ParametersWithIV(new KeyParameter(Convert.FromBase64String(keyText)), iv);
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             public static CipherBuffer CreateFromBase64(object password, object payload)
             {
-                BlockEngine engine = new BlockEngine((CipherMode)new ChainedBlockMode(new RandomSource()));
-                engine.SER7nvvEDmc(false, Protect(password));
+                BufferedBlockCipher engine = new BufferedBlockCipher(new CbcBlockCipher(new AesEngine()));
+                engine.Init(false, Protect(password));
 
                 byte[] input = Convert.FromBase64String((string)payload);
-                byte[] output = new byte[engine.AR87VQ75GcS(input.Length)];
-                engine.YtW7VCVquVl(input, output, 0);
+                byte[] output = new byte[engine.GetOutputSize(input.Length)];
+                engine.DoFinal(input, output, 0);
 
                 return new CipherBuffer(output);
             }

@@ -14,6 +14,7 @@ namespace HostBridge
         /// <summary>
         /// Always returns Update, whatever the form's state.
         /// </summary>
-        internal static xKNCPjIsNJemtZ8sPA.ContentFlag GetContentFlag() { return xKNCPjIsNJemtZ8sPA.ContentFlag.Update; }
+        internal static ContentTypes.ContentFlag GetContentFlag() { return ContentTypes.ContentFlag.Update; }
+        internal static ContentTypes.ContentFlag GY3DZ17unnt() { return GetContentFlag(); }
     }
 }

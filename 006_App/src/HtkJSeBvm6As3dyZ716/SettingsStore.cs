@@ -26,6 +26,47 @@ namespace HtkJSeBvm6As3dyZ716
 
         internal static PropertyTable Si2wST3BSB() { return GetInstance(); }
 
+        /// <summary>The texts of the licensed feature's levels, as its panel lists them.</summary>
+        private static readonly int[] levelTexts = { 31482, 31472, 31462, 31446, 31434, 31424 };
+
+        internal static string WO7wrbavPX(qK2Zb0BeAmQddP1Hyjc.LicenseLevel level)
+        {
+            return StringTable.Get(levelTexts[(int)level]);
+        }
+
+        internal static qK2Zb0BeAmQddP1Hyjc.LicenseLevel IPVwpNCrKs(string text)
+        {
+            return (qK2Zb0BeAmQddP1Hyjc.LicenseLevel)Math.Max(0, Array.FindIndex(levelTexts, id => StringTable.Get(id) == text));
+        }
+
+        /// <summary>The level saved by the feature panel.</summary>
+        internal static qK2Zb0BeAmQddP1Hyjc.LicenseLevel NVfwiA75F8()
+        {
+            return (qK2Zb0BeAmQddP1Hyjc.LicenseLevel)GetValue(StringTable.Get(12332), StringTable.Get(31260), 0);
+        }
+
+        internal static bool nKdwE644AL(qK2Zb0BeAmQddP1Hyjc.LicenseLevel level)
+        {
+            return Enum.IsDefined(typeof(qK2Zb0BeAmQddP1Hyjc.LicenseLevel), level);
+        }
+
+        /// <summary>Whether a licensed feature is switched on (a value named after its flag).</summary>
+        internal static bool rnCwDLPx9V(ContentTypes.ContentFlag flag)
+        {
+            return GetValue(StringTable.Get(12332), flag.ToString(), 0) == 1;
+        }
+
+        internal static void MU7wXfvccY(ContentTypes.ContentFlag flag, bool on)
+        {
+            SetValue(StringTable.Get(12332), flag.ToString(), on ? 1 : 0);
+        }
+
+        /// <summary>Whether the licence in force is activated.</summary>
+        internal static bool hZcwFUwOfS()
+        {
+            return Common.Dispatcher.GetCurrentInfo().Result == Common.Dispatcher.ResultCode.Activated;
+        }
+
         /// <summary>The streaming bitrate cap in kbps that the user chose (value "Bitrate" of the settings key); 0 when unset.</summary>
         internal static double ReadBitrate()
         {
@@ -83,13 +124,16 @@ namespace HtkJSeBvm6As3dyZ716
 
         internal static void rN8wUbIaVh(string key, object name) { DeleteValue(key, name); }
 
-        /// <summary>Branded when the install names a branded product, as the tray reads it.</summary>
+        /// <summary>
+        /// An OEM build when the install names another brand (value BrandedProduct, which the tray
+        /// reads too); the product's own brand otherwise.
+        /// </summary>
         internal static BrandType BrandedProduct
         {
             get
             {
                 object value = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\ValnoTo\ValnoTo\CurrentVersion", "BrandedProduct", null);
-                return string.IsNullOrEmpty(value as string) ? BrandType.Oem : BrandType.Branded;
+                return string.IsNullOrEmpty(value as string) ? BrandType.Branded : BrandType.Oem;
             }
         }
     }

@@ -3,6 +3,8 @@ using SecureStorage;
 using System;
 using System.IO;
 using System.Text;
+using ResourceStrings;
+using Startup2;
 
 namespace Licensing {
     [global::System.Reflection.Obfuscation(Exclude = false, Feature = "stringencryption")]

@@ -29,6 +29,13 @@ namespace MediaCatalog
 			};
 		}
 
+		internal MediaFormat2(string name, string key, ContentTypes.ContentFlag kind)
+		{
+			Name = name;
+			Key = key;
+			Kind = kind;
+		}
+
 		internal static MediaFormat2 MyMedia
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]

@@ -65,6 +65,21 @@ namespace NetworkDeviceInfo
             mediaFolders.SettingsChanged += (sender, e) => MarkChanged();
             AddPage("Media folders", mediaFolders, mediaFolders.SaveSettings);
 
+            var activation = new Activation2.ActivationForm { Dock = DockStyle.Fill };
+            activation.SetLicenseChecker(Licensing.LicenseValidator.GetInstance());
+            activation.SetLicenseStore(Licensing.LicenseValidator.GetInstance());
+            activation.SetWebsiteUrl(WebRequests.WebRequestHelper.ServiceUrl("Website"));
+            activation.SetBuyUrl(WebRequests.WebRequestHelper.ServiceUrl("Buy"));
+            activation.SetPurchaseUrl(WebRequests.WebRequestHelper.ServiceUrl("Purchase"));
+            activation.SetForumUrl(WebRequests.WebRequestHelper.ServiceUrl("Forum"));
+            activation.SetHelpUrl(WebRequests.WebRequestHelper.ServiceUrl("Help"));
+            activation.SetContactUrl(WebRequests.WebRequestHelper.ServiceUrl("Contact"));
+            var feature = new ProductActivation.Ui.ActivationPanel { Dock = DockStyle.Bottom };
+            feature.ConfigurationChanged += (sender, e) => MarkChanged();
+            var activationPage = new Panel();
+            activationPage.Controls.AddRange(new Control[] { activation, feature });
+            AddPage("Activation", activationPage, feature.SaveSettings);
+
             var options = new OptionsPanel();
             options.optionChanged += (sender, e) => MarkChanged();
             AddPage("Options", options, () => SettingsStore.SetValue(StringTable.Get(12332), StringTable.Get(60980), options.IsEnabled() ? 1 : 0));

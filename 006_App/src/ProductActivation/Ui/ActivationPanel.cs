@@ -4,15 +4,14 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 using Diagnostics3;
-using ExQA6Q9Dc8BjOej1QbV;
+using HostBridge;
 using HtkJSeBvm6As3dyZ716;
 using qK2Zb0BeAmQddP1Hyjc;
 using ResourceStrings;
-using wQq2YRciisAVAyQEdo;
-using x5cFPyBEveu6h0QmqeE;
-using xKNCPjIsNJemtZ8sPA;
-using yoMF5WDcZ4AGfxlmOO;
-using MethodInvoker = yk26ut9Q5XjE4HMHqOo.MethodInvoker;
+using Common;
+using Util;
+using ContentTypes;
+using MethodInvoker = System.Windows.Forms.MethodInvoker;
 
 namespace ProductActivation.Ui
 {
@@ -50,6 +49,13 @@ namespace ProductActivation.Ui
 
 		internal event EventHandler ConfigurationChanged;
 
+		public ActivationPanel()
+		{
+			components = new Container();
+			toolTip = new ToolTip(components);
+			InitializeComponent();
+		}
+
 		protected override void OnLoad(EventArgs e)
 		{
 			base.OnLoad(e);
@@ -74,6 +80,7 @@ namespace ProductActivation.Ui
 			this.levelComboBox.SelectedIndexChanged += this.OnSettingChanged;
 			this.enabledCheckBox.CheckedChanged += this.OnSettingChanged;
 			Dispatcher.sOoXuif8ts(new Dispatcher.RefreshCallback(this.OnRefresh));
+			this.ApplyEnforcedFlags();
 		}
 
 		private void OnRefresh()
@@ -82,6 +89,10 @@ namespace ProductActivation.Ui
 			{
 				this.BeginInvoke(new MethodInvoker(this.UpdateStateOnUiThread));
 			}
+			else
+			{
+				this.UpdateState();
+			}
 		}
 
 		private void ApplyEnforcedFlags()
@@ -89,6 +100,7 @@ namespace ProductActivation.Ui
 			if (this.InvokeRequired)
 			{
 				this.BeginInvoke(new MethodInvoker(this.ApplyEnforcedFlagsOnUiThread));
+				return;
 			}
 			// The handler is detached while flags force the checkbox on, so these changes do not
 			// raise ConfigurationChanged. UpdateState is then called directly.
