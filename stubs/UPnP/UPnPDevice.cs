@@ -24,6 +24,8 @@ namespace OpenSource.UPnP
 
         private readonly List<UPnPService> services = new List<UPnPService>();
         private readonly List<UPnPDevice> embeddedDevices = new List<UPnPDevice>();
+        /// <summary>The description's own fields outside the UPnP namespace, by namespace and name.</summary>
+        private readonly Dictionary<string, string> customFields = new Dictionary<string, string>();
 
         public bool Root
         {
@@ -56,6 +58,9 @@ namespace OpenSource.UPnP
             LocationURL = location;
             RemoteEndPoint = from;
             ParentDevice = parent;
+            foreach (XmlNode field in node.ChildNodes)
+                if (field is XmlElement && field.NamespaceURI != "urn:schemas-upnp-org:device-1-0")
+                    customFields[field.NamespaceURI + " " + field.LocalName] = field.InnerText;
             foreach (XmlNode service in node.SelectNodes("d:serviceList/d:service", names))
             {
                 Func<string, string> field = name => service.SelectSingleNode("d:" + name, names)?.InnerText;
@@ -76,6 +81,22 @@ namespace OpenSource.UPnP
             foreach (UPnPDevice device in embeddedDevices)
                 found.AddRange(device.GetServices(urnPrefix));
             return found.ToArray();
+        }
+
+        /// <summary>A field the description adds in its own namespace; null when it has none.</summary>
+        public string GetAttribute(string name, string nameSpace)
+        {
+            string value;
+            customFields.TryGetValue(nameSpace + " " + name, out value);
+            return value;
+        }
+
+        public UPnPService GetService(string serviceUrn)
+        {
+            foreach (UPnPService service in services)
+                if (service.ServiceURN == serviceUrn)
+                    return service;
+            return null;
         }
 
         internal void Remove()

@@ -52,6 +52,12 @@ namespace OpenSource.UPnP
                     allowed.Add(value.InnerText);
                 var variable = new UPnPStateVariable(this, node.SelectSingleNode("s:name", names).InnerText,
                     node.SelectSingleNode("s:dataType", names).InnerText, allowed.Count > 0 ? allowed.ToArray() : null);
+                XmlNode range = node.SelectSingleNode("s:allowedValueRange", names);
+                if (range != null && range.SelectSingleNode("s:minimum", names) != null && range.SelectSingleNode("s:maximum", names) != null)
+                {
+                    variable.Minimum = Typed(variable, range.SelectSingleNode("s:minimum", names).InnerText);
+                    variable.Maximum = Typed(variable, range.SelectSingleNode("s:maximum", names).InnerText);
+                }
                 variables[variable.Name] = variable;
             }
             foreach (XmlNode node in document.SelectNodes("/s:scpd/s:actionList/s:action", names))
@@ -61,6 +67,18 @@ namespace OpenSource.UPnP
                     arguments[argument.SelectSingleNode("s:name", names).InnerText] = argument.SelectSingleNode("s:relatedStateVariable", names).InnerText;
                 actions[node.SelectSingleNode("s:name", names).InnerText] = arguments;
             }
+        }
+
+        /// <summary>The action with its arguments (in and out, no values yet); null when the service has none of that name.</summary>
+        public UPnPAction GetAction(string name)
+        {
+            Dictionary<string, string> arguments;
+            if (!actions.TryGetValue(name, out arguments))
+                return null;
+            var list = new List<UPnPArgument>();
+            foreach (string argument in arguments.Keys)
+                list.Add(new UPnPArgument(argument, null));
+            return new UPnPAction(name, list.ToArray());
         }
 
         public UPnPStateVariable[] GetStateVariables()

@@ -15,6 +15,8 @@ namespace OpenSource.UPnP
         public readonly string[] AllowedStringValues;
         public readonly UPnPService OwningService;
         public object Value;
+        /// <summary>The allowed range, when the SCPD gives one.</summary>
+        public object Minimum, Maximum;
 
         internal UPnPStateVariable(UPnPService owner, string name, string valueType, string[] allowedValues)
         {
@@ -46,6 +48,18 @@ namespace OpenSource.UPnP
         {
             Value = UPnPService.Typed(this, text);
             OnModified?.Invoke(this, Value);
+        }
+    }
+
+    public class UPnPAction
+    {
+        public readonly string Name;
+        public readonly UPnPArgument[] ArgumentList;
+
+        internal UPnPAction(string name, UPnPArgument[] arguments)
+        {
+            Name = name;
+            ArgumentList = arguments;
         }
     }
 

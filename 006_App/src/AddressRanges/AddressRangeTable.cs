@@ -12,6 +12,20 @@ namespace AddressRanges
         readonly SortedList prefixByMask;
         readonly ArrayList usedEntries;
 
+        /// <summary>One entry for each prefix length 1..32, and each prefix's mask.</summary>
+        public AddressRangeTable()
+        {
+            entries = new ArrayList();
+            prefixByMask = new SortedList();
+            usedEntries = new ArrayList();
+            for (int prefix = 1; prefix <= 32; prefix++)
+            {
+                uint mask = 0xFFFFFFFF << (32 - prefix);
+                entries.Add(new RangeModel.RangeEntry(mask));
+                prefixByMask[mask] = prefix;
+            }
+        }
+
         /// <summary>
         /// Built on first call and cached in a static field, so later calls share and can change
         /// the same table.

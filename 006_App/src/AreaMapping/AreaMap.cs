@@ -137,8 +137,8 @@ namespace AreaMapping
 
         private void AddDefaults()
         {
-            string rootName = "Areas";
-            string hostAttribute = "Area Host";
+            string rootName = "AreasByHosts";
+            string hostAttribute = "AreaByHost Host";
             string defaultsXml = "<" + rootName + ">";
             foreach (string label in AppData
 		.AppPaths

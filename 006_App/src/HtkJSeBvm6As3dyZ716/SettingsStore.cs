@@ -61,6 +61,12 @@ namespace HtkJSeBvm6As3dyZ716
             SetValue(StringTable.Get(12332), flag.ToString(), on ? 1 : 0);
         }
 
+        /// <summary>Whether renderer profiles may keep licensed formats: only under an activated licence.</summary>
+        internal static bool FWkwImcBI4()
+        {
+            return hZcwFUwOfS();
+        }
+
         /// <summary>Whether the licence in force is activated.</summary>
         internal static bool hZcwFUwOfS()
         {

@@ -9,7 +9,7 @@ using MediaDeviceControl;
 using WelsaRio;
 using WelsaRio.Util;
 using HtkJSeBvm6As3dyZ716;
-using zkWJQWxZY9WcLFFYHXY;
+using MediaSession = WelsaRio.Plugin.SharedMediaFileInfo;
 using ResourceStrings;
 using Diagnostics3;
 
@@ -89,7 +89,7 @@ namespace KeyExchange
 
 		#region Constructors
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void Initialize(MediaSession mediaSession, string id, Hashtable headerTable, UpnpMediaDevice device)
+        internal ContentKeyRequest(MediaSession mediaSession, string id, Hashtable headerTable, UpnpMediaDevice device)
 		{
             session = mediaSession;
             contentId = id;

@@ -6,9 +6,14 @@ using OpenSource.UPnP;
 using WelsaRio.Util;
 
 using WelsaRio;
+using HtkJSeBvm6As3dyZ716;
+using ContentTypes;
+using Common;
 
 namespace MediaDeviceControl
 {
+	internal delegate void StatusChangedHandler(UpnpMediaDevice device);
+
 	/// <summary>
 	/// Per-device state for one networked media player. Settings come from a PropertyTable, and
 	/// capabilities come from the device's published services.
@@ -42,6 +47,28 @@ namespace MediaDeviceControl
 		private WelsaRio.MediaFormat forcedFormat;
 		private OpenSource.DeviceBuilder.CpAVTransport avTransport;
 		internal event StatusChangedHandler StatusChanged;
+
+		/// <summary>
+		/// A player known by its host name, description and address, with its settings; no stored
+		/// format code is chosen yet. Its settings are loaded at once.
+		/// </summary>
+		internal UpnpMediaDevice (string hostName, string description, string ipAddress, WelsaRio.Util.PropertyTable properties)
+			{
+			this.hostName = hostName;
+			this.description = description;
+			this.ipAddress = ipAddress;
+			this.properties = properties ?? new WelsaRio.Util.PropertyTable ();
+			formatIndex = -1;
+			InitializeDevice ();
+			}
+
+		/// <summary>The player's UPnP device and its service of special behaviours; reads both again.</summary>
+		internal void SetDevice (OpenSource.UPnP.UPnPDevice device, OpenSource.UPnP.UPnPService service)
+			{
+			this.device = device;
+			this.service = service;
+			InitializeDevice ();
+			}
 
 
 		[System.Runtime.CompilerServices.MethodImpl (System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

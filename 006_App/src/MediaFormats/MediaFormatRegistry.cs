@@ -5,12 +5,10 @@ using Util;
 using Common;
 using WelsaRio;
 using WelsaRio.Plugin;
-using WelsaRio.Plugin.QueueingPlugin;
-using WelsaRio.Common;
 using System.Runtime.CompilerServices;
 using MediaDeviceControl;
 using Text.Parsing;
-using asA5YPxJ5CTlE7lRaQY;
+using MediaBitrateResolver;
 using ResourceTable = ResourceStrings.StringTable;
 
 namespace MediaFormats {
@@ -257,7 +255,7 @@ namespace MediaFormats {
 
       // The device flag is only read when options is non-zero. Channel 16 pairs with flag
       // 1073741824 and channel 1 with flag 536870912, so both switch together.
-      bool extended = options != 0 && ((UpnpMediaDevice)device).ReadFlag(Caching.StringTable.Text38);
+      bool extended = options != 0 && ((UpnpMediaDevice)device).ReadBoolSetting(Caching.StringTable.Text38);
       RecordParser.Channel channel = extended ? (RecordParser.Channel)16 : (RecordParser.Channel)1;
       RecordParser.BitFlags flags = extended ? (RecordParser.BitFlags)1073741824u : (RecordParser.BitFlags)536870912u;
       // The shared stream bits are added to whichever base flag was chosen. The literal 22020096

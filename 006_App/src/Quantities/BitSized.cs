@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
-using Runtime2;
+using ByteSource = Org.BouncyCastle.Math.BigInteger;
 
 namespace Quantities {
     /// <summary>
@@ -47,7 +47,7 @@ namespace Quantities {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override string ToString() {
             // Text depends on GetValue only. Label and rank do not appear in it.
-            return this.GetValue().tJkDKDmjLcE(2);
+            return this.GetValue().ToString(2);
         }
     }
 }

@@ -1,4 +1,6 @@
 using System.Runtime.CompilerServices;
+using Algorithm = Org.BouncyCastle.Crypto.ICipherParameters;
+using RandomSource = Org.BouncyCastle.Security.SecureRandom;
 namespace Randomization
 {
     /// <summary>

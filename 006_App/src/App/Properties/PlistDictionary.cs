@@ -9,6 +9,10 @@ namespace App.Properties {
         /// <summary>存储设置项的字典。</summary>
         private Dictionary<String, Object> dictionary;
 
+        public PlistDictionary() {
+            dictionary = new Dictionary<String, Object>();
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Add(string key, Object value) {
             // Throws ArgumentException for a duplicate key and ArgumentNullException for a null

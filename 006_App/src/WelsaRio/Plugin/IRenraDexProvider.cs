@@ -47,3 +47,38 @@ namespace WelsaRio.Plugin
         public List<SharedMediaFileInfo> Items = new List<SharedMediaFileInfo>();
     }
 }
+
+namespace WelsaRio.Plugin
+{
+    /// <summary>A media file with the metadata read from it, by name.</summary>
+    [Serializable]
+    public abstract class AbstractSharedMediaInfo : SharedMediaFileInfo
+    {
+        public IDictionary<string, string> MetadataProperties = new Dictionary<string, string>();
+    }
+
+    [Serializable]
+    public class VideoResource : AbstractSharedMediaInfo
+    {
+        /// <summary>Bits per second.</summary>
+        public long Bitrate;
+
+        /// <summary>Milliseconds.</summary>
+        public long Duration;
+    }
+
+    [Serializable]
+    public class AudioResource : AbstractSharedMediaInfo
+    {
+        public long Bitrate;
+
+        public long Duration;
+    }
+
+    [Serializable]
+    public class ImageResource : AbstractSharedMediaInfo
+    {
+        /// <summary>"WIDTHxHEIGHT".</summary>
+        public string Dimensions;
+    }
+}
