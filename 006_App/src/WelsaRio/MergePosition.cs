@@ -21,6 +21,14 @@ namespace WelsaRio
 
 		private int _volume;
 
+		public MergePosition(long position, string location, MergePositionType type, int volume)
+		{
+			_position = position;
+			_location = location;
+			_type = type;
+			_volume = volume;
+		}
+
 		public bool Played
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
