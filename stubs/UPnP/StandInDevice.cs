@@ -159,6 +159,16 @@ namespace StandIns
             }
             var answer = new StringBuilder();
             var changed = new List<string>();
+            Dictionary<string, string> own;
+            try
+            {
+                own = Act(service.Type, call.LocalName, call.ChildNodes.Cast<XmlNode>().ToDictionary(node => node.LocalName, node => node.InnerText));
+            }
+            catch (OpenSource.UPnP.UPnPCustomException fault)
+            {
+                Fault(context, fault.ErrorCode, fault.ErrorDescription);
+                return;
+            }
             lock (services)
             {
                 foreach (XmlNode argument in action.SelectNodes("s:argumentList/s:argument", Names))
@@ -188,7 +198,10 @@ namespace StandIns
                     else
                     {
                         string value;
-                        service.State.TryGetValue(variable, out value);
+                        if (own == null)
+                            service.State.TryGetValue(variable, out value);
+                        else
+                            own.TryGetValue(name, out value);
                         answer.Append("<" + name + ">" + SecurityElement.Escape(value ?? "") + "</" + name + ">");
                     }
                 }
@@ -197,6 +210,15 @@ namespace StandIns
                 + call.LocalName + "Response xmlns:u=\"" + service.Type + "\">" + answer + "</u:" + call.LocalName + "Response></s:Body></s:Envelope>");
             if (changed.Count > 0)
                 Notify(service, changed);
+        }
+
+        /// <summary>
+        /// Answers an action from the device's own data: its out-arguments by name, or null to
+        /// answer from the state variables; a UPnPCustomException becomes the action's fault.
+        /// </summary>
+        protected virtual Dictionary<string, string> Act(string serviceType, string action, Dictionary<string, string> inArguments)
+        {
+            return null;
         }
 
         private void Notify(Service service, List<string> variables)
