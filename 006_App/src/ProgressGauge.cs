@@ -18,6 +18,8 @@ internal class ProgressGauge : Control
     internal void SetMinimum(int minimum) { this.minimum = minimum; Invalidate(); }
     internal void SetMaximum(int maximum) { this.maximum = maximum; Invalidate(); }
     internal void SetValue(int value) { this.value = value; Invalidate(); }
+    internal int GetValue() { return value; }
+    internal int GetMaximum() { return maximum; }
     internal void SetText(string text) { Text = text; Invalidate(); }
 
     protected override void OnPaint(PaintEventArgs e)

@@ -38,7 +38,7 @@ namespace Benchmarking
     [MethodImpl( MethodImplOptions.NoInlining )]
     private double RunConversion( int positionCount )
     {
-      string sourcePath = Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.ProgramFiles ), string.Concat( StringTable.GetString( 14514 ), Path.DirectorySeparatorChar, StringTable.GetString( 91738 ), Path.DirectorySeparatorChar, StringTable.GetString( 91760 ) ) );
+      string sourcePath = Path.Combine( HtkJSeBvm6As3dyZ716.SettingsStore.GetProgramFolder(), string.Concat( StringTable.GetString( 14514 ), Path.DirectorySeparatorChar, StringTable.GetString( 91738 ), Path.DirectorySeparatorChar, StringTable.GetString( 91760 ) ) );
       string workName = StringTable.GetString( 91774 ) + Guid.NewGuid().ToString().ToLower();
       PropertyTable properties = new PropertyTable();
       ( (Hashtable)properties ).Add( Caching.StringTable.Text39, false );
@@ -58,7 +58,7 @@ namespace Benchmarking
       string workRoot = Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.CommonApplicationData ), string.Concat( StringTable.GetString( 14514 ), Path.DirectorySeparatorChar, StringTable.GetString( 14646 ), Path.DirectorySeparatorChar, StringTable.GetString( 16754 ), Path.DirectorySeparatorChar ) );
       string outputPath = Path.Combine( workRoot + workName, StringTable.GetString( 91854 ) );
       Directory.CreateDirectory( workRoot + workName );
-      string converterPath = Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.ProgramFiles ), string.Concat( StringTable.GetString( 14514 ), Path.DirectorySeparatorChar, StringTable.GetString( 37114 ) ) );
+      string converterPath = Path.Combine( HtkJSeBvm6As3dyZ716.SettingsStore.GetProgramFolder(), string.Concat( StringTable.GetString( 14514 ), Path.DirectorySeparatorChar, StringTable.GetString( 37114 ) ) );
       MediaRecord record = new MediaRecord();
       record.Label = null;
       record.Result = mediaXml;

@@ -61,6 +61,53 @@ namespace HtkJSeBvm6As3dyZ716
             SetValue(StringTable.Get(12332), flag.ToString(), on ? 1 : 0);
         }
 
+        /// <summary>The conversion benchmark's last time in whole seconds, as the system check saved it; 0 before any.</summary>
+        internal static int BenchmarkScore
+        {
+            get { return GetValue(StringTable.Get(12332), StringTable.Get(31494), 0); }
+        }
+
+        internal static double GetBenchmarkSeconds()
+        {
+            return BenchmarkScore;
+        }
+
+        /// <summary>
+        /// The most seconds the benchmark may take for each level, from the top level down: the
+        /// faster the machine converts, the higher the bitrate it can transcode for a player.
+        /// </summary>
+        private static readonly int[] levelSeconds = { 15, 30, 60, 120 };
+
+        internal static Options2.MetadataContainer GetLevelForSeconds(int seconds)
+        {
+            if (seconds <= 0)
+                return Options2.MetadataContainer.Unknown;
+            int faster = Array.FindIndex(levelSeconds, limit => seconds <= limit);
+            return faster == -1 ? Options2.MetadataContainer.Unknown : Options2.MetadataContainer.Top - faster;
+        }
+
+        internal static Options2.MetadataContainer GetLevelForScore(int score)
+        {
+            return GetLevelForSeconds(score);
+        }
+
+        /// <summary>The most seconds the level allows; 0 for Unknown.</summary>
+        internal static int GetLevelScore(Options2.MetadataContainer level)
+        {
+            return level == Options2.MetadataContainer.Unknown ? 0 : levelSeconds[Options2.MetadataContainer.Top - level];
+        }
+
+        internal static string GetLevelText(Options2.MetadataContainer level)
+        {
+            return level.ToString();
+        }
+
+        /// <summary>Where the product's programs and sample media are installed (value ProgramFolder), Program Files by default.</summary>
+        internal static string GetProgramFolder()
+        {
+            return GetValue(StringTable.Get(12332), "ProgramFolder", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles));
+        }
+
         /// <summary>Whether renderer profiles may keep licensed formats: only under an activated licence.</summary>
         internal static bool FWkwImcBI4()
         {

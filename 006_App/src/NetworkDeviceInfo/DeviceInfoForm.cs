@@ -80,6 +80,13 @@ namespace NetworkDeviceInfo
             activationPage.Controls.AddRange(new Control[] { activation, feature });
             AddPage("Activation", activationPage, feature.SaveSettings);
 
+            var systemCheck = new SpeedTestApp.SpeedTestForm();
+            systemCheck.ServerName = "ValnoTo Server";
+            systemCheck.UpdateUrl = WebRequests.WebRequestHelper.ServiceUrl("Update");
+            systemCheck.UpdateChannel = "ValnoToServer.exe";
+            systemCheck.DownloadBaseUrl = WebRequests.WebRequestHelper.ServiceUrl("SpeedTest");
+            AddPage("System check", systemCheck, () => { });
+
             var options = new OptionsPanel();
             options.optionChanged += (sender, e) => MarkChanged();
             AddPage("Options", options, () => SettingsStore.SetValue(StringTable.Get(12332), StringTable.Get(60980), options.IsEnabled() ? 1 : 0));

@@ -563,7 +563,7 @@ namespace SecurityProbe
 					ResourceStrings.StringTable.nRkDADf4pGH(215398)
 				});
 				Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.nRkDADf4pGH(215424) + url);
-				string text = WebRequests.WebRequestHelper.FetchPageWithCache(url, false).IcPZV0NspL;
+				string text = WebRequests.WebRequestHelper.FetchPageWithCache(url, false).Location;
 				if (text != null && text.Trim().Length != 0)
 				{
 					XmlDocument xmlDocument = new XmlDocument();

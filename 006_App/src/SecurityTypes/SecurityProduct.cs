@@ -33,6 +33,7 @@ namespace SecurityTypes
                 switch (Status)
                 {
                     case SecurityProduct.ProductStatus.On:
+                    case SecurityProduct.ProductStatus.UpToDate:
                         return ResourceStrings.StringTable.GetString(36098);
                     case SecurityProduct.ProductStatus.Off:
                         return ResourceStrings.StringTable.GetString(36878);
@@ -66,15 +67,29 @@ namespace SecurityTypes
         internal enum ProductCategory
         {
             AntiVirus,
-            Firewall
+            Firewall,
+            Antivirus = AntiVirus
         }
 
+        /// <summary>The scanner names the same states Enabled, Disabled, Unknown and NotAvailable; UpToDate counts as on.</summary>
         internal enum ProductStatus
         {
             On,
             Off,
             Snoozed,
-            Expired
+            Expired,
+            UpToDate,
+            Enabled = On,
+            Disabled = Off,
+            Unknown = Snoozed,
+            NotAvailable = Expired
+        }
+
+        internal SecurityProduct(SecurityProduct.ProductCategory category, string name, SecurityProduct.ProductStatus status)
+        {
+            Category = category;
+            Name = name;
+            Status = status;
         }
 
         /// <summary>
@@ -85,5 +100,11 @@ namespace SecurityTypes
         internal string Name;
 
         internal SecurityProduct.ProductStatus Status;
+
+        internal SecurityProduct.ProductStatus NAIDDHLgGO8
+        {
+            get { return Status; }
+            set { Status = value; }
+        }
     }
 }

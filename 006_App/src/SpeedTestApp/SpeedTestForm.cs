@@ -1,5 +1,7 @@
 using System;
 using System.Text;
+using Benchmarking;
+using HtkJSeBvm6As3dyZ716;
 
 namespace SpeedTestApp
 {
@@ -58,6 +60,22 @@ namespace SpeedTestApp
         /// CreateControl forces the handle to exist before the worker threads call BeginInvoke and
         /// check IsHandleCreated.
         /// </summary>
+        public SpeedTestForm()
+        {
+            InitializeComponent();
+            scanner = new SecurityProbe.SecurityScanner();
+            syncRoot = new object();
+        }
+
+        /// <summary>Where the speed test's download files are served.</summary>
+        internal string DownloadBaseUrl
+        {
+            set
+            {
+                downloadBaseUrl = value;
+            }
+        }
+
         protected override void OnLoad(System.EventArgs e)
         {
             base.OnLoad(e);
@@ -207,8 +225,8 @@ namespace SpeedTestApp
                     // shown.
                     if (check.IsUpdateAvailable && !PlatformChecks.IsActive(PlatformFeature.ManagedInstall) && !PlatformChecks.IsActive(PlatformFeature.RestrictedAccount))
                     {
-                        Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.GetString(216094) + check.DownloadUrl);
-                        string message = string.Concat(new string[] { ResourceStrings.StringTable.GetString(216144), serverName, ResourceStrings.StringTable.GetString(216182), check.DownloadUrl, ResourceStrings.StringTable.GetString(216364), serverName, ResourceStrings.StringTable.GetString(52694) });
+                        Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.GetString(216094) + check.LatestVersion);
+                        string message = string.Concat(new string[] { ResourceStrings.StringTable.GetString(216144), serverName, ResourceStrings.StringTable.GetString(216182), check.LatestVersion, ResourceStrings.StringTable.GetString(216364), serverName, ResourceStrings.StringTable.GetString(52694) });
                         System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(message, ResourceStrings.StringTable.GetString(216376), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question);
                         if (result == System.Windows.Forms.DialogResult.Yes)
                         {
@@ -218,7 +236,7 @@ namespace SpeedTestApp
                                 // Only absolute http or https URIs reach Process.Start. Anything
                                 // else throws into the catch below and shows the error dialog
                                 // instead.
-                                if (!System.Uri.TryCreate(check.LatestVersion, System.UriKind.Absolute, out target) || (target.Scheme != System.Uri.UriSchemeHttp && target.Scheme != System.Uri.UriSchemeHttps))
+                                if (!System.Uri.TryCreate(check.DownloadUrl, System.UriKind.Absolute, out target) || (target.Scheme != System.Uri.UriSchemeHttp && target.Scheme != System.Uri.UriSchemeHttps))
                                 {
                                     throw new System.InvalidOperationException();
                                 }
@@ -231,15 +249,15 @@ namespace SpeedTestApp
                             }
                             catch (System.Exception)
                             {
-                                Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.GetString(216404) + check.LatestVersion + ResourceStrings.StringTable.GetString(216498));
-                                System.Windows.Forms.MessageBox.Show(string.Concat(new string[] { ResourceStrings.StringTable.GetString(216578), check.LatestVersion, ResourceStrings.StringTable.GetString(216676), serverName, ResourceStrings.StringTable.GetString(12948) }), ResourceStrings.StringTable.GetString(216376), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+                                Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.GetString(216404) + check.DownloadUrl + ResourceStrings.StringTable.GetString(216498));
+                                System.Windows.Forms.MessageBox.Show(string.Concat(new string[] { ResourceStrings.StringTable.GetString(216578), check.DownloadUrl, ResourceStrings.StringTable.GetString(216676), serverName, ResourceStrings.StringTable.GetString(12948) }), ResourceStrings.StringTable.GetString(216376), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
                             }
                         }
                     }
                     else
                     {
-                        Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.GetString(216866) + check.DownloadUrl);
-                        System.Windows.Forms.MessageBox.Show(string.Concat(new string[] { ResourceStrings.StringTable.GetString(216968), serverName, ResourceStrings.StringTable.GetString(7474), check.DownloadUrl, ResourceStrings.StringTable.GetString(12948) }), ResourceStrings.StringTable.GetString(216376), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
+                        Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.GetString(216866) + check.LatestVersion);
+                        System.Windows.Forms.MessageBox.Show(string.Concat(new string[] { ResourceStrings.StringTable.GetString(216968), serverName, ResourceStrings.StringTable.GetString(7474), check.LatestVersion, ResourceStrings.StringTable.GetString(12948) }), ResourceStrings.StringTable.GetString(216376), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
                     }
                 }
                 catch (System.Exception ex)
@@ -481,8 +499,8 @@ namespace SpeedTestApp
         }
 
         /// <summary>
-        /// The stored score is read before a new measurement is saved. The label therefore reflects
-        /// the score the store held on entry, and the measured level is only logged.
+        /// A new measurement is saved and shown; a failed one leaves the stored score, which is
+        /// shown with the error state.
         /// </summary>
         private void ShowBenchmarkResult(double seconds)
         {
@@ -499,6 +517,8 @@ namespace SpeedTestApp
             if (seconds > 0d)
             {
                 SettingsStore.SetValue<int>(ResourceStrings.StringTable.GetString(12332), ResourceStrings.StringTable.GetString(31494), measured);
+                storedScore = measured;
+                storedLevel = measuredLevel;
             }
 
             // A stored score of 0 means no benchmark yet, and it takes precedence over the error

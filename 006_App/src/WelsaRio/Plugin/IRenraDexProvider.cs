@@ -60,6 +60,27 @@ namespace WelsaRio.Plugin
     [Serializable]
     public class VideoResource : AbstractSharedMediaInfo
     {
+        public string Title;
+
+        public string Path;
+
+        /// <summary>Bytes.</summary>
+        public long Size;
+
+        public VideoResource()
+        {
+        }
+
+        /// <summary>A video file as the catalogue lists it; the title, path and size are kept.</summary>
+        public VideoResource(string id, string title, string description, string path, string thumbnail, string genre, DateTime created,
+            string contentType, NameValueCollection properties, long size, int rating, string artist, string album)
+        {
+            Id = id;
+            Title = title;
+            Path = path;
+            Size = size;
+        }
+
         /// <summary>Bits per second.</summary>
         public long Bitrate;
 
