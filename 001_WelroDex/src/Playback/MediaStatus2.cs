@@ -1,7 +1,6 @@
 using System;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
-using Tmds.MDns;
 
 namespace Playback
 {

@@ -10,7 +10,6 @@ namespace WelroDex
     using Newtonsoft.Json;
     using XCast;
     using XCast.Receiver;
-    using XCast.Utils;
     using System.Runtime.CompilerServices;
     using Diagnostics2;
     

@@ -22,6 +22,12 @@ namespace WelroDex
     [ComVisible(false)]
     public class ChromecastSession : CastSession
     {
+        /// <summary>The Cast v2 channels and the message types the session answers.</summary>
+        private const string CHANNEL_HEARTBEAT = "urn:x-cast:com.google.cast.tp.heartbeat", CHANNEL_CONNECT = "urn:x-cast:com.google.cast.tp.connection",
+            CHANNEL_RECEIVER = "urn:x-cast:com.google.cast.receiver", CHANNEL_MEDIA = "urn:x-cast:com.google.cast.media",
+            da_auth_namespace = "urn:x-cast:com.google.cast.tp.deviceauth";
+        private const string MESSAGE_TYPE_TP_PING = "PING", MESSAGE_TYPE_TP_CLOSE = "CLOSE", MESSAGE_TYPE_RECEIVER_STATUS = "RECEIVER_STATUS", MESSAGE_TYPE_MEDIA_STATUS = "MEDIA_STATUS";
+
         private static int requestID = 999;
         private static int requestIDConnect = -1;
 
@@ -68,16 +74,27 @@ namespace WelroDex
             sslClient.Closed += new EventHandler(sslClient_Closed);
             sslClient.Error += new EventHandler<SuperSocket.ClientEngine.ErrorEventArgs>(sslClient_Error);
             sslClient.DataReceived += new EventHandler<SuperSocket.ClientEngine.DataEventArgs>(sslClient_DataReceived);
-            sslClient.Connect();
+            sslClient.Connect(GetSessionEndPoint());
         }
 
+        /// <summary>A session of the "ssl" scheme goes over TLS, accepting the device's own certificate; any other over plain TCP.</summary>
         protected virtual IClientSession CreateClientSession()
         {
-            EndPoint remoteEP = GetRemoteEndPoint(sessionUri.Port);
-            SslStreamTcpSession session = new SslStreamTcpSession(remoteEP);
-            session.AllowUnstrustedCertificate = true;
-            session.NoDeplay = true;
+            if (sessionUri.Scheme != "ssl")
+            {
+                AsyncTcpSession tcp = new AsyncTcpSession();
+                tcp.NoDelay = true;
+                return tcp;
+            }
+            SslStreamTcpSession session = new SslStreamTcpSession();
+            session.Security = new SecurityOption { AllowUnstrustedCertificate = true, AllowNameMismatchCertificate = true, AllowCertificateChainErrors = true };
+            session.NoDelay = true;
             return session;
+        }
+
+        protected virtual EndPoint GetSessionEndPoint()
+        {
+            return GetRemoteEndPoint(sessionUri.Port);
         }
 
         public override void Disconnect()

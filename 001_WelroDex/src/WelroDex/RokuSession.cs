@@ -62,11 +62,14 @@ namespace WelroDex
 
         protected override IClientSession CreateClientSession()
         {
-            EndPoint endpoint = GetRemoteEndPoint(54345);            
-
-            var session = new AsyncTcpSession(endpoint);
-            session.NoDeplay = true;
+            var session = new AsyncTcpSession();
+            session.NoDelay = true;
             return session;
+        }
+
+        protected override EndPoint GetSessionEndPoint()
+        {
+            return GetRemoteEndPoint(54345);
         }
 
         private void launch_sender_app()

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Net;
 using System.Net.Sockets;
-using Tmds.MDns;
+
 
 namespace WelroDex
 {
