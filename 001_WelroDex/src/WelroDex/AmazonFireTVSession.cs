@@ -499,24 +499,18 @@ namespace WelroDex
         }
 
         /// <summary>
-        /// ERROR, STOPPED and IDLE all map to IDLE. Any value not listed here is treated as
+        /// ERROR, DONE and NO_MEDIA all map to IDLE. Any value not listed here is treated as
         /// BUFFERING.
         /// </summary>
         protected static PlayerState getPlayerStateFromInt(int param)
         {
-            switch (param)
-            {
-                case (int)SimplePlayerState.ERROR:
-                case (int)SimplePlayerState.STOPPED:
-                case (int)SimplePlayerState.IDLE:
-                    return PlayerState.IDLE;
-                case (int)SimplePlayerState.PLAYING:
-                    return PlayerState.PLAYING;
-                case (int)SimplePlayerState.PAUSED:
-                    return PlayerState.PAUSED;
-                default:
-                    return PlayerState.BUFFERING;
-            }
+            if (param == SimplePlayerState.ERROR.GetValue() || param == SimplePlayerState.DONE.GetValue() || param == SimplePlayerState.NO_MEDIA.GetValue())
+                return PlayerState.IDLE;
+            if (param == SimplePlayerState.PLAYING.GetValue())
+                return PlayerState.PLAYING;
+            if (param == SimplePlayerState.PAUSED.GetValue())
+                return PlayerState.PAUSED;
+            return PlayerState.BUFFERING;
         }
 
         private void GetSkipAdChapters(String chaptersUrl) {
@@ -556,14 +550,13 @@ namespace WelroDex
                         if (!string.IsNullOrWhiteSpace(chapterNode.InnerText))
                         {
                             String chapterType = string.Empty;
-                            // The offset is parsed with the current culture. Text that does not
-                            // parse throws, ends the loop, and keeps only the chapters added so
-                            // far.
-                            Double offset = Double.Parse(chapterNode.InnerText);
+                            // Text that does not parse throws, ends the loop, and keeps only the
+                            // chapters added so far.
+                            Double offset = Double.Parse(chapterNode.SelectSingleNode("./offset").InnerText, System.Globalization.CultureInfo.InvariantCulture);
                             var typeNode = chapterNode.SelectSingleNode("./type[starts-with(text(),'')]");
-                            if (typeNode != null && !string.IsNullOrWhiteSpace(typeNode.Value))
+                            if (typeNode != null && !string.IsNullOrWhiteSpace(typeNode.InnerText))
                             {
-                                chapterType = typeNode.Value.Trim();
+                                chapterType = typeNode.InnerText.Trim();
                                 MediaStatus2 adSkipChapter = new MediaStatus2();
                                 adSkipChapter.SetVolume(offset);
                                 // Any type other than commercial, compared case-insensitively, is
@@ -584,17 +577,16 @@ namespace WelroDex
         }
 
         private String mediaCredentialString(String streamType, String title, String description, String imgURL, String authToken, Double duration, String sessionCookie) {
-            // Only '<' is escaped in text fields, and the duration is written with the current
-            // culture's number format.
-            return "<metadata>" +
-                        "<streamType>" + streamType.Replace("<", "&lt;") +  "</streamType>" +
-                        "<title>" +                             title.Replace("<", "&lt;") + "</title>" +
-                        "<description>" +                       description.Replace("<", "&lt;") + "</description>" +
-                        "<imageURL>" +                          imgURL.Replace("<", "&lt;") + "</imageURL>" +
-                        "<series>" +                            authToken.Replace("<", "&lt;") + "</series>" +
-                        "<duration>" +                          duration + "</duration>" +
-                        "<cookie>" +                            sessionCookie + "</cookie>" +
-                    "</metadata>";
+            // Written as the JSON that getStatus reads back, keyed by the same field names.
+            return new JObject {
+                        { Constants.FMCT_MSG_FIELD_STREAMTYPE, streamType },
+                        { Constants.FMCT_MSG_FIELD_TITLE, title },
+                        { Constants.FMCT_MSG_FIELD_DESCRIPTION, description },
+                        { Constants.FMCT_MSG_FIELD_IMAGEURL, imgURL },
+                        { "series", authToken },
+                        { Constants.FMCT_MSG_FIELD_DURATION, duration },
+                        { Constants.FMCT_MSG_FIELD_COOKIE, sessionCookie }
+                    }.ToString(Newtonsoft.Json.Formatting.None);
         }
 
         private void initStatus()

@@ -91,6 +91,11 @@ namespace WelroDex.castlib.AmazonFireTV.Transport
             transport.Flush();
         }
 
+        public override void Flush()
+        {
+            flush();
+        }
+
         protected override void Dispose(bool disposing)
         {
             // Disposes the inner transport whatever the value of disposing, so the wrapper owns
