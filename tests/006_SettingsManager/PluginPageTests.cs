@@ -4,7 +4,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Windows.Forms;
 using HtkJSeBvm6As3dyZ716;
-using Microsoft.Win32;
 using NetworkDeviceInfo;
 using ResourceStrings;
 using Xunit;
@@ -19,22 +18,17 @@ namespace Tests.SettingsManager
             string dir = Install.TempDir();
             Directory.CreateDirectory(Path.Combine(dir, StringTable.Get(95040)));
             PluginTests.BuildSample(Path.Combine(dir, StringTable.Get(95040), StringTable.Get(101228)));
-            try
-            {
-                string output = PluginTests.RunProgram(dir, @"
-                    var form = Open();
-                    Rows(form);
-                    All(form).OfType<CheckBox>().First(box => box.Name == StringTable.Get(106344)).Checked = false;
-                    form.DisableActionAndApply();
-                    form.Close();
-                    form = Open();
-                    Rows(form);");
-                Assert.Equal(new[] { "row Sample True", "row Sample False" }, output.Split('\n').Where(line => line.StartsWith("row ")));
-            }
-            finally
-            {
-                Registry.LocalMachine.CreateSubKey(StringTable.Get(102192) + "sample").DeleteValue("Enabled", false);
-            }
+            // The program forgets the choice itself at the end: Mono's registry caches keys per process.
+            string output = PluginTests.RunProgram(dir, @"
+                var form = Open();
+                Rows(form);
+                All(form).OfType<CheckBox>().First(box => box.Name == StringTable.Get(106344)).Checked = false;
+                form.DisableActionAndApply();
+                form.Close();
+                form = Open();
+                Rows(form);
+                Microsoft.Win32.Registry.LocalMachine.CreateSubKey(StringTable.Get(102192) + ""sample"").DeleteValue(""Enabled"", false);");
+            Assert.Equal(new[] { "row Sample True", "row Sample False" }, output.Split('\n').Where(line => line.StartsWith("row ")));
         }
 
         [Fact]
