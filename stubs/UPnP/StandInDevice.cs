@@ -31,6 +31,8 @@ namespace StandIns
         private readonly HttpListener http = new HttpListener();
         private readonly string baseUrl;
         private readonly string friendlyName;
+        /// <summary>The manufacturer the description names.</summary>
+        public string Manufacturer = "Stand-in";
         private static readonly XmlNamespaceManager Names = new XmlNamespaceManager(new NameTable());
 
         static StandInDevice()
@@ -116,7 +118,7 @@ namespace StandIns
                     list.Append("<service><serviceType>" + services[i].Type + "</serviceType><serviceId>urn:upnp-org:serviceId:" + i + "</serviceId><SCPDURL>/" + i
                         + "/scpd.xml</SCPDURL><controlURL>/" + i + "/control</controlURL><eventSubURL>/" + i + "/event</eventSubURL></service>");
                 Write(context, "<?xml version=\"1.0\"?><root xmlns=\"urn:schemas-upnp-org:device-1-0\"><specVersion><major>1</major><minor>0</minor></specVersion><device><deviceType>"
-                    + deviceType + "</deviceType><friendlyName>" + SecurityElement.Escape(friendlyName) + "</friendlyName><manufacturer>Stand-in</manufacturer><modelName>Stand-in "
+                    + deviceType + "</deviceType><friendlyName>" + SecurityElement.Escape(friendlyName) + "</friendlyName><manufacturer>" + SecurityElement.Escape(Manufacturer) + "</manufacturer><modelName>Stand-in "
                     + "device</modelName><UDN>uuid:" + udn + "</UDN><serviceList>" + list + "</serviceList></device></root>");
                 return;
             }
@@ -219,6 +221,18 @@ namespace StandIns
         protected virtual Dictionary<string, string> Act(string serviceType, string action, Dictionary<string, string> inArguments)
         {
             return null;
+        }
+
+        /// <summary>Sets a state variable as the device itself changes it, and sends its event.</summary>
+        protected void Change(string serviceType, string variable, string value)
+        {
+            Service service;
+            lock (services)
+            {
+                service = services.Find(s => s.Type == serviceType);
+                service.State[variable] = value;
+            }
+            Notify(service, new List<string> { variable });
         }
 
         private void Notify(Service service, List<string> variables)

@@ -1,8 +1,6 @@
 namespace DeviceDiscovery {
-    using BulkList;
     using WelroDex;
     using OpenSource.UPnP;
-    using OpenSource.UPnP.AV.CdsMetadata;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -14,6 +12,7 @@ namespace DeviceDiscovery {
     using DeviceDiscovery2;
     using Chromecast.Casting;
     using RokuDevices;
+    using WelroDex.UPnPRenderer;
     using Diagnostics2;
 
     /// <summary>
@@ -82,7 +81,7 @@ namespace DeviceDiscovery {
                 this.serviceBrowser.ServiceChanged += new EventHandler<ServiceAnnouncementEventArgs>(this.OnServiceChanged);
                 // The true argument asks the browser to resolve each service, which the device
                 // built from it depends on.
-                this.serviceBrowser.StartBrowse("_googlecast._tcp", true);
+                this.serviceBrowser.StartBrowse(AmazonFlingConstants.SERVICE_TYPE, true);
             }
         }
 

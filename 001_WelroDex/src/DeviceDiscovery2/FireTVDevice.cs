@@ -64,7 +64,7 @@ namespace DeviceDiscovery2
             this.isSecure = false;
             this.baseUrl = null;
             this.localAddress = null;
-    System.Uri.TryCreate("pq2{" + this.ipAddress + "" + port, UriKind.Absolute, out this.baseUrl);
+    System.Uri.TryCreate("http://" + this.ipAddress + ":" + port, UriKind.Absolute, out this.baseUrl);
  
 }
 
@@ -159,7 +159,7 @@ namespace DeviceDiscovery2
                             string[] keypair = txt.Split(new[] { '=' }, StringSplitOptions.RemoveEmptyEntries);
                             if (keypair != null && keypair.Length == 2)
                             {
-                                if (keypair[0].ToLower().Equals("fn??") && !string.IsNullOrWhiteSpace(keypair[1]))
+                                if (keypair[0].ToLower().Equals("id") && !string.IsNullOrWhiteSpace(keypair[1]))
                                 {
                                     uuid = keypair[1].Trim();
                                 }
@@ -194,7 +194,7 @@ namespace DeviceDiscovery2
                     // in the opposite order, so the device's Name holds the parsed uuid and its
                     // UUID holds the parsed name.
                     Diagnostics2.Logger.Write2("— UUID: " + uuid + "   IP: " + ip + "   IP6: " + v6Ip + ", Port: " + args.Announcement.Port + ", Name: " + name + ", Encrypted: " + encrypted + ", Appid: " + appId + "");
-                    fireTv = new FireTVDevice(name, ip, args.Announcement.Port, uuid);
+                    fireTv = new FireTVDevice(uuid, ip, args.Announcement.Port, name);
                     // An IPv6 address overrides the host name even when an IPv4 address was chosen
                     // for IPAddress.
                     if (!string.IsNullOrWhiteSpace(v6Ip))

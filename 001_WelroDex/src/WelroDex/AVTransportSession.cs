@@ -11,7 +11,6 @@ using System.Net;
 using System.IO;
 using OpenSource.UPnP;
 using OpenSource.UPnP.AV;
-using OpenSource.UPnP.AV.CdsMetadata;
 using System.Runtime.InteropServices;
 
 namespace WelroDex

@@ -158,16 +158,16 @@ namespace WelroDex {
     }
 
     /// <summary>
-    /// Yields the trimmed node value, or an empty string when the node, its value, or the trimmed
-    /// text is empty, so callers never see null.
+    /// Yields the trimmed text of the node (an element's inner text, an attribute's value), or an
+    /// empty string when the node or its trimmed text is empty, so callers never see null.
     /// </summary>
     protected String GetXMLNodeValue(XmlNode node) {
         String result = String.Empty;
 
         if (node != null) {
-            if (node.Value != null) {
-                if (node.Value.Trim() != String.Empty) {
-                    result = node.Value.Trim();
+            if (node.InnerText != null) {
+                if (node.InnerText.Trim() != String.Empty) {
+                    result = node.InnerText.Trim();
                 }
             }
         }

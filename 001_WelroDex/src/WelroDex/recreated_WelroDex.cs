@@ -44,7 +44,7 @@ namespace WelroDex
         public static bool isChromecastDevice(OpenSource.UPnP.UPnPDevice device)
         {
             return device.Manufacturer != null && !device.Manufacturer.ToLower().Contains("amazon")
-                   && device.DeviceURN == "urn:dial-multiscreen-org:service:dial:1";
+                   && device.DeviceURN == "urn:dial-multiscreen-org:device:dial:1";
         }
 
         public static bool isRokuDevice(OpenSource.UPnP.UPnPDevice device)
