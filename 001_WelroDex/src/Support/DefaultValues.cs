@@ -14,6 +14,8 @@ namespace Support
         internal static class Links
         {
             internal static readonly string UpgradePage = AppConfig.Settings.StringItem("LINKS", "UpgradePage") ?? "http://www.draledor.com";
+            internal static readonly string CastHelpUrl = AppConfig.Settings.StringItem("LINKS", "CastHelpUrl") ?? UpgradePage;
+            internal static readonly string WhyUrl = AppConfig.Settings.StringItem("LINKS", "WhyUrl") ?? UpgradePage;
         }
 
         /// <summary>The folder the product is installed in (this library's folder).</summary>
