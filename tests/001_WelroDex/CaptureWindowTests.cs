@@ -160,5 +160,27 @@ namespace Tests.WelroDex
                 }
             });
         }
+
+        [Fact]
+        public void ACastToADeviceThatIsGoneIsReportedAsFailed()
+        {
+            WithWindow((form, renderer, url) =>
+            {
+                var before = Directory.GetFiles(ToolbarConstants.RootFolderPath);
+                renderer.Dispose();
+                CaptureServer.Account = "user@example.org";
+                try
+                {
+                    Click(Find<BottomBar>(form), "Cast");
+                    Assert.True(Pump(() => StatusOf(Find<BottomBar>(form)).StartsWith("CastFailed: Two clips → Stand-in renderer")));
+                }
+                finally
+                {
+                    CaptureServer.Account = null;
+                    foreach (string item in Directory.GetFiles(ToolbarConstants.RootFolderPath).Except(before))
+                        File.Delete(item);
+                }
+            });
+        }
     }
 }
