@@ -91,8 +91,9 @@ namespace Tests.WelroDex
                 {
                     var xml = new XmlDocument();
                     xml.Load(item);
-                    Assert.Equal(("Two clips", url + "page.html", url + "big.mp4", "640x360"),
-                        (xml.SelectSingleNode("//Title").InnerText, xml.SelectSingleNode("//Link").InnerText, xml.SelectSingleNode("//VideoDocUrl").InnerText, xml.SelectSingleNode("//VideoSize").InnerText));
+                    Assert.Equal(("Two clips", url + "page.html", url + "big.mp4", "640x360", "1280x720"),
+                        (xml.SelectSingleNode("//Title").InnerText, xml.SelectSingleNode("//Link").InnerText, xml.SelectSingleNode("//VideoDocUrl").InnerText,
+                         xml.SelectSingleNode("//VideoSize").InnerText, xml.SelectSingleNode("//BrowserSize").InnerText));
                     Assert.StartsWith("Saved: Two clips", StatusOf(Find<BottomBar>(form)));
                 }
                 finally

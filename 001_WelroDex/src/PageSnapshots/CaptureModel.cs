@@ -272,6 +272,8 @@ namespace PageSnapshots
 
         internal void SetBrowserSize(Size size) { browserSize = size; }
 
+        internal Size GetBrowserSize() { return browserSize; }
+
         internal ClickList GetClickActions() { return clickActions; }
 
         internal void AddSessionsChangedHandler(EventHandler handler) { sessionsChanged += handler; }
@@ -381,6 +383,10 @@ namespace PageSnapshots
                 writer.WriteElementString("VideoDocUrl", VideoUrl(session, url));
                 writer.WriteElementString("VideoSize", session.GetSize().Width + "x" + session.GetSize().Height);
                 writer.WriteElementString("Description", session.GetTitle() ?? "");
+                Rectangle crop = session.GetCropRectangle();
+                writer.WriteElementString("CaptureArea", crop.X + "," + crop.Y + "," + crop.Width + "," + crop.Height);
+                writer.WriteElementString("BrowserSize", job.GetBrowserSize().Width + "x" + job.GetBrowserSize().Height);
+                writer.WriteElementString("ClickLocation", session.GetClickPoint().X + "," + session.GetClickPoint().Y);
                 writer.WriteEndElement();
             }
             return true;

@@ -154,6 +154,11 @@ namespace JalreVio
             ThreadPool.QueueUserWorkItem(state =>
             {
                 Thread.Sleep((int)delayMs);
+                // A control's work waits for its window, so that it can hand the forms it makes to the
+                // control's thread: Mono's forms measure text as they are made, which can't run on two threads at once.
+                Control control = method.Target as Control;
+                while (control != null && !control.IsHandleCreated && !control.IsDisposed)
+                    Thread.Sleep(50);
                 method.DynamicInvoke(args);
             });
         }
