@@ -11,9 +11,15 @@ namespace Diagnostics2
 
         internal static void Write2(string message)
         {
+            Write("WELRODEX", message);
+        }
+
+        /// <summary>A line marked with the part that writes it.</summary>
+        internal static void Write(string part, string message)
+        {
             try
             {
-                File.AppendAllText(logFile, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss.fff", CultureInfo.InvariantCulture) + " <WELRODEX> " + message + Environment.NewLine);
+                File.AppendAllText(logFile, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss.fff", CultureInfo.InvariantCulture) + " <" + part + "> " + message + Environment.NewLine);
             }
             catch (Exception)
             {
