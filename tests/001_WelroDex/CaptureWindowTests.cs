@@ -52,14 +52,16 @@ namespace Tests.WelroDex
             return bar.Controls[0].Controls.OfType<Label>().Single().Text;
         }
 
-        /// <summary>Opens the page in the capture window with the renderer stand-in to cast to, and runs body on it.</summary>
-        static void WithWindow(Action<JalreVioForm, StandInRenderer, string> body)
+        /// <summary>
+        /// Opens the page in the capture window with the renderer stand-in to cast to and account signed in, and runs
+        /// body on it with the server's address and the saved items there were before; then removes the new ones.
+        /// </summary>
+        static void WithWindow(string account, Action<JalreVioForm, StandInRenderer, string, string[]> body)
         {
+            var before = Directory.GetFiles(ToolbarConstants.RootFolderPath);
             using (var server = new LoopbackHttp(Serve))
             using (var renderer = new StandInRenderer())
             {
-                // Each window's discovery keeps pool threads listening, and the window waits on pool threads.
-                System.Threading.ThreadPool.SetMinThreads(64, 64);
                 ServiceBrowser.QueryEndPoint = new IPEndPoint(IPAddress.Loopback, 9);
                 UPnPSmartControlPoint.SearchEndPoint = renderer.SearchEndPoint;
                 using (var form = new JalreVioForm())
@@ -68,7 +70,17 @@ namespace Tests.WelroDex
                     form.OpenPage(server.Url + "page.html");
                     Assert.True(Pump(() => !form.IsSplashVisible));
                     Assert.True(Pump(() => Find<BottomBar>(form).Controls[0].Controls.OfType<ComboBox>().Single().Items.Count == 1));
-                    body(form, renderer, server.Url);
+                    CaptureServer.Account = account;
+                    try
+                    {
+                        body(form, renderer, server.Url, before);
+                    }
+                    finally
+                    {
+                        CaptureServer.Account = null;
+                        foreach (string item in Directory.GetFiles(ToolbarConstants.RootFolderPath).Except(before))
+                            File.Delete(item);
+                    }
                 }
             }
         }
@@ -76,7 +88,7 @@ namespace Tests.WelroDex
         [Fact]
         public void APageOpensWithItsVisibleInnermostVideosBestFirstAndASnapshotIsSaved()
         {
-            WithWindow((form, renderer, url) =>
+            WithWindow(null, (form, renderer, url, before) =>
             {
                 PlayerPanel player = Find<PlayerPanel>(form);
                 Assert.True(player.Visible);
@@ -84,32 +96,22 @@ namespace Tests.WelroDex
                 Assert.Equal(new[] { "big", "inner", "small" }, player.Sessions.Select(s => HtmlHelper.GetElementId(s.GetElement())));
                 Assert.Same(player.Sessions[0], player.CurrentSession);
 
-                var before = Directory.GetFiles(ToolbarConstants.RootFolderPath);
                 Click(Find<BottomBar>(form), "Save");
-                string item = Directory.GetFiles(ToolbarConstants.RootFolderPath).Except(before).Single();
-                try
-                {
-                    var xml = new XmlDocument();
-                    xml.Load(item);
-                    Assert.Equal(("Two clips", url + "page.html", url + "big.mp4", "640x360", "1280x720"),
-                        (xml.SelectSingleNode("//Title").InnerText, xml.SelectSingleNode("//Link").InnerText, xml.SelectSingleNode("//VideoDocUrl").InnerText,
-                         xml.SelectSingleNode("//VideoSize").InnerText, xml.SelectSingleNode("//BrowserSize").InnerText));
-                    Assert.StartsWith("Saved: Two clips", StatusOf(Find<BottomBar>(form)));
-                }
-                finally
-                {
-                    File.Delete(item);
-                }
+                var xml = new XmlDocument();
+                xml.Load(Directory.GetFiles(ToolbarConstants.RootFolderPath).Except(before).Single());
+                Assert.Equal(("Two clips", url + "page.html", url + "big.mp4", "640x360", "1280x720"),
+                    (xml.SelectSingleNode("//Title").InnerText, xml.SelectSingleNode("//Link").InnerText, xml.SelectSingleNode("//VideoDocUrl").InnerText,
+                     xml.SelectSingleNode("//VideoSize").InnerText, xml.SelectSingleNode("//BrowserSize").InnerText));
+                Assert.StartsWith("Saved: Two clips", StatusOf(Find<BottomBar>(form)));
             });
         }
 
         [Fact]
         public void WithoutAnAccountRecordingAndCastingOpenTheLoginDialog()
         {
-            WithWindow((form, renderer, url) =>
+            WithWindow(null, (form, renderer, url, before) =>
             {
                 var titles = new List<string>();
-                var before = Directory.GetFiles(ToolbarConstants.RootFolderPath);
                 using (var timer = new Timer { Interval = 200 })
                 {
                     timer.Tick += (sender, e) =>
@@ -127,60 +129,36 @@ namespace Tests.WelroDex
                 }
                 Assert.Equal(new[] { "Thank you for using DraleDor", "Thank you for using DraleDor" }, titles);
                 Assert.Equal("", renderer.Uri);
-                foreach (string item in Directory.GetFiles(ToolbarConstants.RootFolderPath).Except(before))
-                    File.Delete(item);
             });
         }
 
         [Fact]
         public void WithAnAccountTheVideoIsCastToTheRendererAndRecorded()
         {
-            WithWindow((form, renderer, url) =>
+            WithWindow("user@example.org", (form, renderer, url, before) =>
             {
-                var before = Directory.GetFiles(ToolbarConstants.RootFolderPath);
-                CaptureServer.Account = "user@example.org";
-                try
-                {
-                    BottomBar bar = Find<BottomBar>(form);
-                    Click(bar, "Cast");
-                    Assert.True(Pump(() => renderer.State == "PLAYING"));
-                    Assert.Equal(url + "big.mp4", renderer.Uri);
-                    Assert.True(Pump(() => Find<CropPanel>(form).Visible));
-                    Assert.Equal("Stand-in renderer", Find<CropPanel>(form).GetDeviceName());
+                BottomBar bar = Find<BottomBar>(form);
+                Click(bar, "Cast");
+                Assert.True(Pump(() => renderer.State == "PLAYING"));
+                Assert.Equal(url + "big.mp4", renderer.Uri);
+                Assert.True(Pump(() => Find<CropPanel>(form).Visible));
+                Assert.Equal("Stand-in renderer", Find<CropPanel>(form).GetDeviceName());
 
-                    Click(bar, "Record");
-                    Assert.True(Pump(() => StatusOf(bar).StartsWith("Completed")));
-                    string recording = Directory.GetFiles(ToolbarConstants.RootFolderPath, "*.mp4").Except(before).Single();
-                    Assert.Equal(Clip, File.ReadAllBytes(recording));
-                }
-                finally
-                {
-                    CaptureServer.Account = null;
-                    foreach (string item in Directory.GetFiles(ToolbarConstants.RootFolderPath).Except(before))
-                        File.Delete(item);
-                }
+                Click(bar, "Record");
+                Assert.True(Pump(() => StatusOf(bar).StartsWith("Completed")));
+                string recording = Directory.GetFiles(ToolbarConstants.RootFolderPath, "*.mp4").Except(before).Single();
+                Assert.Equal(Clip, File.ReadAllBytes(recording));
             });
         }
 
         [Fact]
         public void ACastToADeviceThatIsGoneIsReportedAsFailed()
         {
-            WithWindow((form, renderer, url) =>
+            WithWindow("user@example.org", (form, renderer, url, before) =>
             {
-                var before = Directory.GetFiles(ToolbarConstants.RootFolderPath);
                 renderer.Dispose();
-                CaptureServer.Account = "user@example.org";
-                try
-                {
-                    Click(Find<BottomBar>(form), "Cast");
-                    Assert.True(Pump(() => StatusOf(Find<BottomBar>(form)).StartsWith("CastFailed: Two clips → Stand-in renderer")));
-                }
-                finally
-                {
-                    CaptureServer.Account = null;
-                    foreach (string item in Directory.GetFiles(ToolbarConstants.RootFolderPath).Except(before))
-                        File.Delete(item);
-                }
+                Click(Find<BottomBar>(form), "Cast");
+                Assert.True(Pump(() => StatusOf(Find<BottomBar>(form)).StartsWith("CastFailed: Two clips → Stand-in renderer")));
             });
         }
     }

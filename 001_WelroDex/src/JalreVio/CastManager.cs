@@ -44,7 +44,9 @@ namespace JalreVio
             Device = device;
         }
 
-        internal string GetId() { return Device.Name + "@" + Device.BaseURL; }
+        internal string GetId() { return IdOf(Device); }
+
+        internal static string IdOf(WelroDex.CastDevice device) { return device.Name + "@" + device.BaseURL; }
 
         internal string GetName() { return Device.Name; }
 
@@ -188,7 +190,7 @@ namespace JalreVio
                 foreach (WelroDex.CastDevice found in discoverer.GetDevices())
                 {
                     CastDevice2 device;
-                    if (!devices.TryGetValue(new CastDevice2(found).GetId(), out device))
+                    if (!devices.TryGetValue(CastDevice2.IdOf(found), out device))
                     {
                         device = new CastDevice2(found);
                         devices[device.GetId()] = device;

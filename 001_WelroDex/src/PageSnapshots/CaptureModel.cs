@@ -132,7 +132,6 @@ namespace PageSnapshots
 
         private readonly HtmlPage page;
         private readonly string elementId;
-        private readonly CaptureJob job;
         private Point clickPoint;
         private Rectangle cropRectangle;
         private bool disposed;
@@ -141,7 +140,6 @@ namespace PageSnapshots
         {
             page = (HtmlPage)document;
             this.elementId = elementId;
-            this.job = job;
         }
 
         internal bool IsAlive()
