@@ -39,7 +39,7 @@ namespace Tests.WelroDex
 
         static T Find<T>(Control root) where T : Control
         {
-            return root.Controls.OfType<T>().Concat(root.Controls.Cast<Control>().SelectMany(c => c.Controls.Count > 0 ? new[] { Find<T>(c) } : new T[0])).FirstOrDefault(c => c != null);
+            return Tests.SettingsManager.SiteAndSavedItemsTests.Find<T>(root, control => true);
         }
 
         static void Click(Control bar, string text)
