@@ -58,7 +58,7 @@ namespace Tests.WelroDex
         /// </summary>
         static void WithWindow(string account, Action<JalreVioForm, StandInRenderer, string, string[]> body)
         {
-            var before = Directory.GetFiles(ToolbarConstants.RootFolderPath);
+            var before = Directory.GetFiles(Directory.CreateDirectory(ToolbarConstants.RootFolderPath).FullName);
             using (var server = new LoopbackHttp(Serve))
             using (var renderer = new StandInRenderer())
             {
