@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Diagnostics;
@@ -534,7 +535,7 @@ namespace WelsaRio
             // stops out-of-order - so we have to wait until app truly exits...
             if (p != null & hadToStop)
             {
-                bool killed = p.WaitForExit(60000);
+                bool killed = waitForExit(p, 60000);
 
                 Log("Process exited? " + killed);
 
@@ -577,7 +578,7 @@ namespace WelsaRio
                 if (File.Exists(application))
                     application = Path.GetFileNameWithoutExtension(application);
 
-                Process[] processes = Process.GetProcessesByName(application);
+                Process[] processes = Process.GetProcessesByName(application).Concat(Process.GetProcesses().Where(p => p.ProcessName.StartsWith("mono", StringComparison.Ordinal) && Path.GetFileNameWithoutExtension(programPath(p)) == application)).ToArray();
 
                 try
                 {
@@ -585,7 +586,7 @@ namespace WelsaRio
                     {
                         try
                         {
-                            if (process.MainModule.FileName.IndexOf("ValnoTo", StringComparison.Ordinal) != -1)
+                            if (programPath(process).IndexOf("ValnoTo", StringComparison.Ordinal) != -1)
                                 forceClose(process);
                         }
                         catch (Exception ex)
@@ -615,6 +616,41 @@ namespace WelsaRio
             }
         }
 
+        // Under Mono a managed program runs as the runtime's process (named mono, its MainModule the runtime):
+        // its command line names the program.
+        static string programPath(Process p)
+        {
+            if (!p.ProcessName.StartsWith("mono", StringComparison.Ordinal))
+                return p.MainModule.FileName;
+
+            return File.ReadAllText("/proc/" + p.Id + "/cmdline").Split('\0').Skip(1).FirstOrDefault(arg => !arg.StartsWith("-", StringComparison.Ordinal));
+        }
+
+        // Under Mono, WaitForExit returns at once for a process that this one did not start: poll whether its id still exists.
+        static bool waitForExit(Process p, int milliseconds)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+
+            while (!p.WaitForExit(0))
+            {
+                try
+                {
+                    Process.GetProcessById(p.Id).Dispose();
+                }
+                catch (ArgumentException)
+                {
+                    return true;
+                }
+
+                if (watch.ElapsedMilliseconds >= milliseconds)
+                    return false;
+
+                Thread.Sleep(100);
+            }
+
+            return true;
+        }
+
         static void forceClose(Process p)
         {
             for (int x = 0; x < 15; x++)
@@ -629,7 +665,7 @@ namespace WelsaRio
                     if (!p.CloseMainWindow())
                         p.Kill();
 
-                    if (p.WaitForExit(5000))
+                    if (waitForExit(p, 5000))
                         return;
                 }
                 catch (System.ComponentModel.Win32Exception ex)

@@ -29,7 +29,7 @@ namespace Tests.Surfer
         }
 
         /// <summary>Serves an update of data.txt as file:// URLs; returns the URL of the update XML.</summary>
-        string Feed(string minimumVersion = "1.0", string md5 = null)
+        string Feed(string minimumVersion = "1.0", string md5 = null, int restart = 0, int kill = 0)
         {
             string feed = Install.TempDir();
             string source = Path.Combine(feed, "data.txt");
@@ -41,7 +41,7 @@ namespace Tests.Surfer
             File.WriteAllText(xml, "<updateInfo><notify>0</notify><minimumVersion>" + minimumVersion + "</minimumVersion><file>" +
                 "<localPath>" + target + "</localPath><url>" + new Uri(zip) + "</url>" +
                 "<timestamp>2030-01-01 00:00:00Z</timestamp><md5sum>" + (md5 ?? Md5(source)) + "</md5sum>" +
-                "<zipmd5sum>" + Md5(zip) + "</zipmd5sum><restart>0</restart><kill>0</kill></file></updateInfo>");
+                "<zipmd5sum>" + Md5(zip) + "</zipmd5sum><restart>" + restart + "</restart><kill>" + kill + "</kill></file></updateInfo>");
             return new Uri(xml).ToString();
         }
 
@@ -69,6 +69,38 @@ namespace Tests.Surfer
             // The stand-in server's file version is 5.0.0.0.
             Assert.Equal(-2, Install.Run(Surfer, "-prep " + Feed(minimumVersion: "6.0")));
             Assert.Equal("old", File.ReadAllText(target));
+        }
+
+        [Fact]
+        public void UpdateOfTheGivenServerStopsItAppliesAndStartsItAgain()
+        {
+            try
+            {
+                Assert.Equal(0, Install.Run(Path.Combine(Install.Dir, "SettingsManager.exe"), "/start"));
+                int first = Install.ServerPid();
+                Assert.Equal(1, Install.Run(Surfer, "-prep " + Feed(restart: 1)));
+
+                Assert.Equal(0, Install.Run(Surfer, "-update -pid " + first));
+                Assert.Equal("new content", File.ReadAllText(target));
+                Assert.False(Install.IsRunning(first));
+                Assert.NotEqual(first, Install.ServerPid());
+                Assert.True(Install.IsRunning(Install.ServerPid()));
+            }
+            finally
+            {
+                Install.StopServer();
+            }
+        }
+
+        [Fact]
+        public void TheKillFlagClosesARunningSettingsWindow()
+        {
+            using (var window = Install.Start(Path.Combine(Install.Dir, "SettingsManager.exe"), ""))
+            {
+                Assert.Equal(1, Install.Run(Surfer, "-prep " + Feed(kill: 2)));
+                Assert.Equal(0, Install.Run(Surfer, "-update"));
+                Assert.True(window.WaitForExit(10000));
+            }
         }
 
         [Fact]
