@@ -60,6 +60,8 @@ namespace Tests.WelroDex
             Assert.Equal("Forty-second", NumberToWordsConverterEnglish.ConvertToOrdinal(42));
             Assert.Equal("Twentieth", NumberToWordsConverterEnglish.ConvertToOrdinal(20));
             Assert.Equal("Hundredth", NumberToWordsConverterEnglish.ConvertToOrdinal(100));
+            Assert.Equal("Zero", NumberToWordsConverterEnglish.Convert(0));
+            Assert.Equal("Zeroth", NumberToWordsConverterEnglish.ConvertToOrdinal(0));
         }
 
         [Fact]

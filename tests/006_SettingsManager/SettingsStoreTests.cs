@@ -86,7 +86,11 @@ namespace Tests.SettingsManager
 
             Assert.True(Install.WaitFor(() => { lock (changes) return changes.Count > 0; }));
             lock (changes) Assert.DoesNotContain(true, changes);
-            SettingsStore.SetValue(key, "watched", "after");
+            // Another program changes it.
+            string script = Path.Combine(Install.TempDir(), "change.cs");
+            File.WriteAllText(script, "using (var k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@\"" + key + "\")) k.SetValue(\"watched\", \"after\");");
+            using (var other = System.Diagnostics.Process.Start("csharp", script))
+                other.WaitForExit();
             Assert.True(Install.WaitFor(() => { lock (changes) return changes.Contains(true); }));
         }
     }

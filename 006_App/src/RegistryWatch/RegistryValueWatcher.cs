@@ -78,7 +78,7 @@ namespace RegistryWatch
             {
                 // OpenSubKey returns null for a missing key; the first GetValue then throws, which
                 // lands in the outer catch and yields all empty entries.
-                Microsoft.Win32.RegistryKey registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(this.keyPath);
+                using (Microsoft.Win32.RegistryKey registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(this.keyPath))
                 foreach (string valueName in this.valueNames)
                 {
                     string item = string.Empty;
