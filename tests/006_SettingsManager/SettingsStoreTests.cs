@@ -44,6 +44,19 @@ namespace Tests.SettingsManager
         }
 
         [Fact]
+        public void OkOnAnotherTabKeepsTheStoredValuesOfAPageNeverShown()
+        {
+            SettingsStore.SetValue(StringTable.Get(12332), StringTable.Get(60980), 1);
+            using (var form = new DeviceInfoForm())
+            {
+                form.Show();
+                Application.DoEvents();
+                form.AcceptButton.PerformClick();
+            }
+            Assert.Equal(1, SettingsStore.GetValue(StringTable.Get(12332), StringTable.Get(60980), 0));
+        }
+
+        [Fact]
         public void ARecordReadsBackWithItsKeyFileOnly()
         {
             string dir = Install.TempDir();

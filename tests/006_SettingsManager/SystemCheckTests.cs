@@ -35,7 +35,7 @@ namespace Tests.SettingsManager
             }))
             {
                 SettingsStore.SetValue(SettingsKey, "SpeedTest", web.Url);
-                SettingsStore.SetValue(SettingsKey, "Update", web.Url);
+                SettingsStore.SetValue(SettingsKey, "UpdateUrl", web.Url);
                 try
                 {
                     using (var form = new DeviceInfoForm())
@@ -47,7 +47,7 @@ namespace Tests.SettingsManager
                 finally
                 {
                     SettingsStore.DeleteValue(SettingsKey, "SpeedTest");
-                    SettingsStore.DeleteValue(SettingsKey, "Update");
+                    SettingsStore.DeleteValue(SettingsKey, "UpdateUrl");
                 }
             }
         }
@@ -82,16 +82,16 @@ namespace Tests.SettingsManager
         [Fact]
         public void TheBenchmarkShowsTheStoredLevelAndAFailedRunKeepsIt()
         {
-            SettingsStore.SetValue(SettingsKey, StringTable.GetString(31494), 20);
+            SettingsStore.SetValue(SettingsKey, StringTable.GetString(31494), 45);
             try
             {
                 WithPage((page, requests) =>
                 {
                     Label level = Named<Label>(page, 219850);
-                    Assert.Equal("High", level.Text);
+                    Assert.Equal("Standard", level.Text);
                     Named<Button>(page, 219870).PerformClick();
                     Assert.True(Install.WaitFor(() => { Application.DoEvents(); return level.Text == StringTable.GetString(32746); }, 60000));
-                    Assert.Equal(20, SettingsStore.BenchmarkScore);
+                    Assert.Equal(45, SettingsStore.BenchmarkScore);
                 });
             }
             finally

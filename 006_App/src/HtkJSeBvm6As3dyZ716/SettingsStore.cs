@@ -97,9 +97,10 @@ namespace HtkJSeBvm6As3dyZ716
             return level == Options2.MetadataContainer.Unknown ? 0 : levelSeconds[Options2.MetadataContainer.Top - level];
         }
 
+        /// <summary>The level's own name: each level value has a second name (Standard = Kbps850, ...).</summary>
         internal static string GetLevelText(Options2.MetadataContainer level)
         {
-            return level.ToString();
+            return new[] { "Unknown", "Basic", "Standard", "High", "Top" }[(int)level];
         }
 
         /// <summary>Where the product's programs and sample media are installed (value ProgramFolder), Program Files by default.</summary>

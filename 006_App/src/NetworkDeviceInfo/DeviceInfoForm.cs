@@ -82,7 +82,7 @@ namespace NetworkDeviceInfo
 
             var systemCheck = new SpeedTestApp.SpeedTestForm();
             systemCheck.ServerName = "ValnoTo Server";
-            systemCheck.UpdateUrl = WebRequests.WebRequestHelper.ServiceUrl("Update");
+            systemCheck.UpdateUrl = WebRequests.WebRequestHelper.ServiceUrl("UpdateUrl");
             systemCheck.UpdateChannel = "ValnoToServer.exe";
             systemCheck.DownloadBaseUrl = WebRequests.WebRequestHelper.ServiceUrl("SpeedTest");
             AddPage("System check", systemCheck, () => { });
@@ -101,14 +101,17 @@ namespace NetworkDeviceInfo
             Load += (sender, e) => { gm1DuvokIKH = this; CheckServiceAvailability(); serviceTimer.Start(); };
         }
 
-        /// <summary>Adds a settings page; save runs on OK and Apply, changed enables Apply.</summary>
+        /// <summary>
+        /// Adds a settings page; save runs on OK and Apply once the page has been shown (a page reads its stored
+        /// values when it loads), changed enables Apply.
+        /// </summary>
         internal void AddPage(string title, Control page, Action save)
         {
             page.Dock = DockStyle.Fill;
             var tab = new TabPage(title);
             tab.Controls.Add(page);
             Pages.TabPages.Add(tab);
-            saves.Add(save);
+            saves.Add(() => { if (page.Created) save(); });
         }
 
         /// <summary>Marks the pages changed, so that Apply has something to save.</summary>
