@@ -536,6 +536,10 @@ internal class BrowserCastControl : UserControl
             // are still to be visited.
             for (int i = frames.Count - 1; i >= 0; i--)
             {
+                if (i >= frames.Count)
+                {
+                    continue;
+                }
                 IHTMLElement inner = HtmlHelper.GetElementById(frames[i].Document as IHTMLDocument3, frames[i].GetElementId());
                 for (int j = frames.Count - 1; j >= 0; j--)
                 {
