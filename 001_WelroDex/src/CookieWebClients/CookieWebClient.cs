@@ -186,11 +186,17 @@ namespace CookieWebClients
             var request = CreateRequestInternal(uri, method, headers, contentType, postData, requestCachePolicy, proxy);
             var response = request.GetResponse() as HttpWebResponse;
 
-            // Only 301, 302 and 307 are followed; other 3xx codes come back to the caller. There
-            // is no hop limit.
+            // Only 301, 302 and 307 are followed; other 3xx codes come back to the caller. Hops
+            // are limited by the request's MaximumAutomaticRedirections.
+            var redirectCount = 0;
             while (response.StatusCode == HttpStatusCode.Found || response.StatusCode == HttpStatusCode.MovedPermanently || response.StatusCode == HttpStatusCode.TemporaryRedirect)
             {
                 response.Close();
+
+                if (++redirectCount > request.MaximumAutomaticRedirections)
+                {
+                    throw new WebException("Too many automatic redirections were attempted.", WebExceptionStatus.ProtocolError);
+                }
 
                 // Cookies are read after Close, from the already parsed response; expired ones are
                 // skipped.
@@ -377,7 +383,7 @@ namespace CookieWebClients
             {
                 Uri uri = null;
 
-                if (Uri.TryCreate(cookieName, UriKind.RelativeOrAbsolute, out uri))
+                if (Uri.TryCreate(cookieName, UriKind.Absolute, out uri))
                 {
                     uris.Add(uri);
                 }
