@@ -409,11 +409,10 @@ namespace WelroDex
 
                     try
                     {
+                        // The position and index are advanced only once the device confirms the
+                        // seek, so a failed request keeps the old segment as current.
+                        skipSeekPending = true;
                         Seek(skipSeekUpdateTarget);
-                        // The position and index are advanced only after Seek returns without
-                        // throwing, so a failed request keeps the old segment as current.
-                        skipStartTime = skipSeekUpdateTarget;
-                        skipEntitlementIndex = skipSeekUpdateIndex;
                     }
                     catch { }
                 }
@@ -432,13 +431,29 @@ namespace WelroDex
             try
             {
                 WriteLine(Localization.StringTable.Get(57178) + seconds);
+                bool advance = skipSeekPending;
+                int advanceIndex = skipSeekUpdateIndex;
+                skipSeekPending = false;
                 avTransport.Seek((uint)0, CpAVTransport.Enum_A_ARG_TYPE_SeekMode.ABS_TIME, TimeSpan.FromSeconds(seconds).ToString(Localization.StringTable.Get(57194), CultureInfo.InvariantCulture), null, delegate(CpAVTransport s, uint a, CpAVTransport.Enum_A_ARG_TYPE_SeekMode b, string c, UPnPInvokeException e, object f)
                 {
                     // The reply arrives on the UPnP stack's thread; handing off to the pool keeps
                     // setupTimer's lock and the remote position query off that thread.
                     ThreadPool.QueueUserWorkItem(delegate(object x)
                     {
+                        if (e != null)
+                        {
+                            WriteLine(Localization.StringTable.Get(57218) + e);
+                            return;
+                        }
                         WriteLine(Localization.StringTable.Get(57178) + seconds + Localization.StringTable.Get(103552));
+                        if (advance)
+                        {
+                            lock (thisLock)
+                            {
+                                skipStartTime = seconds;
+                                skipEntitlementIndex = advanceIndex;
+                            }
+                        }
                         SeekedHandler h = OnSeeked;
                         if (h != null)
                             h(seconds);
@@ -560,6 +575,11 @@ namespace WelroDex
         /// index of the segment at that position
         /// </summary>
         int skipSeekUpdateIndex;
+
+        /// <summary>
+        /// set when the next seek is the timer's skip, whose target becomes current once confirmed
+        /// </summary>
+        bool skipSeekPending;
 
         bool subscribed;
 
