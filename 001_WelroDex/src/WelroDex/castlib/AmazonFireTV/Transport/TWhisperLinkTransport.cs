@@ -231,7 +231,7 @@ namespace WelroDex.castlib.AmazonFireTV.Transport
                     case 1:
                         if (ch == ':')
                         {
-                            key = header.Substring(lineBegin, i);
+                            key = header.Substring(lineBegin, i - lineBegin);
                             parseState = 2;
                             lineBegin = -1;
                         }
@@ -251,7 +251,7 @@ namespace WelroDex.castlib.AmazonFireTV.Transport
                     case 3:
                         if (ch == '\r')
                         {
-                            string value = header.Substring(lineBegin, i);
+                            string value = header.Substring(lineBegin, i - lineBegin);
                             map.Add(key, value);
                             parseState = 4;
                         }
@@ -378,6 +378,7 @@ namespace WelroDex.castlib.AmazonFireTV.Transport
                     return 400;
                 }
                 int responseEnd = -1;
+                int retVal = 400;
                 // The code runs to the next space, CR or LF. For "HTTP/1.0 200 OK", responseEnd is
                 // 12, so Substring(9, 4) is "200 ". int.Parse accepts the trailing whitespace and
                 // gives 200.
@@ -387,7 +388,6 @@ namespace WelroDex.castlib.AmazonFireTV.Transport
                     if ((ch == ' ') || (ch == '\r') || (ch == '\n'))
                     {
                         responseEnd = i;
-                        int retVal;
                         try
                         {
                             retVal = int.Parse(responseStatus.Substring(responseBegin + 1, responseEnd - responseBegin));
@@ -400,17 +400,21 @@ namespace WelroDex.castlib.AmazonFireTV.Transport
                         {
                             return 400;
                         }
-                        return retVal;
+                        break;
                     }
                 }
-                // Reached only when no delimiter follows the code.
+                // The headers start after the first CR LF that follows the status code.
                 int headerBegin = responseStatus.IndexOf("\r\n", responseBegin);
                 if (headerBegin == -1)
                 {
+                    if (responseEnd != -1)
+                    {
+                        return retVal;
+                    }
                     throw new Exception("Invalid HTTP Response");
                 }
                 parseHeader(responseHeaders, headerBegin + 2, responseStatus);
-                return 400;
+                return retVal;
 
             }
             return 400;
