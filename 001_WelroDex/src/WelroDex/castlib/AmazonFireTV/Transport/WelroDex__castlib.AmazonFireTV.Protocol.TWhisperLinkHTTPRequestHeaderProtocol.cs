@@ -308,10 +308,11 @@ namespace WelroDex.castlib.AmazonFireTV.Transport
 		public override string ReadString()
 		{
 			StringBuilder stringBuilder = new StringBuilder(200);
-			// Reading the request line first advances the transport past it. Only the header block
-			// text is returned.
+			// Reading the request line first advances the transport past it. The request line and
+			// the header block text are returned together.
 			stringBuilder.Append(ReadRequestLine());
-			return ReadHeaders().ToString();
+			stringBuilder.Append(ReadHeaders());
+			return stringBuilder.ToString();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
