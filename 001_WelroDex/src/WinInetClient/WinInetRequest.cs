@@ -329,10 +329,10 @@ namespace WinInetClient
                     dwOpenRequestFlags |= 0x800000;
                 }
 
-                if (GetFollowRedirects())
+                if (!GetFollowRedirects())
                 {
-                    // Redirects are controlled by flag 0x800.
-                    dwOpenRequestFlags |= 0x800;
+                    // When redirects are disabled, flag 0x200000 is set.
+                    dwOpenRequestFlags |= 0x200000;
                 }
 
                 if (!GetUseCache())
@@ -343,8 +343,8 @@ namespace WinInetClient
 
                 if (!GetUseCookies())
                 {
-                    // When cookie handling is disabled, flag 0x4000000 is set.
-                    dwOpenRequestFlags |= 0x4000000;
+                    // When cookie handling is disabled, flag 0x80000 is set.
+                    dwOpenRequestFlags |= 0x80000;
                 }
 
                 string[] rgpszAcceptTypes = null;
@@ -413,7 +413,7 @@ namespace WinInetClient
                     }
 
                     // The referrer value is appended last with no line terminator after it.
-                    requestHeaders += @"Verb: " + referrer;
+                    requestHeaders += @"Referer: " + referrer;
 
                     // Option 65 is set only for user agents that contain Safari or Chrome.
                     if (_userAgent != null && (_userAgent.IndexOf(@"Safari") != -1 ||
@@ -573,10 +573,10 @@ namespace WinInetClient
                 IntPtr lpvStatusInformation, uint dwStatusInformationLength)
             {
                 // Status 110 is handled by saving the status text as a Unicode string; the length
-                // passed is the byte count, so the characters read may run past the data.
+                // passed is the byte count, so it is halved to give the character count.
                 if (dwInternetStatus == 110)
                 {
-                    string szCookieName = Marshal.PtrToStringUni(lpvStatusInformation, (int)dwStatusInformationLength);
+                    string szCookieName = Marshal.PtrToStringUni(lpvStatusInformation, (int)dwStatusInformationLength / 2);
                     lock (_cookies)
                     {
                         _cookies.Add(szCookieName);
