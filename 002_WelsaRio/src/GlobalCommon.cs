@@ -234,7 +234,7 @@ namespace WelsaRio
                 if (ieVersion == null)
                 {
                     var v = IEVersionFull;
-                    ieVersion = new Version(v.Major, v.Minor);
+                    ieVersion = v == null ? new Version() : new Version(v.Major, v.Minor);
                 }
 
                 return ieVersion;
