@@ -67,7 +67,7 @@ namespace WelsaRio
                                     }
                                 }
                                 
-                                destinationPath = Path.Combine(environmentVariable, parts[2]);
+                                destinationPath = Path.Combine(environmentVariable, parts[2].TrimStart('\\', '/'));
                             }
                         }
 
