@@ -199,6 +199,10 @@ namespace AddressRanges
             if (blockStart + (blockSize - 1) <= end)
             {
                 AddMaskedAddress(blockStart, mask);
+                if (blockStart + (blockSize - 1) == end)
+                {
+                    return;
+                }
                 start = blockStart + blockSize;
             }
 
