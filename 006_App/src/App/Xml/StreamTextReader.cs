@@ -37,8 +37,20 @@ namespace App.Xml {
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IsValidXmlCodePoint(int c) {
-            // Read, Peek and every method built on them filter with this second rule set.
+            // Read, Peek and every method built on them filter with this second rule set, letting
+            // surrogate pairs through.
             return IsValidXmlChar(ResourceStrings.StringTable.nRkDADf4pGH(26660), c);
+        }
+
+        private bool lowSurrogateNext;
+
+        private static bool IsLowSurrogateUnit(int c) {
+            return c >= 56320 && c <= 57343;
+        }
+
+        private bool IsPairedSurrogate(int c) {
+            if(c >= 55296 && c <= 56319) return IsLowSurrogateUnit(base.Peek());
+            return lowSurrogateNext && IsLowSurrogateUnit(c);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -46,8 +58,9 @@ namespace App.Xml {
             int result;
             // Invalid characters are consumed and dropped. -1 is passed through as end of stream.
             do result = base.Read();
-            while(result != -1 && !IsValidXmlCodePoint(result));
+            while(result != -1 && !IsValidXmlCodePoint(result) && !IsPairedSurrogate(result));
 
+            lowSurrogateNext = result >= 55296 && result <= 56319;
             return result;
         }
 
@@ -60,7 +73,7 @@ namespace App.Xml {
                 // what follows. Peek can therefore advance the stream. When base.Peek gives -1,
                 // base.Read also gives -1 and the loop ends.
                 next = base.Peek();
-                if(IsValidXmlCodePoint(next)) return next;
+                if(IsValidXmlCodePoint(next) || next >= 55296 && next <= 56319 || lowSurrogateNext && IsLowSurrogateUnit(next)) return next;
                 if((next = base.Read()) == -1) return next;
             }
         }
