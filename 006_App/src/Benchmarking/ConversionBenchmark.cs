@@ -84,7 +84,7 @@ namespace Benchmarking
       process.Start();
       process.WaitForExit();
       stopwatch.Stop();
-      DeleteDirectory( new DirectoryInfo( workRoot ) );
+      DeleteDirectory( new DirectoryInfo( workRoot + workName ) );
       if ( process.ExitCode != 0 )
       {
         return -1d;
