@@ -249,10 +249,9 @@ namespace FileExplorer
 					{
 						text2 += StringTable.GetString(20064);
 					}
-					// The up-entry is shown everywhere except at the root itself; the root is
-					// normalised with a trailing separator so it matches DirectoryInfo.FullName in
-					// either form.
-					if (!string.Equals(directoryInfo.FullName, text2, StringComparison.OrdinalIgnoreCase))
+					// The up-entry is shown everywhere except at the root itself; both paths are
+					// normalised with a trailing separator so they match in either form.
+					if (!string.Equals(directoryInfo.FullName.EndsWith(StringTable.GetString(20064)) ? directoryInfo.FullName : directoryInfo.FullName + StringTable.GetString(20064), text2, StringComparison.OrdinalIgnoreCase))
 					{
 						ListViewItem listViewItem = this.listView.Items.Add(StringTable.GetString(52234), 4);
 						listViewItem.Tag = directoryInfo.FullName + (directoryInfo.FullName.EndsWith(StringTable.GetString(20064)) ? StringTable.GetString(52242) : StringTable.GetString(52252));
@@ -267,7 +266,7 @@ namespace FileExplorer
 					for (int i = 0; i < directories.Length; i++)
 					{
 						string text3 = directories[i];
-						if (!this.deletedDirectories.Contains(text3))
+						if (!this.deletedDirectories.Contains(Path.GetFullPath(text3)))
 						{
 							DirectoryInfo directoryInfo2 = new DirectoryInfo(text3);
 							ListViewItem listViewItem2 = new ListViewItem(directoryInfo2.Name)
@@ -288,7 +287,7 @@ namespace FileExplorer
 					string[] array = files;
 					foreach (string text4 in array)
 					{
-						if (!this.deletedFiles.Contains(text4))
+						if (!this.deletedFiles.Contains(Path.GetFullPath(text4)))
 						{
 							try
 							{
