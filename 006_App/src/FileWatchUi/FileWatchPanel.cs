@@ -479,6 +479,7 @@ namespace FileWatchUi {
         /// </summary>
         private Boolean CanAddFolder(String path) {
             path = Path.GetFullPath(path);
+            List<ListViewItem> replaced = new List<ListViewItem>();
             foreach (ListViewItem item in folderListView.Items) {
                 if (item.Tag != null) {
                     continue;
@@ -500,8 +501,8 @@ namespace FileWatchUi {
                         return false;
                     }
 
-                    folderListView.Items.Remove(item);
-                    return true;
+                    replaced.Add(item);
+                    continue;
                 }
 
                 if (IsSubfolderOf(path, existing)) {
@@ -509,6 +510,10 @@ namespace FileWatchUi {
                         StringTable.Get(265762), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     return false;
                 }
+            }
+
+            foreach (ListViewItem item in replaced) {
+                folderListView.Items.Remove(item);
             }
 
             return true;
