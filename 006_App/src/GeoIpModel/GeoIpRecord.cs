@@ -259,10 +259,9 @@ namespace GeoIpModel
                 // Fetches the pages registered under the "Geo" key. Each index is paired with one
                 // response format below.
                 FetchResult[] geoResults = WebRequestHelper.FetchPagesDelayedAlt(geoString, 0, false);
-                // The loop stops at the first non-null record. FromXml and FromXmlDocument never
-                // return null, so in practice only index 0 is parsed whenever at least one result
-                // exists.
-                for (int i = 0; i < geoResults.Length && retval == null; i++)
+                // The loop stops at the first record that has coordinates. A later result replaces
+                // the earlier one only when it has coordinates itself.
+                for (int i = 0; i < geoResults.Length && (retval == null || !retval.HasCoordinates()); i++)
                 {
                     if (i == 0)
                     {
@@ -273,7 +272,11 @@ namespace GeoIpModel
                     {
                         // Result 1 is read as a "Response" element whose values are held in
                         // attributes.
-                        retval = FromXmlDocument(geoResults[i].Location);
+                        GeoIpRecord alt = FromXmlDocument(geoResults[i].Location);
+                        if (retval == null || alt.HasCoordinates())
+                        {
+                            retval = alt;
+                        }
                     }
                 }
             }
