@@ -107,6 +107,7 @@ namespace ListReorder
 
         private void ItemsListView_DragDrop(object sender, System.Windows.Forms.DragEventArgs e)
         {
+            scrollTimer.Enabled = false;
             if (itemsListView.SelectedItems.Count == 0)
             {
                 return;
