@@ -96,8 +96,11 @@ namespace RegistryWatch
 
                             case Microsoft.Win32.RegistryValueKind.String:
                             case Microsoft.Win32.RegistryValueKind.ExpandString:
-                            case Microsoft.Win32.RegistryValueKind.MultiString:
                                 item = value.ToString();
+                                break;
+
+                            case Microsoft.Win32.RegistryValueKind.MultiString:
+                                item = string.Join("\0", (string[])value);
                                 break;
 
                             case Microsoft.Win32.RegistryValueKind.Unknown:
