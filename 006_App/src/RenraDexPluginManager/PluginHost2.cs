@@ -635,6 +635,7 @@ namespace RenraDexPluginManager
             catch (Exception ex)
             {
                 Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.nRkDADf4pGH(104180) + packagePath + ResourceStrings.StringTable.nRkDADf4pGH(3240) + ex);
+                throw;
             }
         }
 
