@@ -123,10 +123,10 @@ namespace SessionAuth
                             {
                                 SessionManager.Token = xmlNode.InnerText.Trim();
                             }
-                            // Success needs both an error-message node and a token to be
-                            // non-empty; if either is missing the result becomes Failed, though
+                            // Success needs an empty error message and a non-empty token; if
+                            // either does not hold the result becomes Failed, though
                             // any values read stay set.
-                            if (string.IsNullOrEmpty(SessionManager.ErrorMessage) || string.IsNullOrEmpty(SessionManager.Token))
+                            if (!string.IsNullOrEmpty(SessionManager.ErrorMessage) || string.IsNullOrEmpty(SessionManager.Token))
                             {
                                 result = SessionManager.LoginResult.Failed;
                             }
