@@ -128,7 +128,7 @@ namespace Text.Parsing
             return System.String.Format(
                 System.Globalization.CultureInfo.InvariantCulture,
                 ResourceStrings.StringTable.Get(76528),
-                e.Hours, e.Minutes,
+                e.Days * 24 + e.Hours, e.Minutes,
                 e.Seconds + e.Milliseconds / 1000.0);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
