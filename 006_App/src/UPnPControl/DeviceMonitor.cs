@@ -107,6 +107,11 @@ namespace UPnPControl
 				this.services.Clear();
 				// Clearing the control point lets a later Start build a fresh one. IsRunning
 				// reports false from this point.
+				if (this.controlPoint != null)
+				{
+					this.controlPoint.OnAddedService -= new UPnPSmartControlPoint.ServiceHandler(this.OnServiceAdded);
+					this.controlPoint.OnRemovedService -= new UPnPSmartControlPoint.ServiceHandler(this.OnServiceRemoved);
+				}
 				this.controlPoint = null;
 			}
 		}
