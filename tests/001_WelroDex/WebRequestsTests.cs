@@ -15,7 +15,7 @@ namespace Tests.WelroDex
     public class WebRequestsTests
     {
         /// <summary>Answers with the request's method, path and body, and under /cookie its cookie header;
-        /// /cookie/set sets one, /cookie/redirect sends the client on to /cookie/target, /gzip answers 5000 letters compressed.</summary>
+        /// /cookie/set sets one, /cookie/redirect sends the client on to /cookie/target, /loop back to itself, /gzip answers 5000 letters compressed.</summary>
         static void Serve(HttpListenerContext context)
         {
             var request = context.Request;
@@ -32,6 +32,10 @@ namespace Tests.WelroDex
                     response.StatusCode = 302;
                     // The client reads the target from the header the string table names.
                     response.AppendHeader(StringTable.Get(3404), "/cookie/target");
+                    break;
+                case "/loop":
+                    response.StatusCode = 302;
+                    response.AppendHeader(StringTable.Get(3404), "/loop");
                     break;
                 case "/gzip":
                     var packed = new MemoryStream();
@@ -89,6 +93,10 @@ namespace Tests.WelroDex
                 var moved = Get(server.Url + "cookie/redirect");
                 Assert.Equal(StringTable.Get(3424) + " /cookie/target  [session=42]", moved.Location);
                 Assert.Equal(new[] { server.Url + "cookie/target" }, moved.Uris.Cast<string>());
+
+                var looped = System.Threading.Tasks.Task.Run(() => Get(server.Url + "loop"));
+                Assert.True(looped.Wait(30000));
+                Assert.IsAssignableFrom<WebException>(looped.Result.Error);
             }
         }
 

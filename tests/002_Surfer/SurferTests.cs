@@ -29,7 +29,7 @@ namespace Tests.Surfer
         }
 
         /// <summary>Serves an update of data.txt as file:// URLs; returns the URL of the update XML.</summary>
-        string Feed(string minimumVersion = "1.0", string md5 = null, int restart = 0, int kill = 0)
+        string Feed(string minimumVersion = "1.0", string md5 = null, int restart = 0, int kill = 0, string localPath = null)
         {
             string feed = Install.TempDir();
             string source = Path.Combine(feed, "data.txt");
@@ -39,7 +39,7 @@ namespace Tests.Surfer
                 archive.CreateEntryFromFile(source, "data.txt");
             string xml = Path.Combine(feed, "update.xml");
             File.WriteAllText(xml, "<updateInfo><notify>0</notify><minimumVersion>" + minimumVersion + "</minimumVersion><file>" +
-                "<localPath>" + target + "</localPath><url>" + new Uri(zip) + "</url>" +
+                "<localPath>" + (localPath ?? target) + "</localPath><url>" + new Uri(zip) + "</url>" +
                 "<timestamp>2030-01-01 00:00:00Z</timestamp><md5sum>" + (md5 ?? Md5(source)) + "</md5sum>" +
                 "<zipmd5sum>" + Md5(zip) + "</zipmd5sum><restart>" + restart + "</restart><kill>" + kill + "</kill></file></updateInfo>");
             return new Uri(xml).ToString();
@@ -59,6 +59,22 @@ namespace Tests.Surfer
 
             // The file now carries the update's time stamp: nothing more to do.
             Assert.Equal(0, Install.Run(Surfer, "-prep " + url));
+        }
+
+        [Fact]
+        public void APathUnderTheInstallFolderVariableIsWrittenThere()
+        {
+            string installed = Path.Combine(Install.Dir, "surfer-test.txt");
+            try
+            {
+                Assert.Equal(1, Install.Run(Surfer, "-prep " + Feed(localPath: "%VALNOTO%/surfer-test.txt")));
+                Assert.Equal(0, Install.Run(Surfer, "-update"));
+                Assert.Equal("new content", File.ReadAllText(installed));
+            }
+            finally
+            {
+                File.Delete(installed);
+            }
         }
 
         [Fact]

@@ -37,6 +37,9 @@ namespace Tests.SettingsManager
             Assert.False(table.ContainsAddress("10.0.0.10"));
             Assert.True(table.ContainsAddress("172.16.0.1"));
             Assert.False(table.ContainsAddress("172.16.0.2"));
+            table.AddRange("255.255.255.1", "255.255.255.255");
+            Assert.True(table.ContainsAddress("255.255.255.255"));
+            Assert.False(table.ContainsAddress("255.255.255.0"));
             table.ResetEntries();
             Assert.False(table.ContainsAddress("192.168.7.20"));
         }
@@ -109,10 +112,10 @@ namespace Tests.SettingsManager
             string plist = Path.Combine(Install.TempDir(), "library.xml");
             File.WriteAllText(plist, "<" + tag(26284) + "><" + tag(26312) + "><" + tag(26324) + ">" + tag(26142) + "</" + tag(26324) + "><" + tag(26312) + "><"
                 + tag(26324) + ">a</" + tag(26324) + "><" + tag(26312) + "><" + tag(26324) + ">" + tag(20022) + "</" + tag(26324) + "><" + tag(26364)
-                + ">file://localhost/tmp/Music/</" + tag(26364) + "></" + tag(26312) + "></" + tag(26312) + "></" + tag(26312) + "></" + tag(26284) + ">");
+                + ">file://localhost/tmp/Music \U0001F3B5/</" + tag(26364) + "></" + tag(26312) + "></" + tag(26312) + "></" + tag(26312) + "></" + tag(26284) + ">");
             List<object> document = ITunesLibrary.ITunesLibraryLocator.LoadPlistDocument(plist, tag(26142));
             var folders = (App.Properties.PlistDictionary)((App.Properties.PlistDictionary)document[0])[tag(26142)];
-            Assert.Equal("file://localhost/tmp/Music/", ((App.Properties.PlistDictionary)folders["a"])[tag(20022)]);
+            Assert.Equal("file://localhost/tmp/Music \U0001F3B5/", ((App.Properties.PlistDictionary)folders["a"])[tag(20022)]);
             Assert.False(ITunesLibrary.ITunesLibraryLocator.IsItunesInstalled());
         }
     }

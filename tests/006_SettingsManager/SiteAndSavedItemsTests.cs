@@ -111,8 +111,8 @@ namespace Tests.SettingsManager
                     form.Show();
                     var browser = Page<FileBrowserControl>(form);
                     var list = Find<ListView>(browser, view => true);
-                    // The up-entry shows at the root too: the root test rests on a hidden separator text.
-                    Func<string[]> titles = () => list.Items.Cast<ListViewItem>().Select(item => item.Text).Where(text => text != StringTable.GetString(52234)).OrderBy(text => text).ToArray();
+                    // No up-entry at the root.
+                    Func<string[]> titles = () => list.Items.Cast<ListViewItem>().Select(item => item.Text).OrderBy(text => text).ToArray();
                     Assert.Equal(new[] { "First clip", "Second clip" }, titles());
 
                     foreach (ListViewItem item in list.Items)
