@@ -4,7 +4,7 @@ namespace Localization
 {
     /// <summary>
     /// The obfuscator's string table. Its texts are hidden and not in the tree, so every id gives the
-    /// placeholder "s" + id (shared/PLAN.md §3).
+    /// placeholder "s" + id.
     /// </summary>
     internal static class StringTable
     {

@@ -1,8 +1,8 @@
 namespace Caching
 {
     /// <summary>
-    /// The names of a renderer profile's settings. Their texts are hidden like the other tables'
-    /// (shared/PLAN.md §3); each constant holds its own name.
+    /// The names of a renderer profile's settings. Their texts are hidden like the other tables.
+    /// Each constant holds its own name.
     /// </summary>
     internal static class StringTable
     {
