@@ -9,6 +9,4 @@ internal static class ComHelper
     }
 
     internal static bool IsComAvailable() { return IsAvailable(); }
-
-    internal static bool mUm4Qa7vS2() { return IsAvailable(); }
 }

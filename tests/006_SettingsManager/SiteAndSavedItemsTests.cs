@@ -63,8 +63,8 @@ namespace Tests.SettingsManager
         [Fact]
         public void WithoutAChoiceTheSiteFollowsTheCountryAndAChoiceIsKept()
         {
-            SettingsStore.DeleteValue(SettingsKey, StringTable.nRkDADf4pGH(46286));
-            using (var geo = WebHelpersTests.GeoService(StringTable.nRkDADf4pGH(46334)))
+            SettingsStore.DeleteValue(SettingsKey, StringTable.Get(46286));
+            using (var geo = WebHelpersTests.GeoService(StringTable.Get(46334)))
             {
                 try
                 {
@@ -91,7 +91,7 @@ namespace Tests.SettingsManager
             // As after a restart: the stored choice is read back.
             AmazonDomainConfig.SetInstance(new AmazonDomainConfig());
             Assert.Equal(AmazonDomain.UK, AmazonDomainConfig.GetInstance().GetDomain());
-            Assert.Equal(string.Format(StringTable.nRkDADf4pGH(46350), "www.amazon.co.uk"), AmazonDomainConfig.GetInstance().GetDisplayName());
+            Assert.Equal(string.Format(StringTable.Get(46350), "www.amazon.co.uk"), AmazonDomainConfig.GetInstance().GetDisplayName());
         }
 
         [Fact]

@@ -37,13 +37,13 @@ namespace AddressRanges
             if (defaultTable == null)
             {
                 table = new AddressRangeTable();
-                table.InsertAddress(ResourceStrings.StringTable.nRkDADf4pGH(25298));
-                table.InsertAddress(ResourceStrings.StringTable.nRkDADf4pGH(16754));
+                table.InsertAddress(ResourceStrings.StringTable.Get(25298));
+                table.InsertAddress(ResourceStrings.StringTable.Get(16754));
 
-                table.AddRange(ResourceStrings.StringTable.nRkDADf4pGH(25316), ResourceStrings.StringTable.nRkDADf4pGH(25336));
-                table.AddRange(ResourceStrings.StringTable.nRkDADf4pGH(25368), ResourceStrings.StringTable.nRkDADf4pGH(25394));
-                table.AddRange(ResourceStrings.StringTable.nRkDADf4pGH(25428), ResourceStrings.StringTable.nRkDADf4pGH(25452));
-                table.AddRange(ResourceStrings.StringTable.nRkDADf4pGH(25484), ResourceStrings.StringTable.nRkDADf4pGH(25510));
+                table.AddRange(ResourceStrings.StringTable.Get(25316), ResourceStrings.StringTable.Get(25336));
+                table.AddRange(ResourceStrings.StringTable.Get(25368), ResourceStrings.StringTable.Get(25394));
+                table.AddRange(ResourceStrings.StringTable.Get(25428), ResourceStrings.StringTable.Get(25452));
+                table.AddRange(ResourceStrings.StringTable.Get(25484), ResourceStrings.StringTable.Get(25510));
 
                 defaultTable = table;
             }

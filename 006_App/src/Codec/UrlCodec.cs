@@ -148,7 +148,7 @@ namespace Codec
                 for (int j = 0; j < items.Length; j++)
                 {
                     string item = items[j];
-                    builder.AppendFormat(ResourceStrings.StringTable.nRkDADf4pGH(20002), key, PercentEncode(item));
+                    builder.AppendFormat(ResourceStrings.StringTable.Get(20002), key, PercentEncode(item));
                 }
             }
 

@@ -22,7 +22,7 @@ namespace DomainSettings
 		public AmazonDomainConfig()
 		{
 			SetReloadRequired(true);
-			_registryWatcher = new RegistryWatch.RegistryValueWatcher(StringTable.nRkDADf4pGH(12332), new System.Collections.Generic.List<string> { StringTable.nRkDADf4pGH(46286) }, 1000);
+			_registryWatcher = new RegistryWatch.RegistryValueWatcher(StringTable.Get(12332), new System.Collections.Generic.List<string> { StringTable.Get(46286) }, 1000);
 			_registryWatcher.ValueChanged += changed => { if (changed) SetReloadRequired(true); };
 		}
 
@@ -46,7 +46,7 @@ namespace DomainSettings
 			// domain is returned unchanged.
 			if (_reloadRequired)
 			{
-				string text = SettingsStore.Si2wST3BSB().StringItem(StringTable.nRkDADf4pGH(46286), string.Empty);
+				string text = SettingsStore.GetInstance().StringItem(StringTable.Get(46286), string.Empty);
 				// No saved choice yet, so fall back to the location-based guess, converted to the
 				// same integer text the store holds.
 				if (string.IsNullOrEmpty(text))
@@ -75,8 +75,8 @@ namespace DomainSettings
 				return;
 			}
 			_domain = e;
-			string settingsName = StringTable.nRkDADf4pGH(12332);
-			string xyzKey = StringTable.nRkDADf4pGH(46286);
+			string settingsName = StringTable.Get(12332);
+			string xyzKey = StringTable.Get(46286);
 			// Stored as the enum's integer value in text, matching what GetDomain parses.
 			int num3 = (int)_domain;
 			SettingsStore.quHwK5LFJk(settingsName, xyzKey, num3.ToString());
@@ -93,15 +93,15 @@ namespace DomainSettings
 				// A null country code also falls to US.
 				if ((text = geoIpRecord.CountryCode) != null)
 				{
-					if (text == StringTable.nRkDADf4pGH(46318) || text == StringTable.nRkDADf4pGH(46326))
+					if (text == StringTable.Get(46318) || text == StringTable.Get(46326))
 					{
 						amazonDomain = WelsaRio.AmazonDomain.UK;
 					}
-					else if (text == StringTable.nRkDADf4pGH(46334))
+					else if (text == StringTable.Get(46334))
 					{
 						amazonDomain = WelsaRio.AmazonDomain.Germany;
 					}
-					else if (text == StringTable.nRkDADf4pGH(46342))
+					else if (text == StringTable.Get(46342))
 					{
 						amazonDomain = WelsaRio.AmazonDomain.Austria;
 					}
@@ -127,7 +127,7 @@ namespace DomainSettings
 			// Rebuilt when empty or when a reload is pending; otherwise the cached text is reused.
 			if (_reloadRequired || string.IsNullOrEmpty(_displayName))
 			{
-				_displayName = string.Format(StringTable.nRkDADf4pGH(46350), EnumExtensions.EnumAttributeExtensions.GetStringValue(GetDomain()));
+				_displayName = string.Format(StringTable.Get(46350), EnumExtensions.EnumAttributeExtensions.GetStringValue(GetDomain()));
 			}
 			return _displayName;
 		}
@@ -136,7 +136,7 @@ namespace DomainSettings
 		{
 			if (_reloadRequired || string.IsNullOrEmpty(_description))
 			{
-				_description = string.Format(StringTable.nRkDADf4pGH(46374), EnumExtensions.EnumAttributeExtensions.GetStringValue(GetDomain()));
+				_description = string.Format(StringTable.Get(46374), EnumExtensions.EnumAttributeExtensions.GetStringValue(GetDomain()));
 			}
 			return _description;
 		}

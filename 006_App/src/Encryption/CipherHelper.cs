@@ -24,16 +24,16 @@ namespace Encryption
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static ECDomainParameters CreateKeyBundle()
         {
-            BigInteger prime = new BigInteger(StringTable.nRkDADf4pGH(27114), 16);
-            BigInteger coefficientA = new BigInteger(StringTable.nRkDADf4pGH(27198), 16);
-            BigInteger coefficientB = new BigInteger(StringTable.nRkDADf4pGH(27282), 16);
-            byte[] seed = Hex.Decode(StringTable.nRkDADf4pGH(27366));
-            BigInteger order = new BigInteger(StringTable.nRkDADf4pGH(27450), 16);
+            BigInteger prime = new BigInteger(StringTable.Get(27114), 16);
+            BigInteger coefficientA = new BigInteger(StringTable.Get(27198), 16);
+            BigInteger coefficientB = new BigInteger(StringTable.Get(27282), 16);
+            byte[] seed = Hex.Decode(StringTable.Get(27366));
+            BigInteger order = new BigInteger(StringTable.Get(27450), 16);
             BigInteger cofactor = BigInteger.ValueOf(1L);
 
             ECCurve curve = new FpCurve(prime, coefficientA, coefficientB);
 
-            return new ECDomainParameters(curve, curve.DecodePoint(Hex.Decode(StringTable.nRkDADf4pGH(27538))), order, cofactor, seed);
+            return new ECDomainParameters(curve, curve.DecodePoint(Hex.Decode(StringTable.Get(27538))), order, cofactor, seed);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -95,8 +95,8 @@ namespace Encryption
         [MethodImpl(MethodImplOptions.NoInlining)]
         static CipherHelper()
         {
-            Bootstrapper.mutX6sHzQOPdD();
-            publicPoint = StringTable.nRkDADf4pGH(27706);
+            Bootstrapper.Initialize();
+            publicPoint = StringTable.Get(27706);
         }
 
         [Obfuscation(Exclude = false, Feature = "stringencryption")]
@@ -125,7 +125,7 @@ namespace Encryption
 
                 if (leftBytes.Length > size || rightBytes.Length > size)
                 {
-                    throw new Exception(StringTable.nRkDADf4pGH(27874));
+                    throw new Exception(StringTable.Get(27874));
                 }
 
                 byte[] result = new byte[size * 2];
@@ -199,7 +199,7 @@ namespace Encryption
                 {
                     if (value.Length != 6)
                     {
-                        throw new ArgumentOutOfRangeException(StringTable.nRkDADf4pGH(27920));
+                        throw new ArgumentOutOfRangeException(StringTable.Get(27920));
                     }
 
                     data = value;
@@ -220,9 +220,9 @@ namespace Encryption
             [MethodImpl(MethodImplOptions.NoInlining)]
             static CipherBuffer()
             {
-                Bootstrapper.mutX6sHzQOPdD();
-                keyText = StringTable.nRkDADf4pGH(27934);
-                ivText = StringTable.nRkDADf4pGH(28026);
+                Bootstrapper.Initialize();
+                keyText = StringTable.Get(27934);
+                ivText = StringTable.Get(28026);
             }
         }
     }

@@ -113,7 +113,7 @@ internal class FolderPicker : CommonDialog, ShellInterop.IFolderPicker
 	{
 		// When the helper check fails, the stock FolderBrowserDialog is used instead. Its
 		// SelectedPath is copied back even after Cancel, which overwrites any earlier value.
-		if (ComHelper.mUm4Qa7vS2())
+		if (ComHelper.IsAvailable())
 		{
 			return ShowDialog();
 		}
@@ -209,7 +209,7 @@ internal class FolderPicker : CommonDialog, ShellInterop.IFolderPicker
 		// cross-thread call checking is turned off.
 		if (Control.CheckForIllegalCrossThreadCalls && Application.OleRequired() != ApartmentState.STA)
 		{
-			throw new ThreadStateException(ResourceStrings.StringTable.nRkDADf4pGH(178768));
+			throw new ThreadStateException(ResourceStrings.StringTable.Get(178768));
 		}
 		new FileDialogPermission(FileDialogPermissionAccess.Open).Demand();
 		if (CanUseVistaDialog())

@@ -24,8 +24,6 @@ namespace HtkJSeBvm6As3dyZ716
             return GetValues(StringTable.Get(12332));
         }
 
-        internal static PropertyTable Si2wST3BSB() { return GetInstance(); }
-
         /// <summary>The texts of the licensed feature's levels, as its panel lists them.</summary>
         private static readonly int[] levelTexts = { 31482, 31472, 31462, 31446, 31434, 31424 };
 

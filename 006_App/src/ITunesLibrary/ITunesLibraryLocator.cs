@@ -50,8 +50,8 @@ namespace ITunesLibrary
                         _iTunesAvailable = it_app.IsiTunesAvailable;
 
                         // Getting version for later useage
-                        string itVersion = it_app.iTunesVersion.ToString(StringTable.nRkDADf4pGH(25590));
-                        Version itv = new Version(itVersion.Substring(0, 2) + StringTable.nRkDADf4pGH(12948) + itVersion.Substring(2, 1) + StringTable.nRkDADf4pGH(12948) + itVersion.Substring(3, 1) + StringTable.nRkDADf4pGH(12948) + (it_app.iTunesVersion & 0xFF));
+                        string itVersion = it_app.iTunesVersion.ToString(StringTable.Get(25590));
+                        Version itv = new Version(itVersion.Substring(0, 2) + StringTable.Get(12948) + itVersion.Substring(2, 1) + StringTable.Get(12948) + itVersion.Substring(3, 1) + StringTable.Get(12948) + (it_app.iTunesVersion & 0xFF));
                     }
                     finally
                     {
@@ -85,7 +85,7 @@ namespace ITunesLibrary
             // Both conditions must hold. COM detection must report true, and the stored setting
             // must equal exactly 1. Its default of 0 means a missing setting counts as not
             // installed.
-            return DetectItunes().GetValueOrDefault(false) && HtkJSeBvm6As3dyZ716.SettingsStore.cepwVbIUyk<int>(StringTable.nRkDADf4pGH(12332), StringTable.nRkDADf4pGH(25596), 0, false) == 1;
+            return DetectItunes().GetValueOrDefault(false) && HtkJSeBvm6As3dyZ716.SettingsStore.cepwVbIUyk<int>(StringTable.Get(12332), StringTable.Get(25596), 0, false) == 1;
         }
         #endregion
 
@@ -113,7 +113,7 @@ namespace ITunesLibrary
 
                 // The candidate is built under the roaming application-data folder from three
                 // fixed segments. Only an existing file counts as found.
-                string candidatePath = Path.Combine(folderpath, StringTable.nRkDADf4pGH(25646) + Path.DirectorySeparatorChar + StringTable.nRkDADf4pGH(25678) + Path.DirectorySeparatorChar + StringTable.nRkDADf4pGH(25694));
+                string candidatePath = Path.Combine(folderpath, StringTable.Get(25646) + Path.DirectorySeparatorChar + StringTable.Get(25678) + Path.DirectorySeparatorChar + StringTable.Get(25694));
 
                 if (File.Exists(candidatePath))
                 {
@@ -125,7 +125,7 @@ namespace ITunesLibrary
             catch (Exception ex)
             {
                 // Failures are logged and reported as false, never thrown to the caller.
-                debugBeep(StringTable.nRkDADf4pGH(25728) + ex.ToString());
+                debugBeep(StringTable.Get(25728) + ex.ToString());
             }
 
             return false;
@@ -174,7 +174,7 @@ namespace ITunesLibrary
             // An empty or missing library folder yields an empty string, never null.
             if (!string.IsNullOrEmpty(localPath) && Directory.Exists(localPath))
             {
-                string mediaFolder = Path.Combine(localPath, StringTable.nRkDADf4pGH(26084));
+                string mediaFolder = Path.Combine(localPath, StringTable.Get(26084));
 
                 if (Directory.Exists(mediaFolder))
                 {
@@ -200,13 +200,13 @@ namespace ITunesLibrary
             {
                 // Passing the key as selectNode limits parsing to that entry, so other top-level
                 // entries are not loaded.
-                List<object> mbdbResults = LoadPlistDocument(libraryPath, StringTable.nRkDADf4pGH(25818));
+                List<object> mbdbResults = LoadPlistDocument(libraryPath, StringTable.Get(25818));
                 if (mbdbResults != null && mbdbResults.Count > 0)
                 {
                     try
                     {
-                        UIAVIc6O5wHvEUkcLDk.PlistDictionary mbdbDict = (mbdbResults[0] as UIAVIc6O5wHvEUkcLDk.PlistDictionary)[StringTable.nRkDADf4pGH(25818)] as UIAVIc6O5wHvEUkcLDk.PlistDictionary;
-                        byte[] filecontent = mbdbDict[StringTable.nRkDADf4pGH(25854)] as byte[];
+                        UIAVIc6O5wHvEUkcLDk.PlistDictionary mbdbDict = (mbdbResults[0] as UIAVIc6O5wHvEUkcLDk.PlistDictionary)[StringTable.Get(25818)] as UIAVIc6O5wHvEUkcLDk.PlistDictionary;
+                        byte[] filecontent = mbdbDict[StringTable.Get(25854)] as byte[];
                         mbdbResults = null;
                         // The stored bytes are decoded as UTF-16 little-endian text. Any other
                         // encoding in the preferences file would give garbled text.
@@ -216,7 +216,7 @@ namespace ITunesLibrary
                     {
                         // A missing key or a value of the wrong type (a null or failed cast) is
                         // logged here and gives an empty string.
-                        debugBeep(StringTable.nRkDADf4pGH(25916) + ex.Message);
+                        debugBeep(StringTable.Get(25916) + ex.Message);
                     }
                 }
             }
@@ -234,10 +234,10 @@ namespace ITunesLibrary
             {
                 if (File.Exists((string)libraryXmlPath))
                 {
-                    List<object> mbdbResults = LoadPlistDocument(libraryXmlPath, StringTable.nRkDADf4pGH(25982));
+                    List<object> mbdbResults = LoadPlistDocument(libraryXmlPath, StringTable.Get(25982));
                     if (mbdbResults.Count > 0)
                     {
-                        string localPath = DecodeFileUri((mbdbResults[0] as UIAVIc6O5wHvEUkcLDk.PlistDictionary)[StringTable.nRkDADf4pGH(25982)] as string);
+                        string localPath = DecodeFileUri((mbdbResults[0] as UIAVIc6O5wHvEUkcLDk.PlistDictionary)[StringTable.Get(25982)] as string);
                         mbdbResults = null;
 
                         return localPath;
@@ -246,7 +246,7 @@ namespace ITunesLibrary
             }
             catch (Exception ex)
             {
-                debugBeep(StringTable.nRkDADf4pGH(26010) + ex.Message);
+                debugBeep(StringTable.Get(26010) + ex.Message);
             }
 
             return string.Empty;
@@ -275,25 +275,25 @@ namespace ITunesLibrary
 
             if (File.Exists((string)libraryXmlPath))
             {
-                List<object> mbdbResults = LoadPlistDocument(libraryXmlPath, StringTable.nRkDADf4pGH(26142));
+                List<object> mbdbResults = LoadPlistDocument(libraryXmlPath, StringTable.Get(26142));
 
                 if (mbdbResults != null && mbdbResults.Count > 0)
                 {
                     try
                     {
-                        UIAVIc6O5wHvEUkcLDk.PlistDictionary folderEntries = (mbdbResults[0] as UIAVIc6O5wHvEUkcLDk.PlistDictionary)[StringTable.nRkDADf4pGH(26142)] as UIAVIc6O5wHvEUkcLDk.PlistDictionary;
+                        UIAVIc6O5wHvEUkcLDk.PlistDictionary folderEntries = (mbdbResults[0] as UIAVIc6O5wHvEUkcLDk.PlistDictionary)[StringTable.Get(26142)] as UIAVIc6O5wHvEUkcLDk.PlistDictionary;
                         foreach (KeyValuePair<string, object> kvp in folderEntries)
                         {
                             // Paths are lowercased so callers can compare them without case
                             // concerns. If one bad entry throws, the loop ends and the entries
                             // added before it are kept.
-                            folderLinks.Add(DecodeFileUri((kvp.Value as UIAVIc6O5wHvEUkcLDk.PlistDictionary)[StringTable.nRkDADf4pGH(20022)] as string).ToLower());
+                            folderLinks.Add(DecodeFileUri((kvp.Value as UIAVIc6O5wHvEUkcLDk.PlistDictionary)[StringTable.Get(20022)] as string).ToLower());
                         }
                         mbdbResults = null;
                     }
                     catch (Exception ex)
                     {
-                        debugBeep(StringTable.nRkDADf4pGH(26158) + ex.Message);
+                        debugBeep(StringTable.Get(26158) + ex.Message);
                     }
                 }
             }
@@ -351,7 +351,7 @@ namespace ITunesLibrary
             }
             catch (Exception ex)
             {
-                debugBeep(StringTable.nRkDADf4pGH(26226) + ex.Message);
+                debugBeep(StringTable.Get(26226) + ex.Message);
             }
 
             return result;
@@ -385,16 +385,16 @@ namespace ITunesLibrary
                 // Keys are matched against the lowercased element name, so every entry here must
                 // be lowercase.
                 Dictionary<string, PlistNodeKind> nodeKinds = new Dictionary<string, PlistNodeKind>(10);
-                nodeKinds.Add(StringTable.nRkDADf4pGH(26284), PlistNodeKind.List);
-                nodeKinds.Add(StringTable.nRkDADf4pGH(26298), PlistNodeKind.AlternateList);
-                nodeKinds.Add(StringTable.nRkDADf4pGH(26312), PlistNodeKind.Dictionary);
-                nodeKinds.Add(StringTable.nRkDADf4pGH(26324), PlistNodeKind.Key);
-                nodeKinds.Add(StringTable.nRkDADf4pGH(26334), PlistNodeKind.Integer);
-                nodeKinds.Add(StringTable.nRkDADf4pGH(26352), PlistNodeKind.Date);
-                nodeKinds.Add(StringTable.nRkDADf4pGH(26364), PlistNodeKind.String);
-                nodeKinds.Add(StringTable.nRkDADf4pGH(26380), PlistNodeKind.Data);
-                nodeKinds.Add(StringTable.nRkDADf4pGH(26392), PlistNodeKind.True);
-                nodeKinds.Add(StringTable.nRkDADf4pGH(26404), PlistNodeKind.False);
+                nodeKinds.Add(StringTable.Get(26284), PlistNodeKind.List);
+                nodeKinds.Add(StringTable.Get(26298), PlistNodeKind.AlternateList);
+                nodeKinds.Add(StringTable.Get(26312), PlistNodeKind.Dictionary);
+                nodeKinds.Add(StringTable.Get(26324), PlistNodeKind.Key);
+                nodeKinds.Add(StringTable.Get(26334), PlistNodeKind.Integer);
+                nodeKinds.Add(StringTable.Get(26352), PlistNodeKind.Date);
+                nodeKinds.Add(StringTable.Get(26364), PlistNodeKind.String);
+                nodeKinds.Add(StringTable.Get(26380), PlistNodeKind.Data);
+                nodeKinds.Add(StringTable.Get(26392), PlistNodeKind.True);
+                nodeKinds.Add(StringTable.Get(26404), PlistNodeKind.False);
                 _nodeKinds = nodeKinds;
             }
             return _nodeKinds;
@@ -496,7 +496,7 @@ namespace ITunesLibrary
                                         ((string)selectNode).ToLower() != tagName.ToLower())
                                     {
                                             found = false;
-                                            while (((XmlReader)r).ReadToNextSibling(StringTable.nRkDADf4pGH(26324)))
+                                            while (((XmlReader)r).ReadToNextSibling(StringTable.Get(26324)))
                                         {
                                             ((XmlReader)r).Read();
                                             tagName = ((XmlReader)r).Value;
@@ -582,7 +582,7 @@ namespace ITunesLibrary
             }
             catch (Exception ex)
             {
-                debugBeep(StringTable.nRkDADf4pGH(26418) + ex.Message);
+                debugBeep(StringTable.Get(26418) + ex.Message);
             }
             return null;
         }
@@ -601,15 +601,15 @@ namespace ITunesLibrary
                 // A null or empty url gives an empty string.
                 if (!string.IsNullOrEmpty((string)url))
                 {
-                    if (((string)url).StartsWith(StringTable.nRkDADf4pGH(26468), StringComparison.OrdinalIgnoreCase))
+                    if (((string)url).StartsWith(StringTable.Get(26468), StringComparison.OrdinalIgnoreCase))
                     {
                         // After the matching prefix is removed case-insensitively, a second prefix
                         // may be added back so the string forms a URI that Uri can parse.
-                        url = ((string)url).Remove(0, StringTable.nRkDADf4pGH(26468).Length);
+                        url = ((string)url).Remove(0, StringTable.Get(26468).Length);
 
-                        if (!string.IsNullOrEmpty((string)url) && ((string)url).StartsWith(StringTable.nRkDADf4pGH(26506)))
+                        if (!string.IsNullOrEmpty((string)url) && ((string)url).StartsWith(StringTable.Get(26506)))
                         {
-                            url = StringTable.nRkDADf4pGH(26512) + (string)url;
+                            url = StringTable.Get(26512) + (string)url;
                         }
                     }
 
@@ -629,7 +629,7 @@ namespace ITunesLibrary
             }
             catch (Exception ex)
             {
-                debugBeep(StringTable.nRkDADf4pGH(26528) + ex.Message + StringTable.nRkDADf4pGH(26600) + (string)url);
+                debugBeep(StringTable.Get(26528) + ex.Message + StringTable.Get(26600) + (string)url);
             }
             return string.Empty;
         }
@@ -641,7 +641,7 @@ namespace ITunesLibrary
         /// </summary>
         static void debugBeep(object message)
         {
-            LogWriter.Write(StringTable.nRkDADf4pGH(26618) + (string)message);
+            LogWriter.Write(StringTable.Get(26618) + (string)message);
         }
         #endregion
 

@@ -59,42 +59,42 @@ namespace InviteCodeDialog {
 			cancelButton = new System.Windows.Forms.Button();
 			this.SuspendLayout();
 
-			promptLabel.Font = new System.Drawing.Font(ResourceStrings.StringTable.nRkDADf4pGH(
+			promptLabel.Font = new System.Drawing.Font(ResourceStrings.StringTable.Get(
 				61254), 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)
 				));
 			promptLabel.Location = new System.Drawing.Point(8, 8);
-			promptLabel.Name = ResourceStrings.StringTable.nRkDADf4pGH(105330);
+			promptLabel.Name = ResourceStrings.StringTable.Get(105330);
 			promptLabel.Size = new System.Drawing.Size(400, 15);
 			promptLabel.TabIndex = 1;
-			promptLabel.Text = ResourceStrings.StringTable.nRkDADf4pGH(198974);
+			promptLabel.Text = ResourceStrings.StringTable.Get(198974);
 
 			inviteCodeTextBox.Location = new System.Drawing.Point(12, 26);
-			inviteCodeTextBox.Name = ResourceStrings.StringTable.nRkDADf4pGH(199034);
+			inviteCodeTextBox.Name = ResourceStrings.StringTable.Get(199034);
 			inviteCodeTextBox.Size = new System.Drawing.Size(232, 20);
 			inviteCodeTextBox.TabIndex = 3;
 
 			okButton.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
 			okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
-			okButton.Font = new System.Drawing.Font(ResourceStrings.StringTable.nRkDADf4pGH(
+			okButton.Font = new System.Drawing.Font(ResourceStrings.StringTable.Get(
 				61254), 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)
 				));
 			okButton.Location = new System.Drawing.Point(88, 55);
-			okButton.Name = ResourceStrings.StringTable.nRkDADf4pGH(199064);
+			okButton.Name = ResourceStrings.StringTable.Get(199064);
 			okButton.Size = new System.Drawing.Size(75, 23);
 			okButton.TabIndex = 4;
-			okButton.Text = ResourceStrings.StringTable.nRkDADf4pGH(4064);
+			okButton.Text = ResourceStrings.StringTable.Get(4064);
 			okButton.Click += new System.EventHandler(okButton_Click);
 
 			cancelButton.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
 			cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-			cancelButton.Font = new System.Drawing.Font(ResourceStrings.StringTable.nRkDADf4pGH(
+			cancelButton.Font = new System.Drawing.Font(ResourceStrings.StringTable.Get(
 				61254), 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)
 				));
 			cancelButton.Location = new System.Drawing.Point(169, 55);
-			cancelButton.Name = ResourceStrings.StringTable.nRkDADf4pGH(199078);
+			cancelButton.Name = ResourceStrings.StringTable.Get(199078);
 			cancelButton.Size = new System.Drawing.Size(75, 23);
 			cancelButton.TabIndex = 5;
-			cancelButton.Text = ResourceStrings.StringTable.nRkDADf4pGH(61356);
+			cancelButton.Text = ResourceStrings.StringTable.Get(61356);
 
 			AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.ClientSize = new System.Drawing.Size(256, 90);
@@ -103,12 +103,12 @@ namespace InviteCodeDialog {
 			this.Controls.Add((Control)inviteCodeTextBox);
 			this.Controls.Add((Control)promptLabel);
 			FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
-			Icon = ((System.Drawing.Icon)(resources.GetObject(ResourceStrings.StringTable.nRkDADf4pGH(
+			Icon = ((System.Drawing.Icon)(resources.GetObject(ResourceStrings.StringTable.Get(
 				63526))));
 			MaximizeBox = false;
-			this.Name = ResourceStrings.StringTable.nRkDADf4pGH(199100);
+			this.Name = ResourceStrings.StringTable.Get(199100);
 			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
-			Text = ResourceStrings.StringTable.nRkDADf4pGH(4568);
+			Text = ResourceStrings.StringTable.Get(4568);
 			TopMost = true;
 			this.ResumeLayout(false);
 			this.PerformLayout();

@@ -41,12 +41,12 @@ namespace JsonParsing {
         /// <summary>
         /// Unlike NextChar, reading past the end throws.
         /// </summary>
-        private char ReadChar() {int num = this.reader.Read();if (num < 0) { throw new JsonParseException(ResourceStrings.StringTable.nRkDADf4pGH(0x68B8)); }return (char) num; }
+        private char ReadChar() {int num = this.reader.Read();if (num < 0) { throw new JsonParseException(ResourceStrings.StringTable.Get(0x68B8)); }return (char) num; }
         /// <summary>
         /// Whitespace after every expected character is skipped, so callers can peek straight at
         /// the next token.
         /// </summary>
-        private bool Expect(char e) {char ch = this.ReadChar();if (ch != e) { throw new Exception(e.ToString() + ResourceStrings.StringTable.nRkDADf4pGH(0x68E0)); }this.SkipWhitespace();return true; }
+        private bool Expect(char e) {char ch = this.ReadChar();if (ch != e) { throw new Exception(e.ToString() + ResourceStrings.StringTable.Get(0x68E0)); }this.SkipWhitespace();return true; }
         private bool ExpectText(string e) {string str = e;for (int i = 0; i < str.Length; i++) { char ch = str[i];this.Expect(ch); }return true; }
         /// <summary>
         /// Stops at end of input, since the peeked end-of-input value is not whitespace.
@@ -55,7 +55,7 @@ namespace JsonParsing {
         private string ReadString()
         {
             StringBuilder builder = new StringBuilder();
-            if (this.NextChar != '"') { throw new Exception(ResourceStrings.StringTable.nRkDADf4pGH(0x68F8)); }
+            if (this.NextChar != '"') { throw new Exception(ResourceStrings.StringTable.Get(0x68F8)); }
             this.ReadChar();
             // The closing quote is only peeked here; Expect below consumes it and the whitespace
             // after it.
@@ -90,7 +90,7 @@ namespace JsonParsing {
             this.SkipWhitespace();
             return builder.ToString();
         }
-        private char ReadDigit() { if (!char.IsDigit(this.NextChar)) { throw new Exception(ResourceStrings.StringTable.nRkDADf4pGH(0x6910)); }return this.ReadChar(); }
+        private char ReadDigit() { if (!char.IsDigit(this.NextChar)) { throw new Exception(ResourceStrings.StringTable.Get(0x6910)); }return this.ReadChar(); }
         private double ReadNumber()
         {
             StringBuilder builder = new StringBuilder();
@@ -164,39 +164,39 @@ namespace JsonParsing {
                     // ordinal-sorted order, not hash order, and the text stays stable between
                     // saves.
                     foreach (DictionaryEntry entry in this.members) { dictionary.Add(entry.Key as string, entry.Value as JsonNode); }
-                    str = str + ResourceStrings.StringTable.nRkDADf4pGH(0x693E) + Environment.NewLine;
+                    str = str + ResourceStrings.StringTable.Get(0x693E) + Environment.NewLine;
                     foreach (KeyValuePair<string, JsonNode> pair in dictionary)
                     {
-                        str = str + ResourceStrings.StringTable.nRkDADf4pGH(0x6944) + pair.Key + ResourceStrings.StringTable.nRkDADf4pGH(0x694A) + pair.Value.Serialize();
+                        str = str + ResourceStrings.StringTable.Get(0x6944) + pair.Key + ResourceStrings.StringTable.Get(0x694A) + pair.Value.Serialize();
                     }
                     // Each member serializes with a trailing separator, so the last one is trimmed
                     // off before the closing text; Trim also drops any leading whitespace of the
                     // block.
                     str = str.Trim().TrimEnd(new char[] { ',' }) + Environment.NewLine;
-                    str = str + ResourceStrings.StringTable.nRkDADf4pGH(0x6952) + Environment.NewLine;
+                    str = str + ResourceStrings.StringTable.Get(0x6952) + Environment.NewLine;
                     break;
                 }
                 case JsonKind.Array:
-                    str = str + ResourceStrings.StringTable.nRkDADf4pGH(0x6988) + Environment.NewLine;
+                    str = str + ResourceStrings.StringTable.Get(0x6988) + Environment.NewLine;
                     // Items are serialized in their stored order, unlike object members, which are
                     // sorted.
                     foreach (JsonNode item in this.Items) { str = str + item.Serialize().TrimEnd(new char[0]) + Environment.NewLine; }
                     // Same trimming as for objects: the separator after the last item is removed.
                     str = str.Trim().TrimEnd(new char[] { ',' }) + Environment.NewLine;
-                    str = str + ResourceStrings.StringTable.nRkDADf4pGH(0x6992) + Environment.NewLine;
+                    str = str + ResourceStrings.StringTable.Get(0x6992) + Environment.NewLine;
                     break;
                 case JsonKind.Boolean:
-                    str = str + (this.BoolValue ? ResourceStrings.StringTable.nRkDADf4pGH(0x697A) : ResourceStrings.StringTable.nRkDADf4pGH(0x696A)) + ResourceStrings.StringTable.nRkDADf4pGH(0x4F28) + Environment.NewLine;
+                    str = str + (this.BoolValue ? ResourceStrings.StringTable.Get(0x697A) : ResourceStrings.StringTable.Get(0x696A)) + ResourceStrings.StringTable.Get(0x4F28) + Environment.NewLine;
                     break;
                 case JsonKind.String:
-                    str = str + ResourceStrings.StringTable.nRkDADf4pGH(0x695A) + EscapeString(this.StringValue) + ResourceStrings.StringTable.nRkDADf4pGH(0x6962) + Environment.NewLine;
+                    str = str + ResourceStrings.StringTable.Get(0x695A) + EscapeString(this.StringValue) + ResourceStrings.StringTable.Get(0x6962) + Environment.NewLine;
                     break;
                 case JsonKind.Number:
-                    str = str + ResourceStrings.StringTable.nRkDADf4pGH(0x8D4) + this.NumberValue.ToString(CultureInfo.InvariantCulture) + ResourceStrings.StringTable.nRkDADf4pGH(0x4F28) + Environment.NewLine;
+                    str = str + ResourceStrings.StringTable.Get(0x8D4) + this.NumberValue.ToString(CultureInfo.InvariantCulture) + ResourceStrings.StringTable.Get(0x4F28) + Environment.NewLine;
                     break;
                 // Any kind not handled above is written as an empty string value.
                 default:
-                    str = str + ResourceStrings.StringTable.nRkDADf4pGH(0x695A) + string.Empty + ResourceStrings.StringTable.nRkDADf4pGH(0x6962) + Environment.NewLine;
+                    str = str + ResourceStrings.StringTable.Get(0x695A) + string.Empty + ResourceStrings.StringTable.Get(0x6962) + Environment.NewLine;
                     break;
             }
             return str;
@@ -215,18 +215,18 @@ namespace JsonParsing {
                 char ch = valueAsString[i];
                 switch (ch)
                 {
-                    case '"': builder.Append(ResourceStrings.StringTable.nRkDADf4pGH(0x699C)); break;
-                    case '\\': builder.Append(ResourceStrings.StringTable.nRkDADf4pGH(0x69A4)); break;
-                    case '\b': builder.Append(ResourceStrings.StringTable.nRkDADf4pGH(0x69AC)); break;
-                    case '\f': builder.Append(ResourceStrings.StringTable.nRkDADf4pGH(0x69B4)); break;
-                    case '\n': builder.Append(ResourceStrings.StringTable.nRkDADf4pGH(0x69BC)); break;
-                    case '\r': builder.Append(ResourceStrings.StringTable.nRkDADf4pGH(0x69C4)); break;
-                    case '\t': builder.Append(ResourceStrings.StringTable.nRkDADf4pGH(0x69CC)); break;
+                    case '"': builder.Append(ResourceStrings.StringTable.Get(0x699C)); break;
+                    case '\\': builder.Append(ResourceStrings.StringTable.Get(0x69A4)); break;
+                    case '\b': builder.Append(ResourceStrings.StringTable.Get(0x69AC)); break;
+                    case '\f': builder.Append(ResourceStrings.StringTable.Get(0x69B4)); break;
+                    case '\n': builder.Append(ResourceStrings.StringTable.Get(0x69BC)); break;
+                    case '\r': builder.Append(ResourceStrings.StringTable.Get(0x69C4)); break;
+                    case '\t': builder.Append(ResourceStrings.StringTable.Get(0x69CC)); break;
                     default:
                         int code = ch;
                         // Characters outside printable ASCII are written as a numeric escape of
                         // their UTF-16 code, so the output holds only ASCII.
-                        if ((code < 32) || (code > 127)) { builder.AppendFormat(ResourceStrings.StringTable.nRkDADf4pGH(0x69D4), code); }
+                        if ((code < 32) || (code > 127)) { builder.AppendFormat(ResourceStrings.StringTable.Get(0x69D4), code); }
                         else { builder.Append(ch); }
                         break;
                 }

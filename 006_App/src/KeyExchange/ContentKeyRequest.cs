@@ -187,14 +187,14 @@ namespace KeyExchange
 
             try
             {
-                buffer = SettingsStore.cepwVbIUyk<byte[]>(StringTable.nRkDADf4pGH(88138) + server.GetLocation(), StringTable.nRkDADf4pGH(88188), null, false);
+                buffer = SettingsStore.cepwVbIUyk<byte[]>(StringTable.Get(88138) + server.GetLocation(), StringTable.Get(88188), null, false);
                 if (buffer == null)
                 {
                     return;
                 }
                 data = DecryptPublicKey(buffer, server.GetLocation());
                 rSAPublicKey = RSAPublicKey.ParsePublicKey(data);
-                parameters = new CspParameters(1, StringTable.nRkDADf4pGH(88220));
+                parameters = new CspParameters(1, StringTable.Get(88220));
                 rSACryptoServiceProvider = new RSACryptoServiceProvider(parameters);
                 rSAParameters = new RSAParameters();
                 rSAParameters.Modulus = rSAPublicKey.Modulus;
@@ -204,7 +204,7 @@ namespace KeyExchange
             }
             catch (CryptographicException ex)
             {
-                LogExA(StringTable.nRkDADf4pGH(88302) + ex.ToString());
+                LogExA(StringTable.Get(88302) + ex.ToString());
             }
 		}
 
@@ -322,7 +322,7 @@ namespace KeyExchange
             }
             catch (Exception ex)
             {
-                LogExA(StringTable.nRkDADf4pGH(88344) + ex.Message);
+                LogExA(StringTable.Get(88344) + ex.Message);
                 return string.Empty;
             }
 		}
@@ -330,7 +330,7 @@ namespace KeyExchange
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static void LogExA(object e)
 		{
-            LogWriter.Write(StringTable.nRkDADf4pGH(88402) + (string)e);
+            LogWriter.Write(StringTable.Get(88402) + (string)e);
 		}
 		#endregion
 		
@@ -457,7 +457,7 @@ namespace KeyExchange
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override string ToString()
         {
-            return StringTable.nRkDADf4pGH(70542) + requestId.ToString() + StringTable.nRkDADf4pGH(16840);
+            return StringTable.Get(70542) + requestId.ToString() + StringTable.Get(16840);
         }
         #endregion
     }

@@ -46,7 +46,7 @@ namespace ListReorder
             for (int index = 0; index < items.Count; index++)
             {
                 string name = items[index].Name;
-                System.Windows.Forms.ListViewItem listItem = new System.Windows.Forms.ListViewItem(ResourceStrings.StringTable.nRkDADf4pGH(2260) + name);
+                System.Windows.Forms.ListViewItem listItem = new System.Windows.Forms.ListViewItem(ResourceStrings.StringTable.Get(2260) + name);
                 // Every icon is scaled to 16x16 to suit the small-image list, whatever its source
                 // size.
                 System.Drawing.Image image = ResizeImage(items[index].GetImage(), 16, 16);
@@ -91,7 +91,7 @@ namespace ListReorder
             // Move is only offered when the data carries the expected format; otherwise Effect
             // stays None and the drop is refused.
             for (int index = 0; index <= e.Data.GetFormats().Length - 1; index++)
-                if (e.Data.GetFormats()[index].Equals(ResourceStrings.StringTable.nRkDADf4pGH(105020)))
+                if (e.Data.GetFormats()[index].Equals(ResourceStrings.StringTable.Get(105020)))
                 {
                     e.Effect = System.Windows.Forms.DragDropEffects.Move;
                     return;
@@ -350,7 +350,7 @@ namespace ListReorder
             this.SuspendLayout();
 
             this.itemsListView.AllowDrop = true;
-            this.itemsListView.Name = ResourceStrings.StringTable.nRkDADf4pGH(105144);
+            this.itemsListView.Name = ResourceStrings.StringTable.Get(105144);
             this.itemsListView.Size = new System.Drawing.Size(279, 240);
             this.itemsListView.TabIndex = 0;
             this.itemsListView.Location = new System.Drawing.Point(12, 49);
@@ -359,81 +359,81 @@ namespace ListReorder
             this.itemsListView.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             this.itemsListView.UseCompatibleStateImageBehavior = false;
             this.itemsListView.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.None;
-            this.itemsListView.Font = new System.Drawing.Font(ResourceStrings.StringTable.nRkDADf4pGH(53328), 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.itemsListView.Font = new System.Drawing.Font(ResourceStrings.StringTable.Get(53328), 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.itemsListView.MultiSelect = false;
             this.itemsListView.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
                         | System.Windows.Forms.AnchorStyles.Left)
                         | System.Windows.Forms.AnchorStyles.Right));
             this.Controls.Add(this.itemsListView);
 
-            this.descriptionLabel.Name = ResourceStrings.StringTable.nRkDADf4pGH(105330);
+            this.descriptionLabel.Name = ResourceStrings.StringTable.Get(105330);
             this.descriptionLabel.Size = new System.Drawing.Size(281, 37);
             this.descriptionLabel.Location = new System.Drawing.Point(10, 9);
             this.descriptionLabel.Margin = new System.Windows.Forms.Padding(2, 0, 2, 0);
             this.descriptionLabel.TabIndex = 6;
-            this.descriptionLabel.Text = ResourceStrings.StringTable.nRkDADf4pGH(105346);
-            this.descriptionLabel.Font = new System.Drawing.Font(ResourceStrings.StringTable.nRkDADf4pGH(53328), 6.75f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.descriptionLabel.Text = ResourceStrings.StringTable.Get(105346);
+            this.descriptionLabel.Font = new System.Drawing.Font(ResourceStrings.StringTable.Get(53328), 6.75f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.descriptionLabel.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
             this.Controls.Add(this.descriptionLabel);
 
-            this.okButton.Name = ResourceStrings.StringTable.nRkDADf4pGH(94170);
+            this.okButton.Name = ResourceStrings.StringTable.Get(94170);
             this.okButton.Size = new System.Drawing.Size(60, 23);
             this.okButton.TabIndex = 1;
             this.okButton.Location = new System.Drawing.Point(165, 295);
-            this.okButton.Text = ResourceStrings.StringTable.nRkDADf4pGH(4064);
+            this.okButton.Text = ResourceStrings.StringTable.Get(4064);
             this.okButton.UseVisualStyleBackColor = true;
             this.okButton.Enabled = false;
-            this.okButton.Font = new System.Drawing.Font(ResourceStrings.StringTable.nRkDADf4pGH(53328), 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.okButton.Font = new System.Drawing.Font(ResourceStrings.StringTable.Get(53328), 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.okButton.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
             this.okButton.Click += new System.EventHandler(OkButton_Click);
             this.Controls.Add(this.okButton);
 
-            this.resetButton.Name = ResourceStrings.StringTable.nRkDADf4pGH(105178);
+            this.resetButton.Name = ResourceStrings.StringTable.Get(105178);
             this.resetButton.Size = new System.Drawing.Size(45, 23);
             this.resetButton.TabIndex = 2;
             this.resetButton.Location = new System.Drawing.Point(70, 295);
-            this.resetButton.Text = ResourceStrings.StringTable.nRkDADf4pGH(105204);
+            this.resetButton.Text = ResourceStrings.StringTable.Get(105204);
             this.resetButton.UseVisualStyleBackColor = true;
-            this.resetButton.Font = new System.Drawing.Font(ResourceStrings.StringTable.nRkDADf4pGH(53328), 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.resetButton.Font = new System.Drawing.Font(ResourceStrings.StringTable.Get(53328), 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.resetButton.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
             this.resetButton.Click += new System.EventHandler(ResetButton_Click);
             this.Controls.Add(this.resetButton);
 
-            this.moveUpButton.Name = ResourceStrings.StringTable.nRkDADf4pGH(105250);
+            this.moveUpButton.Name = ResourceStrings.StringTable.Get(105250);
             this.moveUpButton.Size = new System.Drawing.Size(23, 23);
             this.moveUpButton.TabIndex = 3;
             this.moveUpButton.Location = new System.Drawing.Point(41, 295);
-            this.moveUpButton.Image = (System.Drawing.Image)resources.GetObject(ResourceStrings.StringTable.nRkDADf4pGH(105218));
+            this.moveUpButton.Image = (System.Drawing.Image)resources.GetObject(ResourceStrings.StringTable.Get(105218));
             this.moveUpButton.UseVisualStyleBackColor = true;
             this.moveUpButton.Enabled = false;
             this.moveUpButton.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
-            this.moveUpButton.Font = new System.Drawing.Font(ResourceStrings.StringTable.nRkDADf4pGH(53328), 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.moveUpButton.Font = new System.Drawing.Font(ResourceStrings.StringTable.Get(53328), 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.moveUpButton.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
             this.moveUpButton.Click += new System.EventHandler(MoveUpButton_Click);
             this.Controls.Add(this.moveUpButton);
 
-            this.moveDownButton.Name = ResourceStrings.StringTable.nRkDADf4pGH(105306);
+            this.moveDownButton.Name = ResourceStrings.StringTable.Get(105306);
             this.moveDownButton.Size = new System.Drawing.Size(23, 23);
             this.moveDownButton.TabIndex = 4;
             this.moveDownButton.Location = new System.Drawing.Point(12, 295);
-            this.moveDownButton.Image = (System.Drawing.Image)resources.GetObject(ResourceStrings.StringTable.nRkDADf4pGH(105270));
+            this.moveDownButton.Image = (System.Drawing.Image)resources.GetObject(ResourceStrings.StringTable.Get(105270));
             this.moveDownButton.UseVisualStyleBackColor = true;
             this.moveDownButton.Enabled = false;
             this.moveDownButton.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
-            this.moveDownButton.Font = new System.Drawing.Font(ResourceStrings.StringTable.nRkDADf4pGH(53328), 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.moveDownButton.Font = new System.Drawing.Font(ResourceStrings.StringTable.Get(53328), 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.moveDownButton.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
             this.moveDownButton.Click += new System.EventHandler(MoveDownButton_Click);
             this.Controls.Add(this.moveDownButton);
 
-            this.cancelButton.Name = ResourceStrings.StringTable.nRkDADf4pGH(61328);
+            this.cancelButton.Name = ResourceStrings.StringTable.Get(61328);
             this.cancelButton.Size = new System.Drawing.Size(60, 23);
             this.cancelButton.TabIndex = 5;
             this.cancelButton.Location = new System.Drawing.Point(231, 295);
-            this.cancelButton.Text = ResourceStrings.StringTable.nRkDADf4pGH(61356);
+            this.cancelButton.Text = ResourceStrings.StringTable.Get(61356);
             this.cancelButton.UseVisualStyleBackColor = true;
             this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            this.cancelButton.Font = new System.Drawing.Font(ResourceStrings.StringTable.nRkDADf4pGH(53328), 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.cancelButton.Font = new System.Drawing.Font(ResourceStrings.StringTable.Get(53328), 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.cancelButton.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
             this.cancelButton.Click += new System.EventHandler(CancelButton_Click);
             this.Controls.Add(this.cancelButton);
@@ -446,11 +446,11 @@ namespace ListReorder
             this.CancelButton = cancelButton;
             this.ClientSize = new System.Drawing.Size(303, 329);
             this.MinimumSize = new System.Drawing.Size(319, 365);
-            this.Name = ResourceStrings.StringTable.nRkDADf4pGH(105726);
+            this.Name = ResourceStrings.StringTable.Get(105726);
             this.ShowIcon = false;
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
-            this.Text = ResourceStrings.StringTable.nRkDADf4pGH(105760);
+            this.Text = ResourceStrings.StringTable.Get(105760);
             this.AcceptButton = okButton;
             this.ResumeLayout(false);
         }

@@ -80,7 +80,7 @@ namespace MediaDeviceControl
 			foreach (object key in ((System.Collections.Hashtable)properties).Keys)
 				{
 				string originalValue = ((System.Collections.Hashtable)properties)[key].ToString ();
-				Log (ResourceStrings.StringTable.nRkDADf4pGH (51064) + key + ResourceStrings.StringTable.nRkDADf4pGH (13268) + originalValue);
+				Log (ResourceStrings.StringTable.Get (51064) + key + ResourceStrings.StringTable.Get (13268) + originalValue);
 				// A value that fails to resolve is skipped silently and keeps its original text;
 				// only values that actually changed are written back.
 				try
@@ -97,7 +97,7 @@ namespace MediaDeviceControl
 				}
 			foreach (object list in hashtable.Keys)
 				{
-				Log (ResourceStrings.StringTable.nRkDADf4pGH (81400) + list + ResourceStrings.StringTable.nRkDADf4pGH (81478) + hashtable[list]);
+				Log (ResourceStrings.StringTable.Get (81400) + list + ResourceStrings.StringTable.Get (81478) + hashtable[list]);
 				((System.Collections.Hashtable)properties)[list] = hashtable[list];
 				}
 			}
@@ -138,13 +138,13 @@ namespace MediaDeviceControl
 				extraInfo = ReadProperty(Caching.StringTable.Text27, string.Empty);
 				isStreaming = ReadBoolSetting(Caching.StringTable.Text29);
 				accountName = ReadProperty(Caching.StringTable.Text10,null);
-				String mm = ReadProperty(Caching.StringTable.Text11, ResourceStrings.StringTable.nRkDADf4pGH (81490));
+				String mm = ReadProperty(Caching.StringTable.Text11, ResourceStrings.StringTable.Get (81490));
 				// Enum.Parse is case-sensitive here and throws on an unknown name. That aborts
 				// every setting read after this point, while fields set earlier keep their values.
 				estimationMode = (WelsaRio.M3U8EstimationMode)Enum.Parse(typeof(WelsaRio.M3U8EstimationMode),mm);
 				isAdaptive = ReadBoolSetting(Caching.StringTable.Text30);
 
-				tagname = ReadProperty(Caching.StringTable.Text31, ResourceStrings.StringTable.nRkDADf4pGH (44366));
+				tagname = ReadProperty(Caching.StringTable.Text31, ResourceStrings.StringTable.Get (44366));
 					if (!string.IsNullOrEmpty (tagname))
 					{
 						// UInt64.Parse throws on a negative or non-numeric value, and on one
@@ -156,7 +156,7 @@ namespace MediaDeviceControl
 					if (tagname != null)
 					{
 						string entryList = tagname;
-						Log(ResourceStrings.StringTable.nRkDADf4pGH (81500) + entryList + ResourceStrings.StringTable.nRkDADf4pGH (81536) + GetModelNumber ());
+						Log(ResourceStrings.StringTable.Get (81500) + entryList + ResourceStrings.StringTable.Get (81536) + GetModelNumber ());
 						ParseEntries(entryList);
 					}
 
@@ -164,14 +164,14 @@ namespace MediaDeviceControl
 					if (tagname != null)
 					{
 						sessionId = Int32.Parse(tagname);
-						Log(ResourceStrings.StringTable.nRkDADf4pGH (81552) + sessionId + ResourceStrings.StringTable.nRkDADf4pGH (81628) + GetModelNumber ());
+						Log(ResourceStrings.StringTable.Get (81552) + sessionId + ResourceStrings.StringTable.Get (81628) + GetModelNumber ());
 					}
 
 				tagname = ReadProperty(Caching.StringTable.Text34, null);
 					if (tagname != null)
 					{
 						enabledSetting = Boolean.Parse(tagname);
-						Log(ResourceStrings.StringTable.nRkDADf4pGH (81642) + enabledSetting + ResourceStrings.StringTable.nRkDADf4pGH (81628) + GetModelNumber () + ResourceStrings.StringTable.nRkDADf4pGH (19202) + GetHostName () + ResourceStrings.StringTable.nRkDADf4pGH (2878));
+						Log(ResourceStrings.StringTable.Get (81642) + enabledSetting + ResourceStrings.StringTable.Get (81628) + GetModelNumber () + ResourceStrings.StringTable.Get (19202) + GetHostName () + ResourceStrings.StringTable.Get (2878));
 					}
 
 				string modelOverrides = ReadRequiredProperty(Caching.StringTable.Text28);
@@ -219,7 +219,7 @@ namespace MediaDeviceControl
 				catch (Exception ex)
 				{
 					Log (
-					ResourceStrings.StringTable.nRkDADf4pGH (81720) + ex);
+					ResourceStrings.StringTable.Get (81720) + ex);
 				}
 
 			}
@@ -250,7 +250,7 @@ namespace MediaDeviceControl
 				{
 				// Each argument is copied with its current value, so InvokeSync has a full
 				// argument array whose output slots it can fill.
-				var action = service.GetAction (ResourceStrings.StringTable.nRkDADf4pGH (81816));
+				var action = service.GetAction (ResourceStrings.StringTable.Get (81816));
 				var argumentList = action.ArgumentList;
 				var outArguments = new OpenSource.UPnP.UPnPArgument[argumentList.Length];
 
@@ -259,14 +259,14 @@ namespace MediaDeviceControl
 				outArguments[i] = new OpenSource.UPnP.UPnPArgument(argumentList[i].Name, argumentList[i].DataValue);
 					}
 
-			service.InvokeSync(ResourceStrings.StringTable.nRkDADf4pGH (81816), outArguments);
+			service.InvokeSync(ResourceStrings.StringTable.Get (81816), outArguments);
 
 				String str = null;
 				foreach (OpenSource.UPnP.UPnPArgument behaviorArgument in outArguments)
 					{
 					// Either of two argument names is accepted, and the first match in argument
 					// order wins.
-					if (behaviorArgument.Name == ResourceStrings.StringTable.nRkDADf4pGH (81850) || behaviorArgument.Name == ResourceStrings.StringTable.nRkDADf4pGH (81862))
+					if (behaviorArgument.Name == ResourceStrings.StringTable.Get (81850) || behaviorArgument.Name == ResourceStrings.StringTable.Get (81862))
 						{
 						str = behaviorArgument.DataValue as String;
 						break;
@@ -277,15 +277,15 @@ namespace MediaDeviceControl
 					{
 					// Throwing here lands in the catch below. The failure is logged, and loading
 					// continues with LoadSettings and the device checks.
-					throw new Exception (ResourceStrings.StringTable.nRkDADf4pGH (81940));
+					throw new Exception (ResourceStrings.StringTable.Get (81940));
 					}
 
-				Log(ResourceStrings.StringTable.nRkDADf4pGH (81898) + str);
+				Log(ResourceStrings.StringTable.Get (81898) + str);
 				ParseEntries(str);
 			}
 				catch (Exception ex)
 					{
-				Log(ResourceStrings.StringTable.nRkDADf4pGH (81996) + ex.Message);
+				Log(ResourceStrings.StringTable.Get (81996) + ex.Message);
 					}
 				}
 
@@ -297,44 +297,44 @@ namespace MediaDeviceControl
 				{
 					try
 					{
-					if (ReadDeviceFlag (ResourceStrings.StringTable.nRkDADf4pGH (82076), ResourceStrings.StringTable.nRkDADf4pGH (82116)))
+					if (ReadDeviceFlag (ResourceStrings.StringTable.Get (82076), ResourceStrings.StringTable.Get (82116)))
 						{
-						Log (ResourceStrings.StringTable.nRkDADf4pGH (82170));
+						Log (ResourceStrings.StringTable.Get (82170));
 						// Flags are OR-ed into encryptionMethods and never cleared here, so
 						// repeated initialisation only adds methods.
 						encryptionMethods |= Security3.AccessLevel.WMDRM;
 						}
 
-					if (ReadDeviceFlag (ResourceStrings.StringTable.nRkDADf4pGH (82210), ResourceStrings.StringTable.nRkDADf4pGH (82260)))
+					if (ReadDeviceFlag (ResourceStrings.StringTable.Get (82210), ResourceStrings.StringTable.Get (82260)))
 						{
-						Log (ResourceStrings.StringTable.nRkDADf4pGH (82304));
+						Log (ResourceStrings.StringTable.Get (82304));
 						encryptionMethods |= Security3.AccessLevel.TripleDES;
 						}
 
 					// The same attribute group as the previous check is read with a different
 					// attribute name, one per cipher.
-					if (ReadDeviceFlag (ResourceStrings.StringTable.nRkDADf4pGH (82356), ResourceStrings.StringTable.nRkDADf4pGH (82260)))
+					if (ReadDeviceFlag (ResourceStrings.StringTable.Get (82356), ResourceStrings.StringTable.Get (82260)))
 						{
-						Log (ResourceStrings.StringTable.nRkDADf4pGH (82394));
+						Log (ResourceStrings.StringTable.Get (82394));
 						encryptionMethods |= Security3.AccessLevel.DES;
 						}
 
-					if (ReadDeviceFlag (ResourceStrings.StringTable.nRkDADf4pGH (82434), ResourceStrings.StringTable.nRkDADf4pGH (82260)))
+					if (ReadDeviceFlag (ResourceStrings.StringTable.Get (82434), ResourceStrings.StringTable.Get (82260)))
 						{
-						Log (ResourceStrings.StringTable.nRkDADf4pGH (82472));
+						Log (ResourceStrings.StringTable.Get (82472));
 						encryptionMethods |= Security3.AccessLevel.AES;
 						}
 
-					OpenSource.UPnP.UPnPService deviceService = device.GetService (ResourceStrings.StringTable.nRkDADf4pGH (82512));
+					OpenSource.UPnP.UPnPService deviceService = device.GetService (ResourceStrings.StringTable.Get (82512));
 
 					if (deviceService != null)
 						{
-						if (deviceService.GetAction (ResourceStrings.StringTable.nRkDADf4pGH (82548)) != null)
+						if (deviceService.GetAction (ResourceStrings.StringTable.Get (82548)) != null)
 							{
 							isReady = true;
 							}
 
-						OpenSource.UPnP.UPnPStateVariable upnpStateVariable = deviceService.GetStateVariableObject (ResourceStrings.StringTable.nRkDADf4pGH (82596));
+						OpenSource.UPnP.UPnPStateVariable upnpStateVariable = deviceService.GetStateVariableObject (ResourceStrings.StringTable.Get (82596));
 
 						if (upnpStateVariable != null)
 							{
@@ -343,13 +343,13 @@ namespace MediaDeviceControl
 							minimumValue = (ushort)upnpStateVariable.Minimum;
 							maximumValue = (ushort)upnpStateVariable.Maximum;
 							Log (
-							ResourceStrings.StringTable.nRkDADf4pGH (82612) + minimumValue + ResourceStrings.StringTable.nRkDADf4pGH (13836) + maximumValue);
+							ResourceStrings.StringTable.Get (82612) + minimumValue + ResourceStrings.StringTable.Get (13836) + maximumValue);
 							}
 						}
 					}
 					catch (Exception ex)
 					{
-						Log (ResourceStrings.StringTable.nRkDADf4pGH (82644) + ex);
+						Log (ResourceStrings.StringTable.Get (82644) + ex);
 					}
 				}
 
@@ -375,7 +375,7 @@ namespace MediaDeviceControl
 				if (overrideList != null)
 				{
 					spString = overrideList;
-					Log(ResourceStrings.StringTable.nRkDADf4pGH (82764) + spString);
+					Log(ResourceStrings.StringTable.Get (82764) + spString);
 					entries = new System.Collections.ArrayList ();
 				}
 
@@ -401,9 +401,9 @@ namespace MediaDeviceControl
 					si = entry.Split (splitChars);
 
 					sj =
-					ResourceStrings.StringTable.nRkDADf4pGH (12326) +
+					ResourceStrings.StringTable.Get (12326) +
 					si[2] +
-					ResourceStrings.StringTable.nRkDADf4pGH (12326);
+					ResourceStrings.StringTable.Get (12326);
 
 					// The first entry containing the wrapped third field decides the result. The
 					// entry is listed unless its text appears in the exclusion property.
@@ -415,19 +415,19 @@ namespace MediaDeviceControl
 					}
 
 						Log(
-						ResourceStrings.StringTable.nRkDADf4pGH (82880) +
+						ResourceStrings.StringTable.Get (82880) +
 						entry +
-						ResourceStrings.StringTable.nRkDADf4pGH (26948));
+						ResourceStrings.StringTable.Get (26948));
 
-						if (ReadProperty (ResourceStrings.StringTable.nRkDADf4pGH (82934), "").IndexOf (entry) == -1)
+						if (ReadProperty (ResourceStrings.StringTable.Get (82934), "").IndexOf (entry) == -1)
 							{
 							return true;
 							}
 
 						Log(
-						ResourceStrings.StringTable.nRkDADf4pGH (82982) +
+						ResourceStrings.StringTable.Get (82982) +
 						entry +
-						ResourceStrings.StringTable.nRkDADf4pGH (26948));
+						ResourceStrings.StringTable.Get (26948));
 
 						return false;
 						}
@@ -448,21 +448,21 @@ namespace MediaDeviceControl
 
 				string specialBehaviors = e.G0C85MLe0Q();
 
-				if (specialBehaviors.IndexOf (ResourceStrings.StringTable.nRkDADf4pGH (12326)) == -1)
+				if (specialBehaviors.IndexOf (ResourceStrings.StringTable.Get (12326)) == -1)
 				{
 					return false;
 				}
 
-				Log(ResourceStrings.StringTable.nRkDADf4pGH (83058) + specialBehaviors);
+				Log(ResourceStrings.StringTable.Get (83058) + specialBehaviors);
 
 				// The request text must have at least three ':'-separated fields, and each
 				// matching entry at least four, or indexing throws.
 				si = specialBehaviors.Split (chars);
 
 				sj =
-				ResourceStrings.StringTable.nRkDADf4pGH (12326) +
+				ResourceStrings.StringTable.Get (12326) +
 				si[2] +
-				ResourceStrings.StringTable.nRkDADf4pGH (12326);
+				ResourceStrings.StringTable.Get (12326);
 
 					// Only the first entry containing the wrapped third field is evaluated; later
 					// entries are never consulted.
@@ -474,18 +474,18 @@ namespace MediaDeviceControl
 						}
 
 						Log(
-						ResourceStrings.StringTable.nRkDADf4pGH (83136) +
+						ResourceStrings.StringTable.Get (83136) +
 						s +
-						ResourceStrings.StringTable.nRkDADf4pGH (26948));
+						ResourceStrings.StringTable.Get (26948));
 
 						si = s.Split (chars);
 
-						if (si[3].Equals (ResourceStrings.StringTable.nRkDADf4pGH (32976)))
+						if (si[3].Equals (ResourceStrings.StringTable.Get (32976)))
 							{
 							return true;
 							}
 
-						if (e.X0i8eZNpCK () && si[3].IndexOf (ResourceStrings.StringTable.nRkDADf4pGH (83194)) != -1)
+						if (e.X0i8eZNpCK () && si[3].IndexOf (ResourceStrings.StringTable.Get (83194)) != -1)
 							{
 							return false;
 							}
@@ -497,23 +497,23 @@ namespace MediaDeviceControl
 						// for a match.
 						if (e.aNq8NDeELT () != hTBUdfx7OART4N4221m.tvhsKKxvgGua4Tf3TlB.Any)
 							{
-							foundIt = si[3].IndexOf (ResourceStrings.StringTable.nRkDADf4pGH (83222) + e.CPs8mHZGQI ()) != -1;
+							foundIt = si[3].IndexOf (ResourceStrings.StringTable.Get (83222) + e.CPs8mHZGQI ()) != -1;
 
 						Log(
-						ResourceStrings.StringTable.nRkDADf4pGH (83222) +
+						ResourceStrings.StringTable.Get (83222) +
 						e.CPs8mHZGQI() +
-						ResourceStrings.StringTable.nRkDADf4pGH (83250) +
+						ResourceStrings.StringTable.Get (83250) +
 						foundIt);
 							}
 
 						if (e.QMJ8dHbjgQ () != ErLkMHxoDTLy3gcZ9Wi.pFZOvbx0yFIHJ5DmrvO.Any)
 							{
-							matchesAgent = si[3].IndexOf (ResourceStrings.StringTable.nRkDADf4pGH (83274) + e.imu8HD9LE9 ()) != -1;
+							matchesAgent = si[3].IndexOf (ResourceStrings.StringTable.Get (83274) + e.imu8HD9LE9 ()) != -1;
 
 						Log(
-						ResourceStrings.StringTable.nRkDADf4pGH (83274) +
+						ResourceStrings.StringTable.Get (83274) +
 						e.imu8HD9LE9() +
-						ResourceStrings.StringTable.nRkDADf4pGH (83250) +
+						ResourceStrings.StringTable.Get (83250) +
 						matchesAgent);
 							}
 
@@ -618,13 +618,13 @@ namespace MediaDeviceControl
 			{
 				switch (profile) {
 				case Security3.AccessLevel.WMDRM:
-						return ResourceStrings.StringTable.nRkDADf4pGH (83302);
+						return ResourceStrings.StringTable.Get (83302);
 				case Security3.AccessLevel.TripleDES:
-						return ResourceStrings.StringTable.nRkDADf4pGH (83368);
+						return ResourceStrings.StringTable.Get (83368);
 				case Security3.AccessLevel.DES:
-						return ResourceStrings.StringTable.nRkDADf4pGH (83400);
+						return ResourceStrings.StringTable.Get (83400);
 				case Security3.AccessLevel.AES:
-						return ResourceStrings.StringTable.nRkDADf4pGH (83338);
+						return ResourceStrings.StringTable.Get (83338);
 				}
 				// Combined flags or None have no name and give an empty string.
 				return string.Empty;
@@ -635,7 +635,7 @@ namespace MediaDeviceControl
 			{
 			foreach (String p in entries)
 				{
-				if (p.IndexOf (ResourceStrings.StringTable.nRkDADf4pGH (83430)) != -1)
+				if (p.IndexOf (ResourceStrings.StringTable.Get (83430)) != -1)
 					{
 					return true;
 					}
@@ -655,37 +655,37 @@ namespace MediaDeviceControl
 			{
 			// Without a discovered device, the model fields come from stored properties with fixed
 			// defaults.
-			return (device != null) ? device.ModelNumber : ReadProperty(Caching.StringTable.Text55, ResourceStrings.StringTable.nRkDADf4pGH (83488));
+			return (device != null) ? device.ModelNumber : ReadProperty(Caching.StringTable.Text55, ResourceStrings.StringTable.Get (83488));
 			}
 
 		[System.Runtime.CompilerServices.MethodImpl (System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			internal string GetManufacturer ()
 			{
-			return (device != null) ? device.Manufacturer : ReadProperty(Caching.StringTable.Text56, ResourceStrings.StringTable.nRkDADf4pGH (83536));
+			return (device != null) ? device.Manufacturer : ReadProperty(Caching.StringTable.Text56, ResourceStrings.StringTable.Get (83536));
 			}
 
 		[System.Runtime.CompilerServices.MethodImpl (System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			internal string GetModelName ()
 			{
-			return (device != null) ? device.ModelName : ReadProperty(Caching.StringTable.Text54, ResourceStrings.StringTable.nRkDADf4pGH (83594));
+			return (device != null) ? device.ModelName : ReadProperty(Caching.StringTable.Text54, ResourceStrings.StringTable.Get (83594));
 			}
 
 		[System.Runtime.CompilerServices.MethodImpl (System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			internal string GetFriendlyName ()
 			{
-			return (device != null) ? device.FriendlyName : ReadProperty (Caching.StringTable.Text57, ResourceStrings.StringTable.nRkDADf4pGH (83638));
+			return (device != null) ? device.FriendlyName : ReadProperty (Caching.StringTable.Text57, ResourceStrings.StringTable.Get (83638));
 			}
 
 		[System.Runtime.CompilerServices.MethodImpl (System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			internal string GetOsVersion ()
 			{
-			return ReadProperty (Caching.StringTable.Text59, ResourceStrings.StringTable.nRkDADf4pGH (83688));
+			return ReadProperty (Caching.StringTable.Text59, ResourceStrings.StringTable.Get (83688));
 			}
 
 		[System.Runtime.CompilerServices.MethodImpl (System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			internal string GetUniqueDeviceName ()
 			{
-			return (device != null) ? device.UniqueDeviceName : ResourceStrings.StringTable.nRkDADf4pGH (83696);
+			return (device != null) ? device.UniqueDeviceName : ResourceStrings.StringTable.Get (83696);
 			}
 
 		[System.Runtime.CompilerServices.MethodImpl (System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -725,7 +725,7 @@ namespace MediaDeviceControl
 			// under formatKey.
 			if (formatIndex != -1)
 				{
-				return (int)SettingsStore.Si2wST3BSB ().Item (formatKey, formatIndex);
+				return (int)SettingsStore.GetInstance ().Item (formatKey, formatIndex);
 				}
 
 			return -1;
@@ -756,7 +756,7 @@ namespace MediaDeviceControl
 			{
 			// InvariantCulture makes "1.5" parse the same on every system locale. A non-numeric
 			// value throws FormatException.
-			return Double.Parse (ReadKeyedValue (Caching.StringTable.Text24, MediaFormats.MediaFormatRegistry.GetFormatCode (format), ResourceStrings.StringTable.nRkDADf4pGH (26660)), System.Globalization.CultureInfo.InvariantCulture);
+			return Double.Parse (ReadKeyedValue (Caching.StringTable.Text24, MediaFormats.MediaFormatRegistry.GetFormatCode (format), ResourceStrings.StringTable.Get (26660)), System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 		[System.Runtime.CompilerServices.MethodImpl (System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -806,10 +806,10 @@ namespace MediaDeviceControl
 			// are also not the default host.
 			if (!AddressRanges.AddressRangeTable.GetDefaultTable ().ContainsAddress (ipAddress) && ipAddress != Networking.Defaults.NetworkDefaults.DefaultHost)
 				{
-				return ResourceStrings.StringTable.nRkDADf4pGH (83726);
+				return ResourceStrings.StringTable.Get (83726);
 				}
 
-			return ResourceStrings.StringTable.nRkDADf4pGH (83736);
+			return ResourceStrings.StringTable.Get (83736);
 			}
 
 		[System.Runtime.CompilerServices.MethodImpl (System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -883,7 +883,7 @@ namespace MediaDeviceControl
 		{
 			// The default is turned into its text form first. Only an exact, case-sensitive match
 			// with the true text counts as true.
-			return (ReadProperty (key, defaultValue ? ResourceStrings.StringTable.nRkDADf4pGH (26392) : ResourceStrings.StringTable.nRkDADf4pGH (26404)).Equals (ResourceStrings.StringTable.nRkDADf4pGH (26392)));
+			return (ReadProperty (key, defaultValue ? ResourceStrings.StringTable.Get (26392) : ResourceStrings.StringTable.Get (26404)).Equals (ResourceStrings.StringTable.Get (26392)));
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl (System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -999,11 +999,11 @@ namespace MediaDeviceControl
 		{
 			string[] elements = new string[5];
 
-			elements[0] = ResourceStrings.StringTable.nRkDADf4pGH (83746);
+			elements[0] = ResourceStrings.StringTable.Get (83746);
 			elements[1] = GetOsVersion ();
-			elements[2] = ResourceStrings.StringTable.nRkDADf4pGH (70542);
+			elements[2] = ResourceStrings.StringTable.Get (70542);
 			elements[3] = hostName;
-			elements[4] = ResourceStrings.StringTable.nRkDADf4pGH (16840);
+			elements[4] = ResourceStrings.StringTable.Get (16840);
 
 			return String.Concat (elements);
 		}
@@ -1015,19 +1015,19 @@ namespace MediaDeviceControl
 			// from different players can be told apart.
 			string[] elements = new string[8];
 
-			elements [0] = ResourceStrings.StringTable.nRkDADf4pGH (83774);
+			elements [0] = ResourceStrings.StringTable.Get (83774);
 
 			elements [1] = ipAddress;
 
-			elements [2] = ResourceStrings.StringTable.nRkDADf4pGH (16832);
+			elements [2] = ResourceStrings.StringTable.Get (16832);
 
 			elements [3] = GetOsVersion ();
 
-			elements [4] = ResourceStrings.StringTable.nRkDADf4pGH (83804);
+			elements [4] = ResourceStrings.StringTable.Get (83804);
 
 			elements [5] = hostName;
 
-			elements [6] = ResourceStrings.StringTable.nRkDADf4pGH (83814);
+			elements [6] = ResourceStrings.StringTable.Get (83814);
 
 			elements [7] = message;
 

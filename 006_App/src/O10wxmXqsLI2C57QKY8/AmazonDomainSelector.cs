@@ -45,7 +45,7 @@ namespace O10wxmXqsLI2C57QKY8
 			comboBoxDomain.Items.Clear();
 			foreach (AmazonDomain amazonDomain in Enum.GetValues(typeof(AmazonDomain)))
 			{
-				string text = string.Format(StringTable.nRkDADf4pGH(46400), amazonDomain.ToString(), EnumExtensions.EnumAttributeExtensions.GetStringValue(amazonDomain));
+				string text = string.Format(StringTable.Get(46400), amazonDomain.ToString(), EnumExtensions.EnumAttributeExtensions.GetStringValue(amazonDomain));
 				comboBoxDomain.Items.Add(text);
 			}
 		}
@@ -83,23 +83,23 @@ namespace O10wxmXqsLI2C57QKY8
 			groupBoxDomain.Anchor = (AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top);
 			groupBoxDomain.Controls.Add(comboBoxDomain);
 			groupBoxDomain.Location = new Point(3, 3);
-			groupBoxDomain.Name = StringTable.nRkDADf4pGH(46422);
+			groupBoxDomain.Name = StringTable.Get(46422);
 			groupBoxDomain.Size = new Size(328, 63);
 			groupBoxDomain.TabIndex = 0;
 			groupBoxDomain.TabStop = false;
-			groupBoxDomain.Text = StringTable.nRkDADf4pGH(46466);
+			groupBoxDomain.Text = StringTable.Get(46466);
 			comboBoxDomain.Anchor = (AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top);
 			comboBoxDomain.DropDownStyle = ComboBoxStyle.DropDownList;
 			comboBoxDomain.FormattingEnabled = true;
 			comboBoxDomain.Location = new Point(6, 28);
-			comboBoxDomain.Name = StringTable.nRkDADf4pGH(46536);
+			comboBoxDomain.Name = StringTable.Get(46536);
 			comboBoxDomain.Size = new Size(316, 21);
 			comboBoxDomain.TabIndex = 0;
 			comboBoxDomain.SelectedIndexChanged += OnSelectedIndexChanged;
 			AutoScaleDimensions = new SizeF(6f, 13f);
 			AutoScaleMode = AutoScaleMode.Font;
 			this.Controls.Add(groupBoxDomain);
-			Name = StringTable.nRkDADf4pGH(46582);
+			Name = StringTable.Get(46582);
 			Size = new Size(334, 69);
 			Load += OnLoad;
 			groupBoxDomain.ResumeLayout(false);

@@ -85,29 +85,29 @@ namespace OAuthLogin
 			requestData.SetRequestMethod(ApiClient.RequestMethod.Request_Token);
 			requestData.SetResponseType(ApiClient.ResponseType.None);
 			string text = apiClient.GetResponseText(requestData);
-			DeviceInfoForm.JvqDZsOTMjA(StringTable.nRkDADf4pGH(238066) + text);
+			DeviceInfoForm.JvqDZsOTMjA(StringTable.Get(238066) + text);
 			Hashtable hashtable = QueryStringParser.ParseQueryString(text);
-			if (hashtable[StringTable.nRkDADf4pGH(238114)] == null || hashtable[StringTable.nRkDADf4pGH(238140)] == null)
+			if (hashtable[StringTable.Get(238114)] == null || hashtable[StringTable.Get(238140)] == null)
 			{
 				return;
 			}
-			requestData.SetAccessToken(hashtable[StringTable.nRkDADf4pGH(238114)].ToString());
-			requestData.SetRequestBody(hashtable[StringTable.nRkDADf4pGH(238140)].ToString());
+			requestData.SetAccessToken(hashtable[StringTable.Get(238114)].ToString());
+			requestData.SetRequestBody(hashtable[StringTable.Get(238140)].ToString());
 			// Result briefly holds the temporary pair so the redirect handler can match and
 			// exchange it.
 			this.Result = new ClientInfo();
-			this.Result.ProductName = hashtable[StringTable.nRkDADf4pGH(238114)].ToString();
-			this.Result.ProductVersion = hashtable[StringTable.nRkDADf4pGH(238140)].ToString();
+			this.Result.ProductName = hashtable[StringTable.Get(238114)].ToString();
+			this.Result.ProductVersion = hashtable[StringTable.Get(238140)].ToString();
 			this.webBrowser.Navigate(requestData.GetEndpointUri());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void WebBrowser_Navigated(object sender, WebBrowserNavigatedEventArgs args)
 		{
-			DeviceInfoForm.JvqDZsOTMjA(StringTable.nRkDADf4pGH(238180) + args.Url);
+			DeviceInfoForm.JvqDZsOTMjA(StringTable.Get(238180) + args.Url);
 			// Ignores every navigation whose URL lacks the expected marker, so intermediate pages
 			// pass through untouched.
-			if (args.Url.ToString().IndexOf(StringTable.nRkDADf4pGH(238224)) == -1)
+			if (args.Url.ToString().IndexOf(StringTable.Get(238224)) == -1)
 			{
 				return;
 			}
@@ -118,18 +118,18 @@ namespace OAuthLogin
 			}
 			Hashtable hashtable = QueryStringParser.ParseQueryString(url.Query);
 			// The presence of this key alone ends the flow without raising AuthCompleted.
-			if (hashtable[StringTable.nRkDADf4pGH(238284)] != null)
+			if (hashtable[StringTable.Get(238284)] != null)
 			{
 				this.Close();
 				return;
 			}
-			if (hashtable[StringTable.nRkDADf4pGH(238316)] == null)
+			if (hashtable[StringTable.Get(238316)] == null)
 			{
 				return;
 			}
 			// The returned token must equal the one requested, otherwise the redirect is ignored
 			// and the window stays open.
-			if (this.Result.ProductName != HttpUtility.UrlDecode(hashtable[StringTable.nRkDADf4pGH(238316)].ToString()))
+			if (this.Result.ProductName != HttpUtility.UrlDecode(hashtable[StringTable.Get(238316)].ToString()))
 			{
 				return;
 			}
@@ -141,32 +141,32 @@ namespace OAuthLogin
 			string text = new ApiClient().GetResponseText(requestData);
 			Hashtable hashtable2 = QueryStringParser.ParseQueryString(text);
 			// Any missing field closes the window silently, with no callback to the caller.
-			if (hashtable2[StringTable.nRkDADf4pGH(238114)] == null)
+			if (hashtable2[StringTable.Get(238114)] == null)
 			{
 				this.Close();
 				return;
 			}
-			if (hashtable2[StringTable.nRkDADf4pGH(238140)] == null)
+			if (hashtable2[StringTable.Get(238140)] == null)
 			{
 				this.Close();
 				return;
 			}
-			if (hashtable2[StringTable.nRkDADf4pGH(238344)] == null)
+			if (hashtable2[StringTable.Get(238344)] == null)
 			{
 				this.Close();
 				return;
 			}
-			if (hashtable2[StringTable.nRkDADf4pGH(238370)] == null)
+			if (hashtable2[StringTable.Get(238370)] == null)
 			{
 				this.Close();
 				return;
 			}
 			// Result is replaced, so the temporary pair no longer survives here.
 			this.Result = new ClientInfo();
-			this.Result.ProductName = HttpUtility.UrlDecode(hashtable2[StringTable.nRkDADf4pGH(238114)].ToString());
-			this.Result.ProductVersion = HttpUtility.UrlDecode(hashtable2[StringTable.nRkDADf4pGH(238140)].ToString());
-			this.Result.Platform = HttpUtility.UrlDecode(hashtable2[StringTable.nRkDADf4pGH(238344)].ToString());
-			this.Result.Locale = HttpUtility.UrlDecode(hashtable2[StringTable.nRkDADf4pGH(238370)].ToString());
+			this.Result.ProductName = HttpUtility.UrlDecode(hashtable2[StringTable.Get(238114)].ToString());
+			this.Result.ProductVersion = HttpUtility.UrlDecode(hashtable2[StringTable.Get(238140)].ToString());
+			this.Result.Platform = HttpUtility.UrlDecode(hashtable2[StringTable.Get(238344)].ToString());
+			this.Result.Locale = HttpUtility.UrlDecode(hashtable2[StringTable.Get(238370)].ToString());
 			// Reads the field directly; the handler runs on the UI thread before Close.
 			if (this.authCompleted != null)
 			{
@@ -197,16 +197,16 @@ namespace OAuthLogin
 			base.SuspendLayout();
 			this.webBrowser.Location = new Point(12, 12);
 			this.webBrowser.MinimumSize = new Size(20, 20);
-			this.webBrowser.Name = StringTable.nRkDADf4pGH(238388);
+			this.webBrowser.Name = StringTable.Get(238388);
 			this.webBrowser.Size = new Size(830, 416);
 			this.webBrowser.TabIndex = 0;
 			this.webBrowser.Navigated += new WebBrowserNavigatedEventHandler(this.WebBrowser_Navigated);
-			this.cancelButton.Font = new Font(StringTable.nRkDADf4pGH(53328), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
+			this.cancelButton.Font = new Font(StringTable.Get(53328), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
 			this.cancelButton.Location = new Point(767, 446);
-			this.cancelButton.Name = StringTable.nRkDADf4pGH(61966);
+			this.cancelButton.Name = StringTable.Get(61966);
 			this.cancelButton.Size = new Size(75, 23);
 			this.cancelButton.TabIndex = 1;
-			this.cancelButton.Text = StringTable.nRkDADf4pGH(61992);
+			this.cancelButton.Text = StringTable.Get(61992);
 			this.cancelButton.UseVisualStyleBackColor = true;
 			this.cancelButton.Click += new EventHandler(this.CancelButton_Click);
 			base.AutoScaleDimensions = new SizeF(6f, 13f);
@@ -215,10 +215,10 @@ namespace OAuthLogin
 			base.Controls.Add(this.cancelButton);
 			base.Controls.Add(this.webBrowser);
 			base.FormBorderStyle = FormBorderStyle.FixedSingle;
-			base.Icon = (Icon)componentResourceManager.GetObject(StringTable.nRkDADf4pGH(63526));
-			base.Name = StringTable.nRkDADf4pGH(238410);
+			base.Icon = (Icon)componentResourceManager.GetObject(StringTable.Get(63526));
+			base.Name = StringTable.Get(238410);
 			base.StartPosition = FormStartPosition.CenterScreen;
-			this.Text = StringTable.nRkDADf4pGH(238410);
+			this.Text = StringTable.Get(238410);
 			base.ResumeLayout(false);
 		}
 

@@ -65,12 +65,12 @@ namespace PluginLoading
 			PluginLoader.fnkFS72SLJ();
 			// This temporary domain exists only to check the plugin file's zone through
 			// RemoteLoader, and it is unloaded before the method returns.
-			AppDomain appDomain = System.AppDomain.CreateDomain(ResourceStrings.StringTable.nRkDADf4pGH(101114));
+			AppDomain appDomain = System.AppDomain.CreateDomain(ResourceStrings.StringTable.Get(101114));
 			RemoteLoader remoteLoader = appDomain.CreateInstanceAndUnwrap(System.Reflection.Assembly.GetExecutingAssembly().FullName, typeof(RemoteLoader).FullName) as RemoteLoader;
 			SandboxManager.SecurityZone zone = remoteLoader.hk5FBlaUDA(path, loadOptions);
 			if (zone == SandboxManager.SecurityZone.Trusted)
 			{
-				PluginLoader.Log(ResourceStrings.StringTable.nRkDADf4pGH(101162) + System.IO.Path.GetFileNameWithoutExtension(path) + ResourceStrings.StringTable.nRkDADf4pGH(16840));
+				PluginLoader.Log(ResourceStrings.StringTable.Get(101162) + System.IO.Path.GetFileNameWithoutExtension(path) + ResourceStrings.StringTable.Get(16840));
 			}
 			PluginLoader pluginLoader = null;
 			// Any failure while constructing or starting the loader is swallowed, and null is
@@ -104,26 +104,26 @@ namespace PluginLoading
 				string corpdirectoryPath = PluginManager.CXCmpwEmUf().qyvmgwenK0();
 				if (System.IO.Directory.Exists(corpdirectoryPath))
 				{
-					string[] directories = System.IO.Directory.GetFiles(corpdirectoryPath, ResourceStrings.StringTable.nRkDADf4pGH(101228));
+					string[] directories = System.IO.Directory.GetFiles(corpdirectoryPath, ResourceStrings.StringTable.Get(101228));
 					System.AppDomain appDomain = null;
 					try
 					{
-						appDomain = System.AppDomain.CreateDomain(ResourceStrings.StringTable.nRkDADf4pGH(101114));
+						appDomain = System.AppDomain.CreateDomain(ResourceStrings.StringTable.Get(101114));
 						RemoteLoader remoteLoader = appDomain.CreateInstanceAndUnwrap(System.Reflection.Assembly.GetExecutingAssembly().FullName, typeof(RemoteLoader).FullName) as RemoteLoader;
 						foreach (string text in directories)
 						{
 							// The file with this name is skipped, logged, and never loaded as a
 							// plugin.
-							if (System.IO.Path.GetFileName(text).Equals(ResourceStrings.StringTable.nRkDADf4pGH(101248), System.StringComparison.InvariantCultureIgnoreCase))
+							if (System.IO.Path.GetFileName(text).Equals(ResourceStrings.StringTable.Get(101248), System.StringComparison.InvariantCultureIgnoreCase))
 							{
-								PluginLoader.Log(ResourceStrings.StringTable.nRkDADf4pGH(101286));
+								PluginLoader.Log(ResourceStrings.StringTable.Get(101286));
 							}
 							else
 							{
 								SandboxManager.SecurityZone zone = remoteLoader.hk5FBlaUDA(text, cacheLoadOption);
 								if (zone == SandboxManager.SecurityZone.Trusted)
 								{
-									PluginLoader.Log(ResourceStrings.StringTable.nRkDADf4pGH(101162) + System.IO.Path.GetFileNameWithoutExtension(text) + ResourceStrings.StringTable.nRkDADf4pGH(16840));
+									PluginLoader.Log(ResourceStrings.StringTable.Get(101162) + System.IO.Path.GetFileNameWithoutExtension(text) + ResourceStrings.StringTable.Get(16840));
 								}
 								PluginLoader pluginLoader = new PluginLoader(text, zone, (PluginHostConfig)cacheData);
 								pluginLoader.OnLoadComplete += onLoadComplete;
@@ -148,7 +148,7 @@ namespace PluginLoading
 			}
 			catch (Exception ex)
 			{
-				PluginLoader.Log(ResourceStrings.StringTable.nRkDADf4pGH(101360) + ex.Message);
+				PluginLoader.Log(ResourceStrings.StringTable.Get(101360) + ex.Message);
 			}
 			finally
 			{
@@ -165,7 +165,7 @@ namespace PluginLoading
 			}
 			catch (Exception ex)
 			{
-				PluginLoader.Log(ResourceStrings.StringTable.nRkDADf4pGH(101474) + (string)cachePath + ResourceStrings.StringTable.nRkDADf4pGH(7474) + ex.Message);
+				PluginLoader.Log(ResourceStrings.StringTable.Get(101474) + (string)cachePath + ResourceStrings.StringTable.Get(7474) + ex.Message);
 			}
 		}
 
@@ -178,7 +178,7 @@ namespace PluginLoading
 			}
 			catch (Exception ex)
 			{
-				PluginLoader.Log(ResourceStrings.StringTable.nRkDADf4pGH(101560) + (string)cachePath + ResourceStrings.StringTable.nRkDADf4pGH(7474) + ex.Message);
+				PluginLoader.Log(ResourceStrings.StringTable.Get(101560) + (string)cachePath + ResourceStrings.StringTable.Get(7474) + ex.Message);
 			}
 			return false;
 		}
@@ -381,7 +381,7 @@ namespace PluginLoading
 		private void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
 		{
 			Exception exception = (Exception)e.ExceptionObject;
-			PluginLoader.Log(ResourceStrings.StringTable.nRkDADf4pGH(101648) + e.IsTerminating + ResourceStrings.StringTable.nRkDADf4pGH(7474) + exception + ResourceStrings.StringTable.nRkDADf4pGH(19202) + exception.Source + ResourceStrings.StringTable.nRkDADf4pGH(2878));
+			PluginLoader.Log(ResourceStrings.StringTable.Get(101648) + e.IsTerminating + ResourceStrings.StringTable.Get(7474) + exception + ResourceStrings.StringTable.Get(19202) + exception.Source + ResourceStrings.StringTable.Get(2878));
 			string text = null;
 			// Outside the current domain every exception comes from this loader's own plugin, so
 			// its path is used directly. Inside the current domain the owner has to be found from
@@ -398,7 +398,7 @@ namespace PluginLoading
 			// removed and PluginFailed is not raised.
 			if (text != null)
 			{
-				PluginLoader.Log(ResourceStrings.StringTable.nRkDADf4pGH(101760) + exception.Source + ResourceStrings.StringTable.nRkDADf4pGH(101850) + text);
+				PluginLoader.Log(ResourceStrings.StringTable.Get(101760) + exception.Source + ResourceStrings.StringTable.Get(101850) + text);
 				PluginLoader.RemovePlugin(text);
 				// Reads the field directly, without a local copy, so a handler removed on another
 				// thread between the check and the call can leave a null delegate.

@@ -90,11 +90,11 @@ namespace PluginManagerUi
 			try
 			{
 				OpenFileDialog openFileDialog = new OpenFileDialog();
-				openFileDialog.Title = StringTable.nRkDADf4pGH(184318);
+				openFileDialog.Title = StringTable.Get(184318);
 				openFileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
 				openFileDialog.RestoreDirectory = false;
 				openFileDialog.Multiselect = true;
-				openFileDialog.Filter = StringTable.nRkDADf4pGH(184400);
+				openFileDialog.Filter = StringTable.Get(184400);
 				openFileDialog.FilterIndex = 1;
 				string[] fileNames;
 				if (openFileDialog.ShowDialog() == DialogResult.OK)
@@ -105,7 +105,7 @@ namespace PluginManagerUi
 			}
 			catch (Exception ex)
 			{
-				LogWriter.Write(StringTable.nRkDADf4pGH(184546) + ex);
+				LogWriter.Write(StringTable.Get(184546) + ex);
 			}
 		}
 
@@ -117,7 +117,7 @@ namespace PluginManagerUi
 			}
 			catch (Exception ex)
 			{
-				LogWriter.Write(StringTable.nRkDADf4pGH(184640) + ex);
+				LogWriter.Write(StringTable.Get(184640) + ex);
 			}
 		}
 
@@ -133,7 +133,7 @@ namespace PluginManagerUi
 
 		private void OnPanelDragEnter(object sender, DragEventArgs e)
 		{
-			LogWriter.Write(StringTable.nRkDADf4pGH(184720) + e.Data);
+			LogWriter.Write(StringTable.Get(184720) + e.Data);
 			if (e.Data.GetDataPresent(DataFormats.FileDrop, false))
 			{
 				string[] array = (string[])e.Data.GetData(DataFormats.FileDrop, false);
@@ -200,7 +200,7 @@ namespace PluginManagerUi
             tableLayoutPanel.Controls.Add(openFolderButton, 2, 1);
 			tableLayoutPanel.Dock = DockStyle.Fill;
             tableLayoutPanel.Location = new Point(0, 0);
-			tableLayoutPanel.Name = StringTable.nRkDADf4pGH(184758);
+			tableLayoutPanel.Name = StringTable.Get(184758);
 			tableLayoutPanel.Padding = new Padding(4);
 			tableLayoutPanel.RowCount = 2;
 			tableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.Percent, 100f));
@@ -217,7 +217,7 @@ namespace PluginManagerUi
 			pluginsPanel.Dock = DockStyle.Fill;
 			pluginsPanel.Location = new Point(7, 8);
 			pluginsPanel.Margin = new Padding(3, 4, 3, 4);
-            pluginsPanel.Name = StringTable.nRkDADf4pGH(184874);
+            pluginsPanel.Name = StringTable.Get(184874);
 			pluginsPanel.Size = new Size(554, 266);
             pluginsPanel.TabIndex = 37;
             pluginsPanel.DragDrop += new DragEventHandler(OnPanelDragDrop);
@@ -225,55 +225,55 @@ namespace PluginManagerUi
 			websiteLinkLabel.Anchor = (AnchorStyles.Left | AnchorStyles.Right);
 			websiteLinkLabel.AutoSize = true;
             websiteLinkLabel.BackColor = Color.Transparent;
-			websiteLinkLabel.Font = new Font(StringTable.nRkDADf4pGH(53328), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
+			websiteLinkLabel.Font = new Font(StringTable.Get(53328), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
 			websiteLinkLabel.Location = new Point(243, 108);
-            websiteLinkLabel.Name = StringTable.nRkDADf4pGH(184982);
+            websiteLinkLabel.Name = StringTable.Get(184982);
 			websiteLinkLabel.Size = new Size(65, 13);
             websiteLinkLabel.TabIndex = 6;
             websiteLinkLabel.TabStop = true;
-            websiteLinkLabel.Text = StringTable.nRkDADf4pGH(185014);
+            websiteLinkLabel.Text = StringTable.Get(185014);
             websiteLinkLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(OnWebsiteLinkClicked);
             noPluginsLabel.AutoSize = true;
             noPluginsLabel.BackColor = Color.Transparent;
-			noPluginsLabel.Font = new Font(StringTable.nRkDADf4pGH(53328), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
+			noPluginsLabel.Font = new Font(StringTable.Get(53328), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
 			noPluginsLabel.Location = new Point(231, 97);
-            noPluginsLabel.Name = StringTable.nRkDADf4pGH(184902);
+            noPluginsLabel.Name = StringTable.Get(184902);
 			noPluginsLabel.Size = new Size(91, 13);
             noPluginsLabel.TabIndex = 37;
-            noPluginsLabel.Text = StringTable.nRkDADf4pGH(184944);
+            noPluginsLabel.Text = StringTable.Get(184944);
 			infoLinkLabel.BackColor = Color.Transparent;
 			infoLinkLabel.Dock = DockStyle.Fill;
-			infoLinkLabel.Font = new Font(StringTable.nRkDADf4pGH(53328), 6.75f, FontStyle.Regular, GraphicsUnit.Point, 0);
+			infoLinkLabel.Font = new Font(StringTable.Get(53328), 6.75f, FontStyle.Regular, GraphicsUnit.Point, 0);
 			infoLinkLabel.LinkArea = new LinkArea(199, 7);
 			infoLinkLabel.Location = new Point(8, 278);
             infoLinkLabel.Margin = new Padding(4, 0, 4, 0);
-            infoLinkLabel.Name = StringTable.nRkDADf4pGH(185040);
+            infoLinkLabel.Name = StringTable.Get(185040);
 			infoLinkLabel.Size = new Size(440, 29);
             infoLinkLabel.TabIndex = 36;
             infoLinkLabel.TabStop = true;
-            infoLinkLabel.Text = componentResourceManager.GetString(StringTable.nRkDADf4pGH(185084));
+            infoLinkLabel.Text = componentResourceManager.GetString(StringTable.Get(185084));
             infoLinkLabel.TextAlign = ContentAlignment.MiddleLeft;
             infoLinkLabel.UseCompatibleTextRendering = true;
             infoLinkLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(OnWebsiteLinkClicked);
-			addButton.Font = new Font(StringTable.nRkDADf4pGH(53328), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
+			addButton.Font = new Font(StringTable.Get(53328), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
 			addButton.Location = new Point(455, 281);
-            addButton.Name = StringTable.nRkDADf4pGH(184808);
+            addButton.Name = StringTable.Get(184808);
 			addButton.Size = new Size(56, 23);
             addButton.TabIndex = 42;
-            addButton.Text = StringTable.nRkDADf4pGH(184850);
+            addButton.Text = StringTable.Get(184850);
             addButton.UseVisualStyleBackColor = true;
             addButton.Click += new EventHandler(OnAddButtonClick);
-			openFolderButton.Font = new Font(StringTable.nRkDADf4pGH(53328), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
+			openFolderButton.Font = new Font(StringTable.Get(53328), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
 			openFolderButton.Location = new Point(517, 281);
-            openFolderButton.Name = StringTable.nRkDADf4pGH(185138);
+            openFolderButton.Name = StringTable.Get(185138);
 			openFolderButton.Size = new Size(44, 23);
             openFolderButton.TabIndex = 41;
-            openFolderButton.Text = StringTable.nRkDADf4pGH(185178);
+            openFolderButton.Text = StringTable.Get(185178);
             openFolderButton.UseVisualStyleBackColor = true;
             openFolderButton.Click += new EventHandler(OnOpenFolderButtonClick);
             this.AutoScaleMode = AutoScaleMode.Inherit;
             this.Controls.Add(tableLayoutPanel);
-			this.Name = StringTable.nRkDADf4pGH(185190);
+			this.Name = StringTable.Get(185190);
 			this.Size = new Size(568, 311);
             tableLayoutPanel.ResumeLayout(false);
             pluginsPanel.ResumeLayout(false);

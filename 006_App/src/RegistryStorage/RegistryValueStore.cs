@@ -22,15 +22,15 @@ namespace RegistryStorage {
             object o;
             // The assert is undone right after the store call; if that call throws, RevertAssert
             // is never reached.
-            new RegistryPermission(RegistryPermissionAccess.AllAccess, ResourceStrings.StringTable.nRkDADf4pGH(102078)).Assert();
-            o = HtkJSeBvm6As3dyZ716.SettingsStore.KJtwt95xwM<object>(ResourceStrings.StringTable.nRkDADf4pGH(102192) + keyPrefix + e.ID.ToLower(), g, null);
+            new RegistryPermission(RegistryPermissionAccess.AllAccess, ResourceStrings.StringTable.Get(102078)).Assert();
+            o = HtkJSeBvm6As3dyZ716.SettingsStore.KJtwt95xwM<object>(ResourceStrings.StringTable.Get(102192) + keyPrefix + e.ID.ToLower(), g, null);
             System.Security.CodeAccessPermission.RevertAssert();
             // A missing value comes back as null instead of throwing.
             if (o == null) return null;
             if (!(o is byte[])) return o;
             // Only the protected value name is decrypted; byte arrays under any other name are
             // returned as stored.
-            if (g != ResourceStrings.StringTable.nRkDADf4pGH(94324)) return o;
+            if (g != ResourceStrings.StringTable.Get(94324)) return o;
             string s;
             // Decryption takes Base64 text, so the stored bytes are turned back into it.
             s = Convert.ToBase64String(o as byte[]);
@@ -43,10 +43,10 @@ namespace RegistryStorage {
         [SecurityTreatAsSafe]
         public override void Write(PluginInfo e, string g, object o) {
             // Only a string is encrypted; a non-string under the protected name is saved as it is.
-            if (o is string && g == ResourceStrings.StringTable.nRkDADf4pGH(94324))
+            if (o is string && g == ResourceStrings.StringTable.Get(94324))
                 o = Convert.FromBase64String(SecureStorage.CipherUtil.EncryptWithDefaultKey(o as string));
-            new RegistryPermission(RegistryPermissionAccess.AllAccess, ResourceStrings.StringTable.nRkDADf4pGH(102078)).Assert();
-            HtkJSeBvm6As3dyZ716.SettingsStore.quHwK5LFJk<object>(ResourceStrings.StringTable.nRkDADf4pGH(102192) + keyPrefix + e.ID.ToLower(), g, o);
+            new RegistryPermission(RegistryPermissionAccess.AllAccess, ResourceStrings.StringTable.Get(102078)).Assert();
+            HtkJSeBvm6As3dyZ716.SettingsStore.quHwK5LFJk<object>(ResourceStrings.StringTable.Get(102192) + keyPrefix + e.ID.ToLower(), g, o);
             System.Security.CodeAccessPermission.RevertAssert();
         }
 
@@ -55,8 +55,8 @@ namespace RegistryStorage {
         [SecurityCritical]
         [SecurityTreatAsSafe]
         public override void Delete(PluginInfo e, string g) {
-            new RegistryPermission(System.Security.Permissions.RegistryPermissionAccess.AllAccess, ResourceStrings.StringTable.nRkDADf4pGH(102078)).Assert();
-            HtkJSeBvm6As3dyZ716.SettingsStore.rN8wUbIaVh(ResourceStrings.StringTable.nRkDADf4pGH(102192) + keyPrefix + e.ID.ToLower(), g);
+            new RegistryPermission(System.Security.Permissions.RegistryPermissionAccess.AllAccess, ResourceStrings.StringTable.Get(102078)).Assert();
+            HtkJSeBvm6As3dyZ716.SettingsStore.rN8wUbIaVh(ResourceStrings.StringTable.Get(102192) + keyPrefix + e.ID.ToLower(), g);
             System.Security.CodeAccessPermission.RevertAssert();
         }
     }

@@ -102,11 +102,11 @@ namespace RenraDexPluginManager
             {
                 if (name.Length != 0)
                 {
-                    if (name.StartsWith(ResourceStrings.StringTable.nRkDADf4pGH(12644)))
+                    if (name.StartsWith(ResourceStrings.StringTable.Get(12644)))
                     {
                         foreach (iTa7rYmFkV8nZhLEPan.PluginInfo2 plugin in this.plugins)
                         {
-                            if (ResourceStrings.StringTable.nRkDADf4pGH(12644) + plugin.Name == name)
+                            if (ResourceStrings.StringTable.Get(12644) + plugin.Name == name)
                             {
                                 items.Add(new Model.ToolbarItem(plugin.Name, plugin.GetIcon(), plugin.Enabled, false));
                                 break;
@@ -132,7 +132,7 @@ namespace RenraDexPluginManager
         [System.Reflection.Obfuscation(Feature = "stringencryption", Exclude = false)]
         internal void ShowPluginDialog(IWin32Window owner)
         {
-            Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.nRkDADf4pGH(102262));
+            Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.Get(102262));
             try
             {
                 // The available list is the stored names plus one prefixed name for each plugin.
@@ -143,7 +143,7 @@ namespace RenraDexPluginManager
                     while (enumerator.MoveNext())
                     {
                         iTa7rYmFkV8nZhLEPan.PluginInfo2 current = enumerator.Current;
-                        availableNames.Add(ResourceStrings.StringTable.nRkDADf4pGH(12644) + current.Name);
+                        availableNames.Add(ResourceStrings.StringTable.Get(12644) + current.Name);
                     }
                 }
 
@@ -156,9 +156,9 @@ namespace RenraDexPluginManager
                     while (enumerator.MoveNext())
                     {
                         iTa7rYmFkV8nZhLEPan.PluginInfo2 current = enumerator.Current;
-                        if (!orderedNames.Contains(ResourceStrings.StringTable.nRkDADf4pGH(12644) + current.Name))
+                        if (!orderedNames.Contains(ResourceStrings.StringTable.Get(12644) + current.Name))
                         {
-                            orderedNames.Add(ResourceStrings.StringTable.nRkDADf4pGH(12644) + current.Name);
+                            orderedNames.Add(ResourceStrings.StringTable.Get(12644) + current.Name);
                         }
                     }
                 }
@@ -180,7 +180,7 @@ namespace RenraDexPluginManager
                                 // Items whose flag is set are saved by bare name. All others get
                                 // the prefix back, which matches what BuildToolbarItems expects on
                                 // the next load.
-                                resultNames.Add((current.SajNatlnd0() ? string.Empty : ResourceStrings.StringTable.nRkDADf4pGH(12644)) + current.Name);
+                                resultNames.Add((current.SajNatlnd0() ? string.Empty : ResourceStrings.StringTable.Get(12644)) + current.Name);
                             }
                             onwiW0rC9gchdNUULYs.qLgJEQr97WoYniIIgpP.sTFpwtVBEb(resultNames.ToArray());
                         }
@@ -189,7 +189,7 @@ namespace RenraDexPluginManager
             }
             catch (Exception ex)
             {
-                Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.nRkDADf4pGH(102326) + ex);
+                Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.Get(102326) + ex);
             }
         }
 
@@ -200,12 +200,12 @@ namespace RenraDexPluginManager
 
         private void LogPlugin(string msg)
         {
-            Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.nRkDADf4pGH(102394) + msg);
+            Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.Get(102394) + msg);
         }
 
         private void LogScript(string msg)
         {
-            Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.nRkDADf4pGH(102432) + msg);
+            Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.Get(102432) + msg);
         }
 
         /// <summary>
@@ -234,22 +234,22 @@ namespace RenraDexPluginManager
                             this.loadedPlugins.Add(new aZFMUwy1Pjo781fw4TE.xEFbVDyBAXKUSyfck8h(loader.GetSettings()));
                             break;
                         case e2TVM8nuanNPYQriNyj.Logger<PluginLoading.PluginLoader>.LogLevel.Error:
-                            LogPlugin(ResourceStrings.StringTable.nRkDADf4pGH(102470) + pluginName + ResourceStrings.StringTable.nRkDADf4pGH(102540) + exception);
+                            LogPlugin(ResourceStrings.StringTable.Get(102470) + pluginName + ResourceStrings.StringTable.Get(102540) + exception);
                             this.loadedPlugins.Add(new v8P4gJyuifI2Yse3Vsx.lXHpYgyhXj4lRj9Vcg7(loader.GetPluginPath()));
                             break;
                         case e2TVM8nuanNPYQriNyj.Logger<PluginLoading.PluginLoader>.LogLevel.Incompatible:
-                            LogPlugin(ResourceStrings.StringTable.nRkDADf4pGH(102550) + pluginName);
+                            LogPlugin(ResourceStrings.StringTable.Get(102550) + pluginName);
                             this.loadedPlugins.Add(new qIX4i6yTR20AqfbFBPl.DUd803yyjIkRVm2AFXx(loader.GetPluginPath()));
                             break;
                         case e2TVM8nuanNPYQriNyj.Logger<PluginLoading.PluginLoader>.LogLevel.Invalid:
-                            LogPlugin(ResourceStrings.StringTable.nRkDADf4pGH(102618) + pluginName);
+                            LogPlugin(ResourceStrings.StringTable.Get(102618) + pluginName);
                             this.loadedPlugins.Add(new v8P4gJyuifI2Yse3Vsx.lXHpYgyhXj4lRj9Vcg7(loader.GetPluginPath()));
                             break;
                     }
                 }
                 catch (Exception ex2)
                 {
-                    LogPlugin(ResourceStrings.StringTable.nRkDADf4pGH(102702) + pluginName + ResourceStrings.StringTable.nRkDADf4pGH(12326) + state + ResourceStrings.StringTable.nRkDADf4pGH(102836) + ex2);
+                    LogPlugin(ResourceStrings.StringTable.Get(102702) + pluginName + ResourceStrings.StringTable.Get(12326) + state + ResourceStrings.StringTable.Get(102836) + ex2);
                     try
                     {
                         // The fallback error entry is added only when the failure came while
@@ -257,7 +257,7 @@ namespace RenraDexPluginManager
                         // tried to add their own entry.
                         if (state == e2TVM8nuanNPYQriNyj.Logger<PluginLoading.PluginLoader>.LogLevel.Reloaded || state == e2TVM8nuanNPYQriNyj.Logger<PluginLoading.PluginLoader>.LogLevel.Loaded)
                         {
-                            LogPlugin(ResourceStrings.StringTable.nRkDADf4pGH(102848) + pluginName + ResourceStrings.StringTable.nRkDADf4pGH(102904));
+                            LogPlugin(ResourceStrings.StringTable.Get(102848) + pluginName + ResourceStrings.StringTable.Get(102904));
                             this.loadedPlugins.Add(new v8P4gJyuifI2Yse3Vsx.lXHpYgyhXj4lRj9Vcg7(loader.GetPluginPath()));
                         }
                     }
@@ -289,27 +289,27 @@ namespace RenraDexPluginManager
                         plugin = new qpfb4IyxDUu9rFpC5ff.zLIMqEyXpTmb59yjaSX(script.GetScript());
                         break;
                     case e2TVM8nuanNPYQriNyj.Logger<ScriptCatalog.ScriptFile>.LogLevel.Error:
-                        LogScript(ResourceStrings.StringTable.nRkDADf4pGH(102932) + scriptName + ResourceStrings.StringTable.nRkDADf4pGH(102540) + exception);
+                        LogScript(ResourceStrings.StringTable.Get(102932) + scriptName + ResourceStrings.StringTable.Get(102540) + exception);
                         plugin = new dUBPdeymDYEaZxUR4vl.goRnf3yLjwOuiS5S79N(script.GetPath());
                         break;
                     case e2TVM8nuanNPYQriNyj.Logger<ScriptCatalog.ScriptFile>.LogLevel.Incompatible:
-                        LogScript(ResourceStrings.StringTable.nRkDADf4pGH(103002) + scriptName);
+                        LogScript(ResourceStrings.StringTable.Get(103002) + scriptName);
                         plugin = new CGMjV4yCWEdpcw6uj7d.aDauloy9QaGpEQEwVPC(script.GetPath());
                         break;
                     case e2TVM8nuanNPYQriNyj.Logger<ScriptCatalog.ScriptFile>.LogLevel.Invalid:
-                        LogScript(ResourceStrings.StringTable.nRkDADf4pGH(103070) + scriptName);
+                        LogScript(ResourceStrings.StringTable.Get(103070) + scriptName);
                         plugin = new dUBPdeymDYEaZxUR4vl.goRnf3yLjwOuiS5S79N(script.GetPath());
                         break;
                 }
             }
             catch (Exception ex2)
             {
-                LogScript(ResourceStrings.StringTable.nRkDADf4pGH(102702) + scriptName + ResourceStrings.StringTable.nRkDADf4pGH(12326) + state + ResourceStrings.StringTable.nRkDADf4pGH(102836) + ex2);
+                LogScript(ResourceStrings.StringTable.Get(102702) + scriptName + ResourceStrings.StringTable.Get(12326) + state + ResourceStrings.StringTable.Get(102836) + ex2);
                 try
                 {
                     if (state == e2TVM8nuanNPYQriNyj.Logger<ScriptCatalog.ScriptFile>.LogLevel.Reloaded || state == e2TVM8nuanNPYQriNyj.Logger<ScriptCatalog.ScriptFile>.LogLevel.Loaded)
                     {
-                        LogPlugin(ResourceStrings.StringTable.nRkDADf4pGH(103154) + scriptName + ResourceStrings.StringTable.nRkDADf4pGH(102904));
+                        LogPlugin(ResourceStrings.StringTable.Get(103154) + scriptName + ResourceStrings.StringTable.Get(102904));
                         plugin = new dUBPdeymDYEaZxUR4vl.goRnf3yLjwOuiS5S79N(script.GetPath());
                     }
                 }
@@ -368,7 +368,7 @@ namespace RenraDexPluginManager
                         }
                         catch (Exception ex)
                         {
-                            Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.nRkDADf4pGH(103210) + current.GetIdentifier() + ResourceStrings.StringTable.nRkDADf4pGH(70542) + current.Module + ResourceStrings.StringTable.nRkDADf4pGH(103264) + ex);
+                            Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.Get(103210) + current.GetIdentifier() + ResourceStrings.StringTable.Get(70542) + current.Module + ResourceStrings.StringTable.Get(103264) + ex);
                             this.AddPluginHost(new v8P4gJyuifI2Yse3Vsx.lXHpYgyhXj4lRj9Vcg7(current.Module));
                         }
                     }
@@ -382,18 +382,18 @@ namespace RenraDexPluginManager
             }
             catch (Exception ex)
             {
-                Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.nRkDADf4pGH(103320) + ex.Message);
+                Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.Get(103320) + ex.Message);
             }
         }
 
         private void AddPluginHost(iTa7rYmFkV8nZhLEPan.PluginInfo2 pluginhost)
         {
             string[] parts = new string[5];
-            parts[0] = ResourceStrings.StringTable.nRkDADf4pGH(103388);
+            parts[0] = ResourceStrings.StringTable.Get(103388);
             parts[1] = pluginhost.Name;
-            parts[2] = ResourceStrings.StringTable.nRkDADf4pGH(70542);
+            parts[2] = ResourceStrings.StringTable.Get(70542);
             parts[3] = pluginhost.Version;
-            parts[4] = ResourceStrings.StringTable.nRkDADf4pGH(16840);
+            parts[4] = ResourceStrings.StringTable.Get(16840);
             Diagnostics3.LogWriter.Write(string.Concat(parts));
             Login.LoginControl control = new Login.LoginControl(pluginhost);
             control.LoginRequested += new a41cOhmwQ9cqoxQoZTC.LoginRequestHandler(OnStateChanged);
@@ -449,7 +449,7 @@ namespace RenraDexPluginManager
 
         internal string GetPluginsFolder()
         {
-            return Path.Combine(AppEnvironment.AccountFlags.UuxTx7wti4(), ResourceStrings.StringTable.nRkDADf4pGH(95040));
+            return Path.Combine(AppEnvironment.AccountFlags.UuxTx7wti4(), ResourceStrings.StringTable.Get(95040));
         }
 
         /// <summary>
@@ -466,16 +466,16 @@ namespace RenraDexPluginManager
                     string text = array[i];
                     this.InstallFile(text);
                 }
-                Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.nRkDADf4pGH(103406));
+                Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.Get(103406));
                 this.ReloadPlugins();
-                MessageBox.Show(ResourceStrings.StringTable.nRkDADf4pGH(103482), ResourceStrings.StringTable.nRkDADf4pGH(103704), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                MessageBox.Show(ResourceStrings.StringTable.Get(103482), ResourceStrings.StringTable.Get(103704), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
             catch (Exception ex)
             {
-                Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.nRkDADf4pGH(103736) + ex);
+                Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.Get(103736) + ex);
                 // The extra wording is added only when more than one file was given, or when the
                 // array is empty.
-                MessageBox.Show(ResourceStrings.StringTable.nRkDADf4pGH(103812) + ((files.Length != 1) ? ResourceStrings.StringTable.nRkDADf4pGH(4058) : string.Empty) + ResourceStrings.StringTable.nRkDADf4pGH(69896) + ex.Message, ResourceStrings.StringTable.nRkDADf4pGH(103704), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show(ResourceStrings.StringTable.Get(103812) + ((files.Length != 1) ? ResourceStrings.StringTable.Get(4058) : string.Empty) + ResourceStrings.StringTable.Get(69896) + ex.Message, ResourceStrings.StringTable.Get(103704), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
         }
 
@@ -486,14 +486,14 @@ namespace RenraDexPluginManager
         /// </summary>
         private void InstallFile(string filePath)
         {
-            Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.nRkDADf4pGH(103882) + filePath);
-            if (!filePath.ToLower().EndsWith(ResourceStrings.StringTable.nRkDADf4pGH(102250)))
+            Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.Get(103882) + filePath);
+            if (!filePath.ToLower().EndsWith(ResourceStrings.StringTable.Get(102250)))
             {
                 FileInfo fileInfo = new FileInfo(filePath);
                 string text = this.GetPluginsFolder();
-                if (filePath.ToLower().EndsWith(ResourceStrings.StringTable.nRkDADf4pGH(95372)) || filePath.ToLower().EndsWith(ResourceStrings.StringTable.nRkDADf4pGH(95418)))
+                if (filePath.ToLower().EndsWith(ResourceStrings.StringTable.Get(95372)) || filePath.ToLower().EndsWith(ResourceStrings.StringTable.Get(95418)))
                 {
-                    text = Path.Combine(text, ResourceStrings.StringTable.nRkDADf4pGH(95152));
+                    text = Path.Combine(text, ResourceStrings.StringTable.Get(95152));
                 }
                 this.CopyIfChanged(fileInfo, text);
                 return;
@@ -516,7 +516,7 @@ namespace RenraDexPluginManager
                     byte[] newHash = md5.ComputeHash(File.ReadAllBytes(file.FullName));
                     if (this.BytesEqual(existingHash, newHash))
                     {
-                        Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.nRkDADf4pGH(103950) + file.Name + ResourceStrings.StringTable.nRkDADf4pGH(103998));
+                        Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.Get(103950) + file.Name + ResourceStrings.StringTable.Get(103998));
                         return;
                     }
                 }
@@ -527,7 +527,7 @@ namespace RenraDexPluginManager
             {
                 Directory.CreateDirectory(targetFolder);
             }
-            Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.nRkDADf4pGH(104080) + file.Name + ResourceStrings.StringTable.nRkDADf4pGH(104106) + targetFolder);
+            Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.Get(104080) + file.Name + ResourceStrings.StringTable.Get(104106) + targetFolder);
             // Overwrite is true because an existing target reaching this point is known to differ
             // from the source.
             File.Copy(file.FullName, targetPath, true);
@@ -567,8 +567,8 @@ namespace RenraDexPluginManager
                 // one after another never mix their files.
                 string path = System.IO.Path.GetTempPath() + Guid.NewGuid();
                 DirectoryInfo directoryInfo = Directory.CreateDirectory(path);
-                string text = Path.Combine(directoryInfo.FullName, ResourceStrings.StringTable.nRkDADf4pGH(104118));
-                DirectoryInfo directoryInfo2 = directoryInfo.CreateSubdirectory(ResourceStrings.StringTable.nRkDADf4pGH(104138));
+                string text = Path.Combine(directoryInfo.FullName, ResourceStrings.StringTable.Get(104118));
+                DirectoryInfo directoryInfo2 = directoryInfo.CreateSubdirectory(ResourceStrings.StringTable.Get(104138));
                 using (FileStream fileStream = File.OpenRead(packagePath))
                 {
                     // The package is read from byte 512 onward, so the first 512 bytes are never
@@ -612,29 +612,29 @@ namespace RenraDexPluginManager
                     }
                 }
                 string text2 = this.GetPluginsFolder();
-                string[] files = Directory.GetFiles(Path.Combine(directoryInfo2.FullName, ResourceStrings.StringTable.nRkDADf4pGH(104154)));
+                string[] files = Directory.GetFiles(Path.Combine(directoryInfo2.FullName, ResourceStrings.StringTable.Get(104154)));
                 foreach (string text3 in files)
                 {
                     // The first top-level file with either of these extensions sends the whole
                     // package into the subfolder. The loop stops at that match, so the subfolder
                     // is appended at most once.
-                    if (text3.ToLower().EndsWith(ResourceStrings.StringTable.nRkDADf4pGH(95372)) || text3.ToLower().EndsWith(ResourceStrings.StringTable.nRkDADf4pGH(95418)))
+                    if (text3.ToLower().EndsWith(ResourceStrings.StringTable.Get(95372)) || text3.ToLower().EndsWith(ResourceStrings.StringTable.Get(95418)))
                     {
-                        text2 = Path.Combine(text2, ResourceStrings.StringTable.nRkDADf4pGH(95152));
+                        text2 = Path.Combine(text2, ResourceStrings.StringTable.Get(95152));
                         break;
                     }
                 }
                 // Files are copied from a fixed folder inside the archive. If the archive lacks
                 // that folder, GetFiles throws and the catch below logs the error, so nothing is
                 // installed.
-                this.CopyDirectory(Path.Combine(directoryInfo2.FullName, ResourceStrings.StringTable.nRkDADf4pGH(104154)), text2);
+                this.CopyDirectory(Path.Combine(directoryInfo2.FullName, ResourceStrings.StringTable.Get(104154)), text2);
                 // The temporary folder is removed only after a successful copy. On an exception
                 // the catch logs it and the folder stays behind under the temp path.
                 Directory.Delete(path, true);
             }
             catch (Exception ex)
             {
-                Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.nRkDADf4pGH(104180) + packagePath + ResourceStrings.StringTable.nRkDADf4pGH(3240) + ex);
+                Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.Get(104180) + packagePath + ResourceStrings.StringTable.Get(3240) + ex);
                 throw;
             }
         }
@@ -685,11 +685,11 @@ namespace RenraDexPluginManager
             {
                 if (credentials.MS9y398Of9() == null)
                 {
-                    text += ResourceStrings.StringTable.nRkDADf4pGH(104458);
+                    text += ResourceStrings.StringTable.Get(104458);
                 }
                 else
                 {
-                    text += ResourceStrings.StringTable.nRkDADf4pGH(104284);
+                    text += ResourceStrings.StringTable.Get(104284);
                 }
             }
             else if (credentials.MS9y398Of9() == null)
@@ -698,9 +698,9 @@ namespace RenraDexPluginManager
             }
             else
             {
-                text += ResourceStrings.StringTable.nRkDADf4pGH(104558);
+                text += ResourceStrings.StringTable.Get(104558);
             }
-            DialogResult dialogResult = MessageBox.Show(text, ResourceStrings.StringTable.nRkDADf4pGH(104656), buttons, credentials.mury7uKs2F(), MessageBoxDefaultButton.Button1);
+            DialogResult dialogResult = MessageBox.Show(text, ResourceStrings.StringTable.Get(104656), buttons, credentials.mury7uKs2F(), MessageBoxDefaultButton.Button1);
             if (dialogResult == DialogResult.OK)
             {
                 if (HostBridge.InputState.IsReady() && credentials.Apply)
@@ -727,10 +727,10 @@ namespace RenraDexPluginManager
         internal static bool IsPluginFile(object path)
         {
             string lowered = ((string)path).ToLower();
-            return lowered.EndsWith(ResourceStrings.StringTable.nRkDADf4pGH(102232))
-                || lowered.EndsWith(ResourceStrings.StringTable.nRkDADf4pGH(95418))
-                || lowered.EndsWith(ResourceStrings.StringTable.nRkDADf4pGH(95372))
-                || lowered.EndsWith(ResourceStrings.StringTable.nRkDADf4pGH(102250));
+            return lowered.EndsWith(ResourceStrings.StringTable.Get(102232))
+                || lowered.EndsWith(ResourceStrings.StringTable.Get(95418))
+                || lowered.EndsWith(ResourceStrings.StringTable.Get(95372))
+                || lowered.EndsWith(ResourceStrings.StringTable.Get(102250));
         }
     }
 }

@@ -3,8 +3,8 @@ using System.Globalization;
 namespace ResourceStrings
 {
     /// <summary>
-    /// The obfuscator's string table, one lookup under three names. Its texts are hidden and not in
-    /// the tree, so every id gives the placeholder "s" + id (shared/PLAN.md §3).
+    /// The obfuscator's string table, one lookup under two names. Its texts are hidden and not in
+    /// the tree, so every id gives the placeholder "s" + id.
     /// </summary>
     internal static class StringTable
     {
@@ -14,7 +14,5 @@ namespace ResourceStrings
         }
 
         internal static string GetString(int id) { return Get(id); }
-
-        internal static string nRkDADf4pGH(int id) { return Get(id); }
     }
 }

@@ -19,7 +19,7 @@ namespace Sandbox {
         
         [MethodImpl(MethodImplOptions.NoInlining)]
         static SandboxManager() {
-            Startup2.Bootstrapper.mutX6sHzQOPdD();
+            Startup2.Bootstrapper.Initialize();
             domains = new Dictionary<string, AppDomain>();
         }
         
@@ -105,17 +105,17 @@ namespace Sandbox {
                 }
                 return new PermissionSet(current);
             }
-            string setName = StringTable.nRkDADf4pGH(242202);
+            string setName = StringTable.Get(242202);
             if (zone == SecurityZone.Intranet) {
-                setName = StringTable.nRkDADf4pGH(242222);
+                setName = StringTable.Get(242222);
             }
             else if (zone == SecurityZone.Trusted) {
-                setName = StringTable.nRkDADf4pGH(242252);
+                setName = StringTable.Get(242252);
             }
             else if (zone != SecurityZone.Internet) {
                 // Only Inherited, Internet, Intranet and Trusted are accepted; MyComputer, NoZone
                 // and others throw here.
-                throw new ArgumentOutOfRangeException(StringTable.nRkDADf4pGH(242274));
+                throw new ArgumentOutOfRangeException(StringTable.Get(242274));
             }
             return ResolveNamedPermissionSet(setName);
         }
@@ -136,7 +136,7 @@ namespace Sandbox {
             // Assemblies without a public key cannot be listed as full trust; the caller drops
             // them by catching this exception.
             if (publicKey == null || publicKey.Length == 0) {
-                throw new InvalidOperationException(StringTable.nRkDADf4pGH(242288));
+                throw new InvalidOperationException(StringTable.Get(242288));
             }
             return new StrongName(new StrongNamePublicKeyBlob(publicKey), assemblyName.Name, assemblyName.Version);
         }
@@ -168,7 +168,7 @@ namespace Sandbox {
             }
             // Off Windows there is no system folder (Mono gives an empty path) to grant.
             if (Environment.GetFolderPath(Environment.SpecialFolder.System).Length > 0) {
-                permissions.AddPermission(new FileIOPermission(FileIOPermissionAccess.Read | FileIOPermissionAccess.PathDiscovery, Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), StringTable.nRkDADf4pGH(52234) + Path.DirectorySeparatorChar + StringTable.nRkDADf4pGH(242320))));
+                permissions.AddPermission(new FileIOPermission(FileIOPermissionAccess.Read | FileIOPermissionAccess.PathDiscovery, Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), StringTable.Get(52234) + Path.DirectorySeparatorChar + StringTable.Get(242320))));
             }
             permissions.AddPermission(new UIPermission(PermissionState.Unrestricted));
             permissions.AddPermission(new WebPermission(PermissionState.Unrestricted));
@@ -187,7 +187,7 @@ namespace Sandbox {
             // shared root.
             setup.ApplicationBase = Path.GetDirectoryName(Path.GetDirectoryName((string)assemblyPath));
             setup.PrivateBinPath = Path.GetFileName(Path.GetDirectoryName((string)assemblyPath));
-            setup.PrivateBinPathProbe = StringTable.nRkDADf4pGH(26392);
+            setup.PrivateBinPathProbe = StringTable.Get(26392);
             List<StrongName> fullTrustAssemblies = new List<StrongName>();
             // Every strongly named assembly already loaded here gets full trust in the sandbox;
             // assemblies that fail GetStrongName are skipped silently.
@@ -198,7 +198,7 @@ namespace Sandbox {
                 catch {
                 }
             }
-            string domainPrefix = StringTable.nRkDADf4pGH(242350);
+            string domainPrefix = StringTable.Get(242350);
             // A new GUID makes each friendly name unique, so adding it to the dictionary below
             // cannot collide on the key.
             AppDomain sandbox = AppDomain.CreateDomain(domainPrefix + Guid.NewGuid().ToString(), AppDomain.CurrentDomain.Evidence, setup, permissions, fullTrustAssemblies.ToArray());
@@ -269,7 +269,7 @@ namespace Sandbox {
             
             [MethodImpl(MethodImplOptions.NoInlining)]
             static SandboxLoader() {
-                Startup2.Bootstrapper.mutX6sHzQOPdD();
+                Startup2.Bootstrapper.Initialize();
                 syncRoot = new object();
             }
             
@@ -337,7 +337,7 @@ namespace Sandbox {
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 private void AddAssembliesInDirectory(string directory) {
                     try {
-                        foreach (string file in Directory.GetFiles(directory, StringTable.nRkDADf4pGH(242404))) {
+                        foreach (string file in Directory.GetFiles(directory, StringTable.Get(242404))) {
                             try {
                                 string fullName = AssemblyName.GetAssemblyName(file).FullName;
                                 // The first file found for a full name is kept; later duplicates
@@ -392,8 +392,8 @@ namespace Sandbox.Exceptions {
         }
         
         protected SandboxException(SerializationInfo info, StreamingContext context) : base(info, context) {
-            appDomainName = info.GetString(StringTable.nRkDADf4pGH(242418));
-            module = info.GetString(StringTable.nRkDADf4pGH(242448));
+            appDomainName = info.GetString(StringTable.Get(242418));
+            module = info.GetString(StringTable.Get(242448));
         }
         
         public string AppDomainName {
@@ -413,8 +413,8 @@ namespace Sandbox.Exceptions {
         [MethodImpl(MethodImplOptions.NoInlining)]
         void ISerializable.GetObjectData(SerializationInfo info, StreamingContext context) {
             base.GetObjectData(info, context);
-            info.AddValue(StringTable.nRkDADf4pGH(242418), appDomainName, typeof(string));
-            info.AddValue(StringTable.nRkDADf4pGH(242448), module, typeof(string));
+            info.AddValue(StringTable.Get(242418), appDomainName, typeof(string));
+            info.AddValue(StringTable.Get(242448), module, typeof(string));
         }
     }
 }

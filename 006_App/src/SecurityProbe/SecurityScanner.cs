@@ -39,15 +39,15 @@ namespace SecurityProbe
 				string drive = AppEnvironment.AccountFlags.UuxTx7wti4().Substring(0, 2);
 				try
 				{
-					ManagementObjectSearcher searcher = new ManagementObjectSearcher(ResourceStrings.StringTable.nRkDADf4pGH(22936));
+					ManagementObjectSearcher searcher = new ManagementObjectSearcher(ResourceStrings.StringTable.Get(22936));
 					ManagementObjectCollection.ManagementObjectEnumerator enumerator = searcher.Get().GetEnumerator();
 					while (enumerator.MoveNext())
 					{
 						// The first volume whose value starts with the two-character drive prefix
 						// is used. If nothing matches, the result is 0.0.
-						if (enumerator.Current[ResourceStrings.StringTable.nRkDADf4pGH(23038)].ToString().StartsWith(drive))
+						if (enumerator.Current[ResourceStrings.StringTable.Get(23038)].ToString().StartsWith(drive))
 						{
-							ulong space = (ulong)enumerator.Current[ResourceStrings.StringTable.nRkDADf4pGH(23070)];
+							ulong space = (ulong)enumerator.Current[ResourceStrings.StringTable.Get(23070)];
 							// Integer division truncates to whole megabytes. For example,
 							// 10737418240 / 1024 / 1024 = 10240.
 							space = space / 1024ul / 1024ul;
@@ -57,7 +57,7 @@ namespace SecurityProbe
 				}
 				catch (Exception ex)
 				{
-					this.Log(ResourceStrings.StringTable.nRkDADf4pGH(213558) + ex.Message);
+					this.Log(ResourceStrings.StringTable.Get(213558) + ex.Message);
 				}
 				return 0.0;
 			}
@@ -71,14 +71,14 @@ namespace SecurityProbe
 			{
 				try
 				{
-					ManagementObjectSearcher searcher = new ManagementObjectSearcher(ResourceStrings.StringTable.nRkDADf4pGH(35740), ResourceStrings.StringTable.nRkDADf4pGH(213630));
+					ManagementObjectSearcher searcher = new ManagementObjectSearcher(ResourceStrings.StringTable.Get(35740), ResourceStrings.StringTable.Get(213630));
 					ManagementObjectCollection.ManagementObjectEnumerator enumerator = searcher.Get().GetEnumerator();
 					// Keeps the highest speed across all processors. The result is 0 when none are
 					// returned or the query fails.
 					uint maxSpeed = 0u;
 					while (enumerator.MoveNext())
 					{
-						uint speed = (uint)enumerator.Current[ResourceStrings.StringTable.nRkDADf4pGH(213692)];
+						uint speed = (uint)enumerator.Current[ResourceStrings.StringTable.Get(213692)];
 						if (speed > maxSpeed)
 						{
 							maxSpeed = speed;
@@ -88,7 +88,7 @@ namespace SecurityProbe
 				}
 				catch (Exception ex)
 				{
-					this.Log(ResourceStrings.StringTable.nRkDADf4pGH(213722) + ex.Message);
+					this.Log(ResourceStrings.StringTable.Get(213722) + ex.Message);
 				}
 				return 0u;
 			}
@@ -102,28 +102,28 @@ namespace SecurityProbe
 			{
 				try
 				{
-					ManagementObjectSearcher searcher = new ManagementObjectSearcher(ResourceStrings.StringTable.nRkDADf4pGH(213784));
+					ManagementObjectSearcher searcher = new ManagementObjectSearcher(ResourceStrings.StringTable.Get(213784));
 					ManagementObjectCollection.ManagementObjectEnumerator enumerator = searcher.Get().GetEnumerator();
 					ulong moduleTotal = 0UL;
 					while (enumerator.MoveNext())
 					{
-						moduleTotal += (ulong)enumerator.Current[ResourceStrings.StringTable.nRkDADf4pGH(213856)];
+						moduleTotal += (ulong)enumerator.Current[ResourceStrings.StringTable.Get(213856)];
 					}
 
-					searcher = new ManagementObjectSearcher(ResourceStrings.StringTable.nRkDADf4pGH(24240));
+					searcher = new ManagementObjectSearcher(ResourceStrings.StringTable.Get(24240));
 					enumerator = searcher.Get().GetEnumerator();
 					ulong systemTotal = 0UL;
 					while (enumerator.MoveNext())
 					{
-						systemTotal += (ulong)enumerator.Current[ResourceStrings.StringTable.nRkDADf4pGH(213876)];
+						systemTotal += (ulong)enumerator.Current[ResourceStrings.StringTable.Get(213876)];
 					}
 
-					searcher = new ManagementObjectSearcher(ResourceStrings.StringTable.nRkDADf4pGH(20662));
+					searcher = new ManagementObjectSearcher(ResourceStrings.StringTable.Get(20662));
 					enumerator = searcher.Get().GetEnumerator();
 					ulong visibleTotal = 0UL;
 					while (enumerator.MoveNext())
 					{
-						visibleTotal += (ulong)enumerator.Current[ResourceStrings.StringTable.nRkDADf4pGH(213918)];
+						visibleTotal += (ulong)enumerator.Current[ResourceStrings.StringTable.Get(213918)];
 					}
 					// Scaled by 1024 so it is compared in the same unit as the other two totals.
 					// For example, 8388608 becomes 8589934592.
@@ -135,7 +135,7 @@ namespace SecurityProbe
 				}
 				catch (Exception ex)
 				{
-					this.Log(ResourceStrings.StringTable.nRkDADf4pGH(213966) + ex.Message);
+					this.Log(ResourceStrings.StringTable.Get(213966) + ex.Message);
 				}
 				return 0UL;
 			}
@@ -149,7 +149,7 @@ namespace SecurityProbe
 			{
 				// Each read runs the query again and replaces the stored list, so callers get a
 				// new list every time.
-				this.antivirusProducts = this.QueryProducts(SecurityTypes.SecurityProduct.ProductCategory.Antivirus, ResourceStrings.StringTable.nRkDADf4pGH(214028));
+				this.antivirusProducts = this.QueryProducts(SecurityTypes.SecurityProduct.ProductCategory.Antivirus, ResourceStrings.StringTable.Get(214028));
 				foreach (SecurityTypes.SecurityProduct product in this.antivirusProducts)
 				{
 					this.RateProduct(product, ProductKinds.ProductKind.Antivirus);
@@ -165,25 +165,25 @@ namespace SecurityProbe
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				this.firewallProducts = this.QueryProducts(SecurityTypes.SecurityProduct.ProductCategory.Firewall, ResourceStrings.StringTable.nRkDADf4pGH(214064));
-				SecurityTypes.SecurityProduct windowsFirewall = new SecurityTypes.SecurityProduct(SecurityTypes.SecurityProduct.ProductCategory.Firewall, ResourceStrings.StringTable.nRkDADf4pGH(70110), SecurityTypes.SecurityProduct.ProductStatus.Disabled);
+				this.firewallProducts = this.QueryProducts(SecurityTypes.SecurityProduct.ProductCategory.Firewall, ResourceStrings.StringTable.Get(214064));
+				SecurityTypes.SecurityProduct windowsFirewall = new SecurityTypes.SecurityProduct(SecurityTypes.SecurityProduct.ProductCategory.Firewall, ResourceStrings.StringTable.Get(70110), SecurityTypes.SecurityProduct.ProductStatus.Disabled);
 				// The built-in firewall entry always goes first and starts as Disabled. It becomes
 				// Enabled only when its service is running and the registry value is exactly 1.
 				this.firewallProducts.Insert(0, windowsFirewall);
 				try
 				{
-					string serviceName = AppEnvironment.AccountFlags.JWrGOUnvRH() ? ResourceStrings.StringTable.nRkDADf4pGH(214126) : ResourceStrings.StringTable.nRkDADf4pGH(214098);
+					string serviceName = AppEnvironment.AccountFlags.JWrGOUnvRH() ? ResourceStrings.StringTable.Get(214126) : ResourceStrings.StringTable.Get(214098);
 					// The service name depends on the same flag that picks the WMI scope in
 					// QueryProducts.
 					if (new ServiceController(serviceName).Status.Equals(ServiceControllerStatus.Running))
 					{
-						RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(ResourceStrings.StringTable.nRkDADf4pGH(214142));
+						RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(ResourceStrings.StringTable.Get(214142));
 						if (registryKey != null)
 						{
 							// A missing value defaults to 0, which means Disabled. A value that is
 							// not an int throws, and the empty catch below leaves the entry
 							// Disabled.
-							bool enabled = (int)registryKey.GetValue(ResourceStrings.StringTable.nRkDADf4pGH(214322), 0) == 1;
+							bool enabled = (int)registryKey.GetValue(ResourceStrings.StringTable.Get(214322), 0) == 1;
 							windowsFirewall.NAIDDHLgGO8 = enabled ? SecurityTypes.SecurityProduct.ProductStatus.Enabled : SecurityTypes.SecurityProduct.ProductStatus.Disabled;
 							registryKey.Close();
 						}
@@ -207,13 +207,13 @@ namespace SecurityProbe
 			ArrayList products = new ArrayList();
 			try
 			{
-				string scope = AppEnvironment.AccountFlags.JWrGOUnvRH() ? ResourceStrings.StringTable.nRkDADf4pGH(214396) : ResourceStrings.StringTable.nRkDADf4pGH(214354);
-				ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, ResourceStrings.StringTable.nRkDADf4pGH(214440) + wmiClass);
+				string scope = AppEnvironment.AccountFlags.JWrGOUnvRH() ? ResourceStrings.StringTable.Get(214396) : ResourceStrings.StringTable.Get(214354);
+				ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, ResourceStrings.StringTable.Get(214440) + wmiClass);
 				ManagementObjectCollection.ManagementObjectEnumerator enumerator = searcher.Get().GetEnumerator();
 				while (enumerator.MoveNext())
 				{
 					// This default name is kept when the object has no name property.
-					string name = ResourceStrings.StringTable.nRkDADf4pGH(1622);
+					string name = ResourceStrings.StringTable.Get(1622);
 					SecurityTypes.SecurityProduct.ProductStatus productState = SecurityTypes.SecurityProduct.ProductStatus.Unknown;
 					SecurityTypes.SecurityProduct.ProductStatus enabledState = SecurityTypes.SecurityProduct.ProductStatus.Unknown;
 					SecurityTypes.SecurityProduct.ProductStatus scanningState = SecurityTypes.SecurityProduct.ProductStatus.Unknown;
@@ -224,11 +224,11 @@ namespace SecurityProbe
 						{
 							continue;
 						}
-						if (propertyName == ResourceStrings.StringTable.nRkDADf4pGH(214472))
+						if (propertyName == ResourceStrings.StringTable.Get(214472))
 						{
 							name = property.Value.ToString();
 						}
-						else if (propertyName == ResourceStrings.StringTable.nRkDADf4pGH(214498))
+						else if (propertyName == ResourceStrings.StringTable.Get(214498))
 						{
 							// A value that is not numeric throws here. That ends the whole query
 							// in the catch below, not just this product.
@@ -238,11 +238,11 @@ namespace SecurityProbe
 							// Any other value in those bits also counts as Disabled.
 							productState = ((state & 0xFF00u) == 0x1000u) ? SecurityTypes.SecurityProduct.ProductStatus.Enabled : SecurityTypes.SecurityProduct.ProductStatus.Disabled;
 						}
-						else if (propertyName == ResourceStrings.StringTable.nRkDADf4pGH(214526))
+						else if (propertyName == ResourceStrings.StringTable.Get(214526))
 						{
 							scanningState = bool.Parse(property.Value.ToString()) ? SecurityTypes.SecurityProduct.ProductStatus.Enabled : SecurityTypes.SecurityProduct.ProductStatus.Disabled;
 						}
-						else if (propertyName == ResourceStrings.StringTable.nRkDADf4pGH(214576))
+						else if (propertyName == ResourceStrings.StringTable.Get(214576))
 						{
 							enabledState = bool.Parse(property.Value.ToString()) ? SecurityTypes.SecurityProduct.ProductStatus.Enabled : SecurityTypes.SecurityProduct.ProductStatus.Disabled;
 						}
@@ -272,17 +272,17 @@ namespace SecurityProbe
 			}
 			catch (Exception ex)
 			{
-				this.Log(ResourceStrings.StringTable.nRkDADf4pGH(214594) + wmiClass + ResourceStrings.StringTable.nRkDADf4pGH(7474) + ex.Message);
+				this.Log(ResourceStrings.StringTable.Get(214594) + wmiClass + ResourceStrings.StringTable.Get(7474) + ex.Message);
 				// Version 5.2 gets a NotAvailable placeholder and every other OS gets Unknown.
 				// Products added before the failure stay in the list, so a failed query still
 				// returns at least one entry.
 				if (Environment.OSVersion.Version.Major == 5 && Environment.OSVersion.Version.Minor == 2)
 				{
-					products.Add(new SecurityTypes.SecurityProduct(category, ResourceStrings.StringTable.nRkDADf4pGH(214684), SecurityTypes.SecurityProduct.ProductStatus.NotAvailable));
+					products.Add(new SecurityTypes.SecurityProduct(category, ResourceStrings.StringTable.Get(214684), SecurityTypes.SecurityProduct.ProductStatus.NotAvailable));
 				}
 				else
 				{
-					products.Add(new SecurityTypes.SecurityProduct(category, ResourceStrings.StringTable.nRkDADf4pGH(214720), SecurityTypes.SecurityProduct.ProductStatus.Unknown));
+					products.Add(new SecurityTypes.SecurityProduct(category, ResourceStrings.StringTable.Get(214720), SecurityTypes.SecurityProduct.ProductStatus.Unknown));
 				}
 			}
 			return products;
@@ -299,7 +299,7 @@ namespace SecurityProbe
 				{
 					RatingTypes.SecurityRating rating;
 					ScanRaters.ProductRater.a6EbHh0xI7(kind, out rating);
-					this.Log(ResourceStrings.StringTable.nRkDADf4pGH(214754) + kind + ResourceStrings.StringTable.nRkDADf4pGH(7474) + rating);
+					this.Log(ResourceStrings.StringTable.Get(214754) + kind + ResourceStrings.StringTable.Get(7474) + rating);
 					if (rating == RatingTypes.SecurityRating.Poor)
 					{
 						product.NAIDDHLgGO8 = SecurityTypes.SecurityProduct.ProductStatus.Disabled;
@@ -311,7 +311,7 @@ namespace SecurityProbe
 				}
 				catch (Exception ex)
 				{
-					this.Log(ResourceStrings.StringTable.nRkDADf4pGH(214768) + kind + ResourceStrings.StringTable.nRkDADf4pGH(214824) + ex.Message);
+					this.Log(ResourceStrings.StringTable.Get(214768) + kind + ResourceStrings.StringTable.Get(214824) + ex.Message);
 				}
 			}
 		}
@@ -355,10 +355,10 @@ namespace SecurityProbe
 						// Lower-cased so the markers match regardless of case. A null description
 						// becomes empty and matches nothing.
 						string description = (networkInterface.Description != null) ? networkInterface.Description.ToLower() : string.Empty;
-						if (description.IndexOf(ResourceStrings.StringTable.nRkDADf4pGH(214846)) != -1
-							|| description.IndexOf(ResourceStrings.StringTable.nRkDADf4pGH(214866)) != -1
-							|| description.IndexOf(ResourceStrings.StringTable.nRkDADf4pGH(214882)) != -1
-							|| description.IndexOf(ResourceStrings.StringTable.nRkDADf4pGH(214894)) != -1)
+						if (description.IndexOf(ResourceStrings.StringTable.Get(214846)) != -1
+							|| description.IndexOf(ResourceStrings.StringTable.Get(214866)) != -1
+							|| description.IndexOf(ResourceStrings.StringTable.Get(214882)) != -1
+							|| description.IndexOf(ResourceStrings.StringTable.Get(214894)) != -1)
 						{
 							return true;
 						}
@@ -366,7 +366,7 @@ namespace SecurityProbe
 				}
 				catch (Exception ex)
 				{
-					this.Log(ResourceStrings.StringTable.nRkDADf4pGH(214906) + ex.Message);
+					this.Log(ResourceStrings.StringTable.Get(214906) + ex.Message);
 				}
 				return false;
 			}
@@ -380,19 +380,19 @@ namespace SecurityProbe
 			{
 				try
 				{
-					string query = ResourceStrings.StringTable.nRkDADf4pGH(23164);
+					string query = ResourceStrings.StringTable.Get(23164);
 					ManagementObjectSearcher searcher = new ManagementObjectSearcher(query);
 					ManagementObjectCollection results = searcher.Get();
 					foreach (ManagementObject managementObject in results)
 					{
-						string description = managementObject[ResourceStrings.StringTable.nRkDADf4pGH(23338)].ToString().ToLower();
+						string description = managementObject[ResourceStrings.StringTable.Get(23338)].ToString().ToLower();
 						// A null array throws inside the loop, and the catch turns that into
 						// false.
-						string[] entries = (string[])managementObject[ResourceStrings.StringTable.nRkDADf4pGH(23364)];
+						string[] entries = (string[])managementObject[ResourceStrings.StringTable.Get(23364)];
 						bool hasOtherEntry = false;
 						foreach (string entry in entries)
 						{
-							if (entry != ResourceStrings.StringTable.nRkDADf4pGH(25298))
+							if (entry != ResourceStrings.StringTable.Get(25298))
 							{
 								hasOtherEntry = true;
 								break;
@@ -404,11 +404,11 @@ namespace SecurityProbe
 						{
 							return false;
 						}
-						if (description.IndexOf(ResourceStrings.StringTable.nRkDADf4pGH(214996)) != -1)
+						if (description.IndexOf(ResourceStrings.StringTable.Get(214996)) != -1)
 						{
 							return true;
 						}
-						if (description.IndexOf(ResourceStrings.StringTable.nRkDADf4pGH(215014)) != -1)
+						if (description.IndexOf(ResourceStrings.StringTable.Get(215014)) != -1)
 						{
 							return true;
 						}
@@ -416,7 +416,7 @@ namespace SecurityProbe
 				}
 				catch (Exception ex)
 				{
-					this.Log(ResourceStrings.StringTable.nRkDADf4pGH(214906) + ex.Message);
+					this.Log(ResourceStrings.StringTable.Get(214906) + ex.Message);
 				}
 				return false;
 			}
@@ -430,14 +430,14 @@ namespace SecurityProbe
 			{
 				try
 				{
-					string query = ResourceStrings.StringTable.nRkDADf4pGH(23164);
+					string query = ResourceStrings.StringTable.Get(23164);
 					ManagementObjectSearcher searcher = new ManagementObjectSearcher(query);
 					ManagementObjectCollection results = searcher.Get();
 					foreach (ManagementObject managementObject in results)
 					{
-						string description = managementObject[ResourceStrings.StringTable.nRkDADf4pGH(23338)].ToString().ToLower();
+						string description = managementObject[ResourceStrings.StringTable.Get(23338)].ToString().ToLower();
 						// Case-insensitive because the description was lower-cased above.
-						if (description.IndexOf(ResourceStrings.StringTable.nRkDADf4pGH(215030)) != -1)
+						if (description.IndexOf(ResourceStrings.StringTable.Get(215030)) != -1)
 						{
 							return true;
 						}
@@ -445,7 +445,7 @@ namespace SecurityProbe
 				}
 				catch (Exception ex)
 				{
-					this.Log(ResourceStrings.StringTable.nRkDADf4pGH(215084) + ex.Message);
+					this.Log(ResourceStrings.StringTable.Get(215084) + ex.Message);
 				}
 				return false;
 			}
@@ -480,7 +480,7 @@ namespace SecurityProbe
 								{
 									continue;
 								}
-								this.Log(ResourceStrings.StringTable.nRkDADf4pGH(215170) + address);
+								this.Log(ResourceStrings.StringTable.Get(215170) + address);
 								return address;
 							}
 						}
@@ -488,7 +488,7 @@ namespace SecurityProbe
 				}
 				catch (Exception ex)
 				{
-					this.Log(ResourceStrings.StringTable.nRkDADf4pGH(215222) + ex);
+					this.Log(ResourceStrings.StringTable.Get(215222) + ex);
 				}
 				return null;
 			}
@@ -510,11 +510,11 @@ namespace SecurityProbe
 							{
 								// Only an exact string match against these two addresses counts as
 								// a gateway. Errors are swallowed and give false.
-								if (gateway.Address.ToString() == ResourceStrings.StringTable.nRkDADf4pGH(215344))
+								if (gateway.Address.ToString() == ResourceStrings.StringTable.Get(215344))
 								{
 									return true;
 								}
-								if (gateway.Address.ToString() == ResourceStrings.StringTable.nRkDADf4pGH(215374))
+								if (gateway.Address.ToString() == ResourceStrings.StringTable.Get(215374))
 								{
 									return true;
 								}
@@ -558,11 +558,11 @@ namespace SecurityProbe
 				{
 					baseUrl,
 					version.Major,
-					ResourceStrings.StringTable.nRkDADf4pGH(12948),
+					ResourceStrings.StringTable.Get(12948),
 					version.Minor,
-					ResourceStrings.StringTable.nRkDADf4pGH(215398)
+					ResourceStrings.StringTable.Get(215398)
 				});
-				Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.nRkDADf4pGH(215424) + url);
+				Diagnostics3.LogWriter.Write(ResourceStrings.StringTable.Get(215424) + url);
 				string text = WebRequests.WebRequestHelper.FetchPageWithCache(url, false).Location;
 				if (text != null && text.Trim().Length != 0)
 				{
@@ -573,8 +573,8 @@ namespace SecurityProbe
 					xmlDocument.LoadXml(text);
 					// A missing node makes SelectSingleNode return null. The
 					// NullReferenceException that follows is caught and gives a null result.
-					string downloadUrl = xmlDocument.SelectSingleNode(ResourceStrings.StringTable.nRkDADf4pGH(215544)).InnerText;
-					string latestVersion = xmlDocument.SelectSingleNode(ResourceStrings.StringTable.nRkDADf4pGH(215558)).InnerText;
+					string downloadUrl = xmlDocument.SelectSingleNode(ResourceStrings.StringTable.Get(215544)).InnerText;
+					string latestVersion = xmlDocument.SelectSingleNode(ResourceStrings.StringTable.Get(215558)).InnerText;
 					Version latest = new Version(latestVersion);
 					// The feed version is compared with the file version of the installed file on
 					// disk, not with this assembly's version. A version string that cannot be
@@ -584,14 +584,14 @@ namespace SecurityProbe
 					// greater, so equal versions report false.
 					return new SecurityScanner.UpdateCheck(downloadUrl, latestVersion, latest > installed);
 				}
-				this.Log(ResourceStrings.StringTable.nRkDADf4pGH(215470) + url);
+				this.Log(ResourceStrings.StringTable.Get(215470) + url);
 				// An empty or whitespace-only response gives null, the same as a failure. Callers
 				// must handle null.
 				return null;
 			}
 			catch (Exception ex)
 			{
-				this.Log(ResourceStrings.StringTable.nRkDADf4pGH(215580) + ex.Message);
+				this.Log(ResourceStrings.StringTable.Get(215580) + ex.Message);
 			}
 			return null;
 		}

@@ -7,7 +7,5 @@ namespace Startup2
         {
             Startup.State.StartupState.Initialized = true;
         }
-
-        internal static void mutX6sHzQOPdD() { Initialize(); }
     }
 }

@@ -11,9 +11,9 @@ namespace App.Xml {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IsValidXmlChar(Object version, int c) {
             var text = (String) version;
-            if(version == null) throw new ArgumentOutOfRangeException(ResourceStrings.StringTable.nRkDADf4pGH(26670), String.Format(ResourceStrings.StringTable.nRkDADf4pGH(26694)));
+            if(version == null) throw new ArgumentOutOfRangeException(ResourceStrings.StringTable.Get(26670), String.Format(ResourceStrings.StringTable.Get(26694)));
 
-            if(text == ResourceStrings.StringTable.nRkDADf4pGH(26650)) {
+            if(text == ResourceStrings.StringTable.Get(26650)) {
                 // This rule set rejects only the listed control ranges. Everything else up to
                 // 1114111 passes, including 133 and the surrogate range.
                 if(c <= 8 || c == 11 || c == 12) return false;
@@ -23,7 +23,7 @@ namespace App.Xml {
                 return c <= 1114111;
             }
 
-            if(text == ResourceStrings.StringTable.nRkDADf4pGH(26660)) {
+            if(text == ResourceStrings.StringTable.Get(26660)) {
                 // This rule set admits only the listed ranges. 55296–57343, 65534 and 65535 are
                 // rejected.
                 if(c == 9 || c == 10 || c == 13) return true;
@@ -32,14 +32,14 @@ namespace App.Xml {
                 return c >= 65536 && c <= 1114111;
             }
 
-            throw new ArgumentOutOfRangeException(ResourceStrings.StringTable.nRkDADf4pGH(26670), String.Format(ResourceStrings.StringTable.nRkDADf4pGH(26694)));
+            throw new ArgumentOutOfRangeException(ResourceStrings.StringTable.Get(26670), String.Format(ResourceStrings.StringTable.Get(26694)));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IsValidXmlCodePoint(int c) {
             // Read, Peek and every method built on them filter with this second rule set, letting
             // surrogate pairs through.
-            return IsValidXmlChar(ResourceStrings.StringTable.nRkDADf4pGH(26660), c);
+            return IsValidXmlChar(ResourceStrings.StringTable.Get(26660), c);
         }
 
         private bool lowSurrogateNext;
@@ -82,9 +82,9 @@ namespace App.Xml {
         public override int Read(char[] buffer, int index, int count) {
             int read, c;
 
-            if(buffer == null) throw new ArgumentNullException(ResourceStrings.StringTable.nRkDADf4pGH(26764));
-            if(index < 0) throw new ArgumentOutOfRangeException(ResourceStrings.StringTable.nRkDADf4pGH(26794));
-            if(count < 0) throw new ArgumentOutOfRangeException(ResourceStrings.StringTable.nRkDADf4pGH(26780));
+            if(buffer == null) throw new ArgumentNullException(ResourceStrings.StringTable.Get(26764));
+            if(index < 0) throw new ArgumentOutOfRangeException(ResourceStrings.StringTable.Get(26794));
+            if(count < 0) throw new ArgumentOutOfRangeException(ResourceStrings.StringTable.Get(26780));
             // Written as a subtraction so that index + count cannot overflow.
             if(buffer.Length - index < count) throw new ArgumentException();
 

@@ -73,7 +73,7 @@ namespace ProductActivation.Ui
 			this.enabledCheckBox.Checked = SettingsStore.rnCwDLPx9V(InputState.GY3DZ17unnt());
 			this.toolTip.IsBalloon = true;
 			this.toolTip.ShowAlways = false;
-			this.toolTip.ToolTipTitle = StringTable.nRkDADf4pGH(221304);
+			this.toolTip.ToolTipTitle = StringTable.Get(221304);
 			this.UpdateState();
 			// Handlers are attached only after the initial values are loaded, so loading never
 			// raises ConfigurationChanged.
@@ -137,15 +137,15 @@ namespace ProductActivation.Ui
 			// The log line has nine pieces: four state values, with separators at indexes 2, 4 and
 			// 6.
 			string[] parts = new string[9];
-			parts[0] = StringTable.nRkDADf4pGH(221338);
-			parts[1] = isAvailable ? StringTable.nRkDADf4pGH(1676) + (isOem ? StringTable.nRkDADf4pGH(221378) : string.Empty) : StringTable.nRkDADf4pGH(179524);
-			parts[2] = StringTable.nRkDADf4pGH(16832);
-			parts[3] = this.enabledCheckBox.Checked ? StringTable.nRkDADf4pGH(36098) : StringTable.nRkDADf4pGH(36878);
-			parts[4] = StringTable.nRkDADf4pGH(16832);
-			parts[5] = isLicensed ? StringTable.nRkDADf4pGH(221420) : StringTable.nRkDADf4pGH(221402);
-			parts[6] = StringTable.nRkDADf4pGH(16832);
-			parts[7] = isSupported ? StringTable.nRkDADf4pGH(221476) : StringTable.nRkDADf4pGH(221438);
-			parts[8] = StringTable.nRkDADf4pGH(16840);
+			parts[0] = StringTable.Get(221338);
+			parts[1] = isAvailable ? StringTable.Get(1676) + (isOem ? StringTable.Get(221378) : string.Empty) : StringTable.Get(179524);
+			parts[2] = StringTable.Get(16832);
+			parts[3] = this.enabledCheckBox.Checked ? StringTable.Get(36098) : StringTable.Get(36878);
+			parts[4] = StringTable.Get(16832);
+			parts[5] = isLicensed ? StringTable.Get(221420) : StringTable.Get(221402);
+			parts[6] = StringTable.Get(16832);
+			parts[7] = isSupported ? StringTable.Get(221476) : StringTable.Get(221438);
+			parts[8] = StringTable.Get(16840);
 			LogWriter.Write(string.Concat(parts));
 
 			// When the feature is not available, the checkbox is locked and the info icon and link
@@ -155,7 +155,7 @@ namespace ProductActivation.Ui
 				this.enabledCheckBox.Enabled = false;
 				this.moreInfoLinkLabel.Visible = true;
 				this.toolTip.ToolTipIcon = ToolTipIcon.Info;
-				this.toolTip.SetToolTip(this.statusPictureBox, isLicensed ? StringTable.nRkDADf4pGH(221958) : StringTable.nRkDADf4pGH(221762));
+				this.toolTip.SetToolTip(this.statusPictureBox, isLicensed ? StringTable.Get(221958) : StringTable.Get(221762));
 				this.statusPictureBox.Visible = true;
 				this.statusPictureBox.Image = this.infoImage;
 				return;
@@ -168,7 +168,7 @@ namespace ProductActivation.Ui
 			{
 				this.enabledCheckBox.Enabled = false;
 				this.toolTip.ToolTipIcon = ToolTipIcon.Warning;
-				string text = StringTable.nRkDADf4pGH(221500) + (isLicensed ? StringTable.nRkDADf4pGH(221550) : StringTable.nRkDADf4pGH(31424)) + StringTable.nRkDADf4pGH(221576);
+				string text = StringTable.Get(221500) + (isLicensed ? StringTable.Get(221550) : StringTable.Get(31424)) + StringTable.Get(221576);
 				this.toolTip.SetToolTip(this.statusPictureBox, text);
 				this.statusPictureBox.Visible = true;
 				this.statusPictureBox.Image = this.warningImage;
@@ -182,7 +182,7 @@ namespace ProductActivation.Ui
 			{
 				this.enabledCheckBox.Enabled = true;
 				this.toolTip.ToolTipIcon = ToolTipIcon.Warning;
-				this.toolTip.SetToolTip(this.statusPictureBox, StringTable.nRkDADf4pGH(221654));
+				this.toolTip.SetToolTip(this.statusPictureBox, StringTable.Get(221654));
 				// When unlicensed, the warning shows only while the feature is checked.
 				this.statusPictureBox.Visible = this.enabledCheckBox.Checked;
 				this.statusPictureBox.Image = this.warningImage;
@@ -203,7 +203,7 @@ namespace ProductActivation.Ui
 		{
 			// The level is stored as the integer value of the parsed LicenseLevel, not as the
 			// combo text.
-			SettingsStore.quHwK5LFJk(StringTable.nRkDADf4pGH(12332), StringTable.nRkDADf4pGH(31260), (int)SettingsStore.IPVwpNCrKs(levelComboBox.Text));
+			SettingsStore.quHwK5LFJk(StringTable.Get(12332), StringTable.Get(31260), (int)SettingsStore.IPVwpNCrKs(levelComboBox.Text));
 			SettingsStore.MU7wXfvccY(InputState.GY3DZ17unnt(), enabledCheckBox.Checked);
 		}
 
@@ -265,16 +265,16 @@ namespace ProductActivation.Ui
 			groupBox.Controls.Add(levelLabel);
 			groupBox.Controls.Add(levelComboBox);
 			groupBox.Location = new Point(0, 0);
-			groupBox.Name = StringTable.nRkDADf4pGH(222116);
+			groupBox.Name = StringTable.Get(222116);
 			groupBox.Size = new Size(274, 106);
 			groupBox.TabIndex = 2;
 			groupBox.TabStop = false;
-			groupBox.Text = StringTable.nRkDADf4pGH(222168);
+			groupBox.Text = StringTable.Get(222168);
 
-			statusPictureBox.BackgroundImage = (Image)resources.GetObject(StringTable.nRkDADf4pGH(222206));
-			statusPictureBox.Image = (Image)resources.GetObject(StringTable.nRkDADf4pGH(222280));
+			statusPictureBox.BackgroundImage = (Image)resources.GetObject(StringTable.Get(222206));
+			statusPictureBox.Image = (Image)resources.GetObject(StringTable.Get(222280));
 			statusPictureBox.Location = new Point(143, 78);
-			statusPictureBox.Name = StringTable.nRkDADf4pGH(222334);
+			statusPictureBox.Name = StringTable.Get(222334);
 			statusPictureBox.Size = new Size(16, 16);
 			statusPictureBox.TabIndex = 39;
 			statusPictureBox.TabStop = false;
@@ -283,61 +283,61 @@ namespace ProductActivation.Ui
 			moreInfoLinkLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
 			moreInfoLinkLabel.AutoSize = true;
 			moreInfoLinkLabel.BackColor = Color.Transparent;
-			moreInfoLinkLabel.Font = new Font(StringTable.nRkDADf4pGH(53328), 6.75f, FontStyle.Regular, GraphicsUnit.Point, (byte)0);
+			moreInfoLinkLabel.Font = new Font(StringTable.Get(53328), 6.75f, FontStyle.Regular, GraphicsUnit.Point, (byte)0);
 			moreInfoLinkLabel.Location = new Point(180, 81);
 			moreInfoLinkLabel.Margin = new Padding(3, 0, 8, 0);
-			moreInfoLinkLabel.Name = StringTable.nRkDADf4pGH(222376);
+			moreInfoLinkLabel.Name = StringTable.Get(222376);
 			moreInfoLinkLabel.Size = new Size(68, 11);
 			moreInfoLinkLabel.TabIndex = 37;
 			moreInfoLinkLabel.TabStop = true;
-			moreInfoLinkLabel.Text = StringTable.nRkDADf4pGH(222402);
+			moreInfoLinkLabel.Text = StringTable.Get(222402);
 			moreInfoLinkLabel.TextAlign = ContentAlignment.BottomLeft;
 			moreInfoLinkLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(OnMoreInfoLinkClicked);
 
 			enabledCheckBox.AutoSize = true;
-			enabledCheckBox.Font = new Font(StringTable.nRkDADf4pGH(53328), 8.25f, FontStyle.Regular, GraphicsUnit.Point, (byte)0);
+			enabledCheckBox.Font = new Font(StringTable.Get(53328), 8.25f, FontStyle.Regular, GraphicsUnit.Point, (byte)0);
 			enabledCheckBox.ForeColor = SystemColors.ControlText;
 			enabledCheckBox.Location = new Point(21, 79);
-			enabledCheckBox.Name = StringTable.nRkDADf4pGH(222432);
+			enabledCheckBox.Name = StringTable.Get(222432);
 			enabledCheckBox.Size = new Size(123, 17);
 			enabledCheckBox.TabIndex = 36;
-			enabledCheckBox.Text = StringTable.nRkDADf4pGH(222456);
+			enabledCheckBox.Text = StringTable.Get(222456);
 
 			descriptionLabel.BackColor = Color.Transparent;
-			descriptionLabel.Font = new Font(StringTable.nRkDADf4pGH(53328), 6.75f, FontStyle.Regular, GraphicsUnit.Point, (byte)0);
+			descriptionLabel.Font = new Font(StringTable.Get(53328), 6.75f, FontStyle.Regular, GraphicsUnit.Point, (byte)0);
 			descriptionLabel.Location = new Point(18, 22);
-			descriptionLabel.Name = StringTable.nRkDADf4pGH(222500);
+			descriptionLabel.Name = StringTable.Get(222500);
 			descriptionLabel.Size = new Size(236, 23);
 			descriptionLabel.TabIndex = 33;
-			descriptionLabel.Text = StringTable.nRkDADf4pGH(222554);
+			descriptionLabel.Text = StringTable.Get(222554);
 
 			levelLabel.AutoSize = true;
 			levelLabel.BackColor = Color.Transparent;
 			levelLabel.Location = new Point(18, 53);
-			levelLabel.Name = StringTable.nRkDADf4pGH(222736);
+			levelLabel.Name = StringTable.Get(222736);
 			levelLabel.Size = new Size(115, 13);
 			levelLabel.TabIndex = 27;
-			levelLabel.Text = StringTable.nRkDADf4pGH(222782);
+			levelLabel.Text = StringTable.Get(222782);
 			levelLabel.TextAlign = ContentAlignment.MiddleLeft;
 
 			levelComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
 			levelComboBox.Items.AddRange(new object[6]
 			{
-				StringTable.nRkDADf4pGH(31482),
-				StringTable.nRkDADf4pGH(31472),
-				StringTable.nRkDADf4pGH(31462),
-				StringTable.nRkDADf4pGH(31446),
-				StringTable.nRkDADf4pGH(31434),
-				StringTable.nRkDADf4pGH(31424)
+				StringTable.Get(31482),
+				StringTable.Get(31472),
+				StringTable.Get(31462),
+				StringTable.Get(31446),
+				StringTable.Get(31434),
+				StringTable.Get(31424)
 			});
 			levelComboBox.Location = new Point(182, 50);
-			levelComboBox.Name = StringTable.nRkDADf4pGH(222828);
+			levelComboBox.Name = StringTable.Get(222828);
 			levelComboBox.Size = new Size(72, 21);
 			levelComboBox.TabIndex = 0;
 
 			this.Controls.Add(groupBox);
-			this.Font = new Font(StringTable.nRkDADf4pGH(53328), 8.25f, FontStyle.Regular, GraphicsUnit.Point, (byte)0);
-			this.Name = StringTable.nRkDADf4pGH(222880);
+			this.Font = new Font(StringTable.Get(53328), 8.25f, FontStyle.Regular, GraphicsUnit.Point, (byte)0);
+			this.Name = StringTable.Get(222880);
 			this.Size = new Size(274, 106);
 			groupBox.ResumeLayout(false);
 			groupBox.PerformLayout();
