@@ -106,7 +106,7 @@ public class SampleProvider : IRenraDexProvider
             string output = RunProgram(dir, @"
                 Logger<PluginLoader>.Log = Console.WriteLine;
                 RegistryBootstrap.RegisterPlugins();
-                string file = Path.Combine(PluginManager.CXCmpwEmUf().qyvmgwenK0(), StringTable.Get(101228));
+                string file = Path.Combine(PluginManager.GetInstance().GetPluginFolder(), StringTable.Get(101228));
                 for (int i = 0; i < 3; i++) {
                     if (i == 1) File.WriteAllText(""" + fail + @""", """");
                     if (i == 2) { File.Delete(""" + fail + @"""); PluginLoader.RemovePlugin(file); }

@@ -8,7 +8,7 @@ namespace AppEnvironment
     internal static class AccountFlags
     {
         /// <summary>The install folder: the one this program is in.</summary>
-        internal static string UuxTx7wti4()
+        internal static string GetAssemblyFolder()
         {
             return System.IO.Path.GetDirectoryName(new Uri(typeof(AccountFlags).Assembly.CodeBase).LocalPath);
         }

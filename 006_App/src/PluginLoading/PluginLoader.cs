@@ -62,7 +62,7 @@ namespace PluginLoading
 		public static PluginLoader LoadPlugin(object plugin, object customData, SandboxManager.SecurityZone loadOptions)
 		{
 			string path = (string)plugin;
-			PluginLoader.fnkFS72SLJ();
+			PluginLoader.Reset();
 			// This temporary domain exists only to check the plugin file's zone through
 			// RemoteLoader, and it is unloaded before the method returns.
 			AppDomain appDomain = System.AppDomain.CreateDomain(ResourceStrings.StringTable.Get(101114));
@@ -78,7 +78,7 @@ namespace PluginLoading
 			try
 			{
 				pluginLoader = new PluginLoader(path, zone, (PluginHostConfig)customData);
-				PluginLoader.qMpFAA8krR(pluginLoader);
+				PluginLoader.LoadItem(pluginLoader);
 			}
 			catch
 			{
@@ -97,11 +97,11 @@ namespace PluginLoading
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void LoadPluginsFromDirectory(object cacheData, SandboxManager.SecurityZone cacheLoadOption, int timeout, LoadCompleteHandler onLoadComplete, object customData)
 		{
-			PluginLoader.fnkFS72SLJ();
+			PluginLoader.Reset();
 			List<Logger<PluginLoader>> list = new List<Logger<PluginLoader>>();
 			try
 			{
-				string corpdirectoryPath = PluginManager.CXCmpwEmUf().qyvmgwenK0();
+				string corpdirectoryPath = PluginManager.GetInstance().GetPluginFolder();
 				if (System.IO.Directory.Exists(corpdirectoryPath))
 				{
 					string[] directories = System.IO.Directory.GetFiles(corpdirectoryPath, ResourceStrings.StringTable.Get(101228));
@@ -152,7 +152,7 @@ namespace PluginLoading
 			}
 			finally
 			{
-				PluginLoader.OoaFqhQ97e(list, timeout);
+				PluginLoader.LoadItems(list, timeout);
 			}
 		}
 
@@ -161,7 +161,7 @@ namespace PluginLoading
 		{
 			try
 			{
-				PluginManager.CXCmpwEmUf().VmcmXqGaYw((string)cachePath, true);
+				PluginManager.GetInstance().SetQuarantined((string)cachePath, true);
 			}
 			catch (Exception ex)
 			{
@@ -170,11 +170,11 @@ namespace PluginLoading
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static bool ValidatePlugin(object cachePath)
+		internal static bool IsPluginQuarantined(object cachePath)
 		{
 			try
 			{
-				return PluginManager.CXCmpwEmUf().makmDw2htS((string)cachePath);
+				return PluginManager.GetInstance().IsQuarantined((string)cachePath);
 			}
 			catch (Exception ex)
 			{
@@ -301,11 +301,11 @@ namespace PluginLoading
 		{
 			try
 			{
-				// A path that passes validation is reported as already existing and is never
+				// A quarantined path is reported as already existing and is never
 				// loaded again into a new sandbox.
-				if (PluginLoader.ValidatePlugin(this.pluginPath))
+				if (PluginLoader.IsPluginQuarantined(this.pluginPath))
 				{
-					this.vZTFkpE2Jn(PluginLoader.LogLevel.Exist, null);
+					this.SetState(PluginLoader.LogLevel.Exist, null);
 				}
 				else
 				{
@@ -344,7 +344,7 @@ namespace PluginLoading
 					}
 					// Casting to Plugin requires the loaded settings object to derive from it; if
 					// the cast fails, the catch block reports an Error and unloads the domain.
-					this.vZTFkpE2Jn((!((WelsaRio.RenraDex.Plugin.Plugin)this.settings).Info.Enabled) ? PluginLoader.LogLevel.Disabled : PluginLoader.LogLevel.Success, null);
+					this.SetState((!((WelsaRio.RenraDex.Plugin.Plugin)this.settings).Info.Enabled) ? PluginLoader.LogLevel.Disabled : PluginLoader.LogLevel.Success, null);
 				}
 			}
 			catch (Exception ex)
@@ -361,7 +361,7 @@ namespace PluginLoading
 				catch
 				{
 				}
-				this.vZTFkpE2Jn(PluginLoader.LogLevel.Error, ex);
+				this.SetState(PluginLoader.LogLevel.Error, ex);
 			}
 		}
 

@@ -11,18 +11,18 @@ namespace PluginLoading
 
         private readonly List<string> quarantined = new List<string>();
 
-        internal static PluginManager CXCmpwEmUf()
+        internal static PluginManager GetInstance()
         {
             return instance;
         }
 
         /// <summary>The folder the plug-in page installs into.</summary>
-        internal string qyvmgwenK0()
+        internal string GetPluginFolder()
         {
-            return Path.Combine(AppEnvironment.AccountFlags.UuxTx7wti4(), ResourceStrings.StringTable.Get(95040));
+            return Path.Combine(AppEnvironment.AccountFlags.GetAssemblyFolder(), ResourceStrings.StringTable.Get(95040));
         }
 
-        internal bool makmDw2htS(string path)
+        internal bool IsQuarantined(string path)
         {
             lock (quarantined)
             {
@@ -30,7 +30,7 @@ namespace PluginLoading
             }
         }
 
-        internal void VmcmXqGaYw(string path, bool quarantine)
+        internal void SetQuarantined(string path, bool quarantine)
         {
             lock (quarantined)
             {

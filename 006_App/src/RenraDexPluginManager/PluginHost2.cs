@@ -222,7 +222,7 @@ namespace RenraDexPluginManager
             {
                 // The state is read inside the lock, before the try, so the catch can report it
                 // and decide on a fallback.
-                state = loader.eqSFFKS67r();
+                state = loader.GetState();
                 try
                 {
                     switch (state)
@@ -276,7 +276,7 @@ namespace RenraDexPluginManager
         {
             ScriptCatalog.ScriptFile script = (ScriptCatalog.ScriptFile)result;
             string scriptName = Path.GetFileNameWithoutExtension(script.GetPath());
-            e2TVM8nuanNPYQriNyj.Logger<ScriptCatalog.ScriptFile>.LogLevel state = script.eqSFFKS67r();
+            e2TVM8nuanNPYQriNyj.Logger<ScriptCatalog.ScriptFile>.LogLevel state = script.GetState();
             iTa7rYmFkV8nZhLEPan.PluginInfo2 plugin = null;
             try
             {
@@ -449,7 +449,7 @@ namespace RenraDexPluginManager
 
         internal string GetPluginsFolder()
         {
-            return Path.Combine(AppEnvironment.AccountFlags.UuxTx7wti4(), ResourceStrings.StringTable.Get(95040));
+            return Path.Combine(AppEnvironment.AccountFlags.GetAssemblyFolder(), ResourceStrings.StringTable.Get(95040));
         }
 
         /// <summary>

@@ -16,11 +16,11 @@ namespace ScriptCatalog
         /// <summary>
         /// Any error during the check is logged with the path and counted as false.
         /// </summary>
-        internal static bool IsScriptValid(object scriptPath)
+        internal static bool IsScriptQuarantined(object scriptPath)
         {
             try
             {
-                return ScriptEnvironment.GetInstance().IsValid((string)scriptPath);
+                return ScriptEnvironment.GetInstance().IsQuarantined((string)scriptPath);
             }
             catch (Exception ex)
             {
@@ -142,8 +142,8 @@ namespace ScriptCatalog
         {
             try
             {
-                // When IsScriptValid returns true the script is marked Skipped and never built.
-                if (IsScriptValid(path))
+                // When IsScriptQuarantined returns true the script is marked Skipped and never built.
+                if (IsScriptQuarantined(path))
                 {
                     SetState(LogLevel.Skipped, null);
                     return;

@@ -17,13 +17,13 @@ namespace ScriptServices
         /// <summary>The scripts' subfolder of the plug-in folder, where the plug-in page installs them.</summary>
         internal string GetScriptFolder()
         {
-            return Path.Combine(PluginLoading.PluginManager.CXCmpwEmUf().qyvmgwenK0(), ResourceStrings.StringTable.Get(95152));
+            return Path.Combine(PluginLoading.PluginManager.GetInstance().GetPluginFolder(), ResourceStrings.StringTable.Get(95152));
         }
 
         /// <summary>Whether the script is known bad, as a plug-in file is after a crash; such a script is skipped.</summary>
-        internal bool IsValid(string path)
+        internal bool IsQuarantined(string path)
         {
-            return PluginLoading.PluginManager.CXCmpwEmUf().makmDw2htS(path);
+            return PluginLoading.PluginManager.GetInstance().IsQuarantined(path);
         }
 
         /// <summary>Without an engine there are no compiled scripts to purge.</summary>

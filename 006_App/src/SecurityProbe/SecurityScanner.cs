@@ -36,7 +36,7 @@ namespace SecurityProbe
 			{
 				// This line is outside the try, so an exception here reaches the caller instead of
 				// being logged.
-				string drive = AppEnvironment.AccountFlags.UuxTx7wti4().Substring(0, 2);
+				string drive = AppEnvironment.AccountFlags.GetAssemblyFolder().Substring(0, 2);
 				try
 				{
 					ManagementObjectSearcher searcher = new ManagementObjectSearcher(ResourceStrings.StringTable.Get(22936));
@@ -579,7 +579,7 @@ namespace SecurityProbe
 					// The feed version is compared with the file version of the installed file on
 					// disk, not with this assembly's version. A version string that cannot be
 					// parsed throws and gives null.
-					Version installed = new Version(FileVersionInfo.GetVersionInfo(Path.Combine(AppEnvironment.AccountFlags.UuxTx7wti4(), fileName)).FileVersion);
+					Version installed = new Version(FileVersionInfo.GetVersionInfo(Path.Combine(AppEnvironment.AccountFlags.GetAssemblyFolder(), fileName)).FileVersion);
 					// The update counts as available only when the feed version is strictly
 					// greater, so equal versions report false.
 					return new SecurityScanner.UpdateCheck(downloadUrl, latestVersion, latest > installed);

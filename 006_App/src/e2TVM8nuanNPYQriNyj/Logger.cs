@@ -97,15 +97,5 @@ namespace e2TVM8nuanNPYQriNyj
         {
             return null;
         }
-
-        internal static void fnkFS72SLJ() { Reset(); }
-
-        internal static void qMpFAA8krR(Logger<T> item) { LoadItem(item); }
-
-        internal static void OoaFqhQ97e(List<Logger<T>> items, int timeoutSeconds) { LoadItems(items, timeoutSeconds); }
-
-        internal void vZTFkpE2Jn(LogLevel level, Exception exception) { SetState(level, exception); }
-
-        internal LogLevel eqSFFKS67r() { return GetState(); }
     }
 }
