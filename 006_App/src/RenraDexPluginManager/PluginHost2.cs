@@ -53,7 +53,7 @@ namespace RenraDexPluginManager
 
         internal void ScanPlugins()
         {
-            foreach (ComponentDescriptor descriptor in onwiW0rC9gchdNUULYs.qLgJEQr97WoYniIIgpP.Data)
+            foreach (ComponentDescriptor descriptor in Channels.ChannelCatalog.Data)
             {
                 BIZTv0nIwfVniK7fycy.SettingsStore store = Registration.InstanceFactory.CreateIfValid(descriptor) as BIZTv0nIwfVniK7fycy.SettingsStore;
                 if (store != null)
@@ -115,7 +115,7 @@ namespace RenraDexPluginManager
                     }
                     else
                     {
-                        foreach (ComponentDescriptor descriptor in onwiW0rC9gchdNUULYs.qLgJEQr97WoYniIIgpP.Data)
+                        foreach (ComponentDescriptor descriptor in Channels.ChannelCatalog.Data)
                         {
                             if (descriptor.Name == name && descriptor.DO9pEbKD0x())
                             {
@@ -136,7 +136,7 @@ namespace RenraDexPluginManager
             try
             {
                 // The available list is the stored names plus one prefixed name for each plugin.
-                List<string> availableNames = new List<string>(onwiW0rC9gchdNUULYs.qLgJEQr97WoYniIIgpP.uGEp8uF5i9());
+                List<string> availableNames = new List<string>(Channels.ChannelCatalog.GetChannelNames());
 
                 using (List<iTa7rYmFkV8nZhLEPan.PluginInfo2>.Enumerator enumerator = this.plugins.GetEnumerator())
                 {
@@ -149,7 +149,7 @@ namespace RenraDexPluginManager
 
                 // Plugins missing from the saved order are appended at the end, so newly installed
                 // plugins still appear in the dialog.
-                List<string> orderedNames = new List<string>(onwiW0rC9gchdNUULYs.qLgJEQr97WoYniIIgpP.zx5pM2FKD4());
+                List<string> orderedNames = new List<string>(Channels.ChannelCatalog.GetToolbarOrder());
 
                 using (List<iTa7rYmFkV8nZhLEPan.PluginInfo2>.Enumerator enumerator = this.plugins.GetEnumerator())
                 {
@@ -170,7 +170,7 @@ namespace RenraDexPluginManager
                     {
                         if (orderForm.HasChanges)
                         {
-                            onwiW0rC9gchdNUULYs.qLgJEQr97WoYniIIgpP.oJWpPTBXrd();
+                            Channels.ChannelCatalog.ResetToolbarOrder();
                         }
                         else
                         {
@@ -182,7 +182,7 @@ namespace RenraDexPluginManager
                                 // the next load.
                                 resultNames.Add((current.SajNatlnd0() ? string.Empty : ResourceStrings.StringTable.Get(12644)) + current.Name);
                             }
-                            onwiW0rC9gchdNUULYs.qLgJEQr97WoYniIIgpP.sTFpwtVBEb(resultNames.ToArray());
+                            Channels.ChannelCatalog.SaveToolbarOrder(resultNames.ToArray());
                         }
                     }
                 }
