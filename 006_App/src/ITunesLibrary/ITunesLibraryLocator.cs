@@ -205,7 +205,7 @@ namespace ITunesLibrary
                 {
                     try
                     {
-                        UIAVIc6O5wHvEUkcLDk.PlistDictionary mbdbDict = (mbdbResults[0] as UIAVIc6O5wHvEUkcLDk.PlistDictionary)[StringTable.Get(25818)] as UIAVIc6O5wHvEUkcLDk.PlistDictionary;
+                        App.Properties.PlistDictionary mbdbDict = (mbdbResults[0] as App.Properties.PlistDictionary)[StringTable.Get(25818)] as App.Properties.PlistDictionary;
                         byte[] filecontent = mbdbDict[StringTable.Get(25854)] as byte[];
                         mbdbResults = null;
                         // The stored bytes are decoded as UTF-16 little-endian text. Any other
@@ -237,7 +237,7 @@ namespace ITunesLibrary
                     List<object> mbdbResults = LoadPlistDocument(libraryXmlPath, StringTable.Get(25982));
                     if (mbdbResults.Count > 0)
                     {
-                        string localPath = DecodeFileUri((mbdbResults[0] as UIAVIc6O5wHvEUkcLDk.PlistDictionary)[StringTable.Get(25982)] as string);
+                        string localPath = DecodeFileUri((mbdbResults[0] as App.Properties.PlistDictionary)[StringTable.Get(25982)] as string);
                         mbdbResults = null;
 
                         return localPath;
@@ -281,13 +281,13 @@ namespace ITunesLibrary
                 {
                     try
                     {
-                        UIAVIc6O5wHvEUkcLDk.PlistDictionary folderEntries = (mbdbResults[0] as UIAVIc6O5wHvEUkcLDk.PlistDictionary)[StringTable.Get(26142)] as UIAVIc6O5wHvEUkcLDk.PlistDictionary;
+                        App.Properties.PlistDictionary folderEntries = (mbdbResults[0] as App.Properties.PlistDictionary)[StringTable.Get(26142)] as App.Properties.PlistDictionary;
                         foreach (KeyValuePair<string, object> kvp in folderEntries)
                         {
                             // Paths are lowercased so callers can compare them without case
                             // concerns. If one bad entry throws, the loop ends and the entries
                             // added before it are kept.
-                            folderLinks.Add(DecodeFileUri((kvp.Value as UIAVIc6O5wHvEUkcLDk.PlistDictionary)[StringTable.Get(20022)] as string).ToLower());
+                            folderLinks.Add(DecodeFileUri((kvp.Value as App.Properties.PlistDictionary)[StringTable.Get(20022)] as string).ToLower());
                         }
                         mbdbResults = null;
                     }
@@ -339,7 +339,7 @@ namespace ITunesLibrary
                     // fails if the file is read-only or another process holds it open for writing.
                     using (var reader = new FileStream((string)plistPath, FileMode.Open))
                     {
-                        using (var stream = new H2hbTG6NUsKys2uGhgU.StreamTextReader(reader))
+                        using (var stream = new App.Xml.StreamTextReader(reader))
                         {
                             using (XmlReader r = XmlReader.Create(stream, xmlsettings))
                             {
@@ -464,7 +464,7 @@ namespace ITunesLibrary
                                     }
                                 case PlistNodeKind.Dictionary:
                                     {
-                                        var objDict = new UIAVIc6O5wHvEUkcLDk.PlistDictionary();
+                                        var objDict = new App.Properties.PlistDictionary();
 
                                         using (XmlReader inner = ((XmlReader)r).ReadSubtree())
                                         {
@@ -517,7 +517,7 @@ namespace ITunesLibrary
 
                                         if (parentDict != null)
                                         {
-                                            ((UIAVIc6O5wHvEUkcLDk.PlistDictionary)parentDict).Add(tagName, item);
+                                            ((App.Properties.PlistDictionary)parentDict).Add(tagName, item);
                                         }
                                     }
                                     break;
