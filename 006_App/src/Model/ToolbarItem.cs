@@ -44,8 +44,6 @@ namespace Model
             return isChecked;
         }
 
-        internal System.Boolean SajNatlnd0() { return IsChecked(); }
-
         /// <summary>
         /// Returns a constant true with no state read.
         /// </summary>

@@ -24,10 +24,8 @@ namespace Registration
             return Type != null;
         }
 
-        internal bool DO9pEbKD0x() { return IsAvailable(); }
-
         /// <summary>The channel's picture on the toolbar.</summary>
-        internal System.Drawing.Image oeiXnRbB4n()
+        internal System.Drawing.Image GetToolbarImage()
         {
             return WelsaRio.RenraDexResources.GetProviderImage(Name);
         }

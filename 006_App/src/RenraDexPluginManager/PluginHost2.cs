@@ -117,9 +117,9 @@ namespace RenraDexPluginManager
                     {
                         foreach (ComponentDescriptor descriptor in Channels.ChannelCatalog.Data)
                         {
-                            if (descriptor.Name == name && descriptor.DO9pEbKD0x())
+                            if (descriptor.Name == name && descriptor.IsAvailable())
                             {
-                                items.Add(new Model.ToolbarItem(descriptor.Name, descriptor.oeiXnRbB4n(), descriptor.Enabled, true));
+                                items.Add(new Model.ToolbarItem(descriptor.Name, descriptor.GetToolbarImage(), descriptor.Enabled, true));
                                 break;
                             }
                         }
@@ -180,7 +180,7 @@ namespace RenraDexPluginManager
                                 // Items whose flag is set are saved by bare name. All others get
                                 // the prefix back, which matches what BuildToolbarItems expects on
                                 // the next load.
-                                resultNames.Add((current.SajNatlnd0() ? string.Empty : ResourceStrings.StringTable.Get(12644)) + current.Name);
+                                resultNames.Add((current.IsChecked() ? string.Empty : ResourceStrings.StringTable.Get(12644)) + current.Name);
                             }
                             Channels.ChannelCatalog.SaveToolbarOrder(resultNames.ToArray());
                         }
