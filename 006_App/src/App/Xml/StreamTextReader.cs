@@ -44,13 +44,9 @@ namespace App.Xml {
 
         private bool lowSurrogateNext;
 
-        private static bool IsLowSurrogateUnit(int c) {
-            return c >= 56320 && c <= 57343;
-        }
-
         private bool IsPairedSurrogate(int c) {
-            if(c >= 55296 && c <= 56319) return IsLowSurrogateUnit(base.Peek());
-            return lowSurrogateNext && IsLowSurrogateUnit(c);
+            if(Char.IsHighSurrogate((char) c)) return Char.IsLowSurrogate((char) base.Peek());
+            return lowSurrogateNext && Char.IsLowSurrogate((char) c);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -60,7 +56,7 @@ namespace App.Xml {
             do result = base.Read();
             while(result != -1 && !IsValidXmlCodePoint(result) && !IsPairedSurrogate(result));
 
-            lowSurrogateNext = result >= 55296 && result <= 56319;
+            lowSurrogateNext = Char.IsHighSurrogate((char) result);
             return result;
         }
 
@@ -73,7 +69,7 @@ namespace App.Xml {
                 // what follows. Peek can therefore advance the stream. When base.Peek gives -1,
                 // base.Read also gives -1 and the loop ends.
                 next = base.Peek();
-                if(IsValidXmlCodePoint(next) || next >= 55296 && next <= 56319 || lowSurrogateNext && IsLowSurrogateUnit(next)) return next;
+                if(IsValidXmlCodePoint(next) || Char.IsHighSurrogate((char) next) || lowSurrogateNext && Char.IsLowSurrogate((char) next)) return next;
                 if((next = base.Read()) == -1) return next;
             }
         }
