@@ -14,6 +14,7 @@ namespace Tests.SettingsManager
     public class SystemCheckTests
     {
         static readonly string SettingsKey = StringTable.Get(12332);
+        static volatile string failing;
 
         static T Named<T>(Control parent, int id) where T : Control
         {
@@ -28,6 +29,11 @@ namespace Tests.SettingsManager
             {
                 string path = context.Request.Url.PathAndQuery;
                 lock (requests) requests.Add(path);
+                if (failing != null && path.StartsWith("/" + failing))
+                {
+                    context.Response.StatusCode = 500;
+                    return;
+                }
                 // The three download files, by the sizes the speed test expects of them.
                 int size = path.StartsWith("/" + StringTable.GetString(217844)) ? 1986284 : path.StartsWith("/" + StringTable.GetString(218242)) ? 1118012
                     : path.StartsWith("/" + StringTable.GetString(218308)) ? 245388 : 0;
@@ -63,6 +69,18 @@ namespace Tests.SettingsManager
                 Assert.NotEqual("", Named<Label>(page, 219332).Text);
                 Assert.NotEqual("", Named<TextBox>(page, 220394).Text);
                 Assert.NotEqual("", Named<TextBox>(page, 221082).Text);
+
+                // A second part that fails ends the test with speed 0 and the button back.
+                failing = StringTable.GetString(218242);
+                try
+                {
+                    Named<Button>(page, 218538).PerformClick();
+                    Assert.True(Install.WaitFor(() => { Application.DoEvents(); return page.CurrentSpeed == 0 && Named<Button>(page, 218538).Enabled; }, 20000));
+                }
+                finally
+                {
+                    failing = null;
+                }
             });
         }
 

@@ -698,8 +698,8 @@ namespace SpeedTestApp
         }
 
         /// <summary>
-        /// Errors here are swallowed. Without this part's result OnTransferDone does not reach
-        /// three entries.
+        /// An error here is reported as speed 0, as in the first part; without this part's result
+        /// OnTransferDone does not reach three entries.
         /// </summary>
         private void DownloadSecondPart()
         {
@@ -766,6 +766,10 @@ namespace SpeedTestApp
                 }
                 catch
                 {
+                    if (IsHandleCreated)
+                    {
+                        BeginInvoke(new ThroughputHandler(ShowThroughput), new object[] { 0d });
+                    }
                 }
             }
             finally
@@ -778,8 +782,8 @@ namespace SpeedTestApp
         }
 
         /// <summary>
-        /// The last part in the chain and starts no further part. Its errors are swallowed, as in
-        /// the second part.
+        /// The last part in the chain and starts no further part. Its errors are reported as speed
+        /// 0, as in the second part.
         /// </summary>
         private void DownloadThirdPart()
         {
@@ -835,6 +839,10 @@ namespace SpeedTestApp
                 }
                 catch
                 {
+                    if (IsHandleCreated)
+                    {
+                        BeginInvoke(new ThroughputHandler(ShowThroughput), new object[] { 0d });
+                    }
                 }
             }
             finally
