@@ -500,9 +500,12 @@ namespace Login
 				}
 			}
 			// This runs after a match, a mismatch or an exception alike, so the login controls are
-			// always handed back to the UI thread for re-enabling. The control's handle must still
-			// exist when this is called.
-			this.BeginInvoke((UiUpdateHandler)EnableLoginControls);
+			// handed back to the UI thread for re-enabling, unless the control's handle is gone
+			// because its form was closed meanwhile.
+			if (IsHandleCreated)
+			{
+				this.BeginInvoke((UiUpdateHandler)EnableLoginControls);
+			}
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
