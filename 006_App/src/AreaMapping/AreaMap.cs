@@ -76,6 +76,13 @@ namespace AreaMapping
                 map = Load();
                 if (map == null)
                 {
+                    // A cache file that is there but could not be read is not saved over.
+                    if (AppData
+			.AppPaths
+			.IsReady())
+                    {
+                        return;
+                    }
                     map = new AreaMap();
                 }
                 // Defaults are merged before adding, so the saved file always contains an entry
@@ -459,8 +466,8 @@ namespace AreaMapping
 
         private static AreaMapping.AreaMap Load()
         {
-            // Any read or parse error is swallowed and yields null, and callers then start from an
-            // empty map.
+            // Any read or parse error is swallowed and yields null; the finders then start from an
+            // empty map, and AddArea leaves a file it could not read as it is.
             try
             {
                 if (AppData
