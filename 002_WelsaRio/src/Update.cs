@@ -303,6 +303,8 @@ namespace WelsaRio
                         log("NOTICE: Failure in file copy (ignored? " + info.IgnoreFail + "): " + ex.Message);
                         if (! info.IgnoreFail)
                         {
+                            // the copy may have deleted the destination already: reset it too
+                            if (doReset) replacedFiles.Add(info.DestinationPath);
                             // rethrow so we drop to bottom catch block
                             throw;
                         }
