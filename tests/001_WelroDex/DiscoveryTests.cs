@@ -40,6 +40,9 @@ namespace Tests.WelroDex
                 Assert.Equal("Stand-in Chromecast", Assert.Single(devices.OfType<ChromecastDevice>()).Name);
                 FireTVDevice tv = Assert.Single(devices.OfType<FireTVDevice>());
                 Assert.Equal(("Living Room TV", "FTV-UUID-1", "http://127.0.0.1:4321/"), (tv.Name, tv.UUID, tv.BaseURL.ToString()));
+                // The same device from a repeated announcement is one device in a set.
+                var again = new ServiceAnnouncement { Port = 4321, Addresses = { System.Net.IPAddress.Loopback }, Txt = { "id=FTV-UUID-1", "model=Living Room TV" } };
+                Assert.Single(new System.Collections.Generic.HashSet<FireTVDevice> { tv, FireTVDevice.FromAnnouncement(new ServiceAnnouncementEventArgs(again)) });
 
                 fireTv.Leave();
                 Assert.True(Install.WaitFor(() => !discoverer.GetDevices().OfType<FireTVDevice>().Any(), 10000));

@@ -190,9 +190,6 @@ namespace DeviceDiscovery2
                         Diagnostics2.Logger.Write2("䪏㡯苑せ捳≘牀慵瑮ⓑデ磳畹晥捡\ud8bead実紡洩");
                     }
 
-                    // The constructor takes uuid first and name last, while the values are passed
-                    // in the opposite order, so the device's Name holds the parsed uuid and its
-                    // UUID holds the parsed name.
                     Diagnostics2.Logger.Write2("— UUID: " + uuid + "   IP: " + ip + "   IP6: " + v6Ip + ", Port: " + args.Announcement.Port + ", Name: " + name + ", Encrypted: " + encrypted + ", Appid: " + appId + "");
                     fireTv = new FireTVDevice(uuid, ip, args.Announcement.Port, name);
                     // An IPv6 address overrides the host name even when an IPv4 address was chosen
@@ -364,12 +361,12 @@ namespace DeviceDiscovery2
         }
 
         /// <summary>
-        /// The base hash is reference-based, so two devices that are Equal can hash differently in
-        /// sets and dictionaries.
+        /// One hash for all, so that devices that are Equal, by UUID or by the other fields, always
+        /// hash alike in sets and dictionaries.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return 0;
         }
     }
 }
