@@ -79,6 +79,12 @@ namespace Tests.WelroDex
             Assert.Equal(new[] { 0, 0, 0, 50, 50, 50, 100, 100 }, tiles.Select(p => p.Y));
             Assert.Equal(150, container.Height);
 
+            // Laid out before it is placed, a panel is still pinned to its viewport, not placed as a tile.
+            var early = new ScrollContainer();
+            early.PerformLayout();
+            viewport.Controls.Add(early);
+            Assert.Equal((0, 300), (early.Left, early.Width));
+
         }
     }
 }

@@ -13,7 +13,7 @@ namespace LayoutRules {
 		private System.Windows.Forms.Control container;
 
 		public override void InitLayout(object layoutObject, System.Windows.Forms.BoundsSpecified specified) {
-			if (container != null && container.Parent != null) {
+			if (container != null && container.Parent != null && layoutObject != container) {
 				var child = layoutObject as System.Windows.Forms.Control;
 				var parentSize = container.Parent.Size;
 				var childSize = child.Size;
